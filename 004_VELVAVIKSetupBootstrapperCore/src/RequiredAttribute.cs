@@ -1,0 +1,8 @@
+using System;
+
+namespace VELVAVIK.Setup.Bootstrapper.Core
+{
+	public class RequiredAttribute : Attribute
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace VELVAVIK.Setup.Bootstrapper.Core
+{
+    [Serializable]
+	public class RollbackEventArgs: EventArgs
+    {
+        public RollbackEventArgs() { }
+    }
+}

@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Interactivity;
+using DevExpress.Xpf.Grid;
+
+namespace VELVAVIK.Framework.WPF.Behaviors
+{
+    /// <summary>
+    /// Clears a column's filter as soon as that column becomes hidden, so hidden columns never
+    /// silently restrict the rows shown.
+    /// </summary>
+    public class GridControlRemoveColumnFilterIfColumnIsNotVisible : Behavior<UIElement>
+    {
+        /// <summary>
+        /// Registered with GridControlColumnEditorBehavior as the owner type, so its owner differs
+        /// from the class that declares it.
+        /// </summary>
+        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.RegisterAttached("IsEnabled", typeof(bool), typeof(GridControlColumnEditorBehavior), new UIPropertyMetadata(true));
+
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+            AddVisibilityChangedEventHandlerToAllCollumns();
+        }
+
+        private void AddVisibilityChangedEventHandlerToAllCollumns()
+        {
+            // For an associated object that is neither grid type, columns stays null and the loop
+            // below throws.
+            IEnumerable<GridColumnBase> columns = null;
+
+            GridControl gridControl = this.AssociatedObject as GridControl;
+            if (gridControl != null)
+            {
+                columns = gridControl.Columns;
+            }
+
+            TreeListControl treeListControl = this.AssociatedObject as TreeListControl;
+            if (treeListControl != null)
+            {
+                columns = treeListControl.Columns;
+            }
+
+            // Only columns present at attach time are watched. Columns added later get no handler.
+            foreach (var column in columns)
+            {
+                DependencyPropertyDescriptor.FromProperty(BaseColumn.VisibleProperty, typeof(GridColumnBase)).AddValueChanged(column, GridControlColumnVisibilityChanged);
+            }
+        }
+
+        private void GridControlColumnVisibilityChanged(object sender, System.EventArgs eventArgs)
+        {
+            GridColumnBase gridCllumn = sender as GridColumnBase;
+            if (gridCllumn != null)
+            {
+                if (!gridCllumn.Visible)
+                {
+                    GridDataControlBase gridControl = gridCllumn.Parent as GridDataControlBase;
+                    if (gridControl != null)
+                    {
+                        // This is a plain substring test, so a field name contained in another
+                        // field's name or in a value also matches. ClearColumnFilter then only
+                        // clears the given field.
+                        if (gridControl.FilterString.Contains(gridCllumn.FieldName))
+                        {
+                            RemoveColumnFilter(gridCllumn.FieldName, gridControl);
+                        }
+                    }
+                }
+            }
+        }
+
+        private void RemoveColumnFilter(string fieldName, GridDataControlBase gridDataControlBase)
+        {
+            gridDataControlBase.ClearColumnFilter(fieldName);
+        }
+
+        public static bool GetIsEnabledProperty(GridDataControlBase obj)
+        {
+            return (bool)obj.GetValue(IsEnabledProperty);
+        }
+
+        public static void SetIsEnabledProperty(GridDataControlBase obj, bool value)
+        {
+            obj.SetValue(IsEnabledProperty, value);
+        }
+    }
+}
