@@ -84,11 +84,11 @@ namespace VELVAVIK.Server.Configurator
         {
             ImmutableList<SqlServerInstance> sqlServerInstances = ImmutableList.Create<SqlServerInstance>();
 
-            IEnumerable<(string InstanceName, bool IsCluster, CultureInfo Language)> localInstances = GetLocalSqlServerInstances();
+            IEnumerable<(string InstanceName, bool X64, CultureInfo Language)> localInstances = GetLocalSqlServerInstances();
 
             IEnumerable<VELVAVIKServiceInstance> velvavikServices = GetVELVAVIKServiceInstances();
 
-            foreach ((string InstanceName, bool IsCluster, CultureInfo Language) localInstance in localInstances)
+            foreach ((string InstanceName, bool X64, CultureInfo Language) localInstance in localInstances)
             {
                 // The default instance is reached by the bare machine name; a named instance needs
                 // "machine\instance".
@@ -134,9 +134,9 @@ namespace VELVAVIK.Server.Configurator
                     await DatabaseContainsFilestreamColumnAsync(dbSettings);
 
                 sqlServerInstances = sqlServerInstances.Add(new SqlServerInstance(
-                    localInstance.InstanceName, sqlServerEdition, filestreamEffectiveLevel, !string.IsNullOrEmpty(dbSettings.Database), localInstance.IsCluster,
+                    localInstance.InstanceName, sqlServerEdition, filestreamEffectiveLevel, !string.IsNullOrEmpty(dbSettings.Database), false,
                     isCurrentUserSysadmin, isFullTextInstalled, isLoadOSResourcesActivated, isOfficeIFilterRegistered, isAdobeIFilterRegistered,
-                    isLoginEnabled, Environment.Is64BitOperatingSystem && !localInstance.IsCluster, localInstance.Language, new VELVAVIKInstallationInfo(dbSettings,
+                    isLoginEnabled, Environment.Is64BitOperatingSystem && localInstance.X64, localInstance.Language, new VELVAVIKInstallationInfo(dbSettings,
                     velvavikService?.VelvavikWinDirectory ?? string.Empty, hostsDatabaseWithFilestreamColumn), serverName,
                     serviceName == DEFAULT_INSTANCE_NAME ? DEFAULT_INSTANCE_NAME : "MSSQL$" + serviceName, version));
             }
@@ -404,7 +404,7 @@ namespace VELVAVIK.Server.Configurator
         {
             IEnumerable<(string ServiceName, string BinaryPath)> velvavikServices =
                 FindServices("VELVAVIK Service")
-                .Select(svc => (svc.ServiceName, Path.GetDirectoryName(svc.BinaryPath))!);
+                .Select(svc => (svc.ServiceName, Path.GetDirectoryName(svc.PathToExecutable))!);
 
             return velvavikServices.Select(v => new VELVAVIKServiceInstance(v.ServiceName, v.Item2, GetDbIniConfiguration(v.Item2))).ToImmutableList();
         }

@@ -1,0 +1,49 @@
+using System.Globalization;
+using VELVAVIK.Server.Configurator.Models;
+using Xunit;
+
+namespace VELVAVIK.Server.Configurator.Tests
+{
+    public class DmsPlusConfiguratorTests
+    {
+        private readonly DmsPlusConfigurator _configurator = new DmsPlusConfigurator();
+
+        /// <summary>
+        /// Only a German instance depends on the regional format, which must then be German too.
+        /// </summary>
+        [Theory]
+        [InlineData("de-DE", "de-DE", true)]
+        [InlineData("de-DE", "en-US", false)]
+        [InlineData("en-US", "de-DE", true)]
+        [InlineData("en-US", "en-US", true)]
+        public void InstanceLanguageEqualsRegionalFormat_ChecksGermanInstancesOnly(string instanceLanguage, string regionalFormat, bool expected)
+        {
+            CultureInfo previousCulture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo(regionalFormat);
+
+                Assert.Equal(expected, _configurator.InstanceLanguageEqualsRegionalFormat(CreateInstance(CultureInfo.GetCultureInfo(instanceLanguage))));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = previousCulture;
+            }
+        }
+
+        [Fact]
+        public void GetSetupManualUri_OutsideTheVendorDomain_HasNoHostPrefix()
+        {
+            Assert.Equal("https://vendor.example/fileadmin/user_upload/vendor/Handbuecher/SETUP.pdf",
+                _configurator.GetSetupManualUri().AbsoluteUri);
+        }
+
+        private static SqlServerInstance CreateInstance(CultureInfo language)
+        {
+            return new SqlServerInstance("SQLEXPRESS", SqlServerEdition.Express, FilestreamAccessLevel.Disabled, false, false,
+                false, false, false, false, false, false, true, language,
+                new VELVAVIKInstallationInfo(new DbSettings(@"HOST\SQLEXPRESS", string.Empty), string.Empty, false),
+                @"HOST\SQLEXPRESS", "MSSQL$SQLEXPRESS", "15.0.2000.5");
+        }
+    }
+}
