@@ -20,16 +20,17 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
         }
 
         /// <summary>
-        /// Throws ArgumentException for core actions with no engine member of the same name.
+        /// Reinstall is run as an Install. Throws ArgumentException for other core actions with no
+        /// engine member of the same name.
         /// </summary>
         public static LaunchAction ToBurnLaunchAction(this InstallAction value)
         {
-            if (!Enum.IsDefined(typeof(LaunchAction), value.ToString()))
+            if (value != InstallAction.Reinstall && !Enum.IsDefined(typeof(LaunchAction), value.ToString()))
             {
                 throw new ArgumentException(string.Empty, nameof(value));
             }
 
-            if (value == InstallAction.Install)
+            if (value == InstallAction.Install || value == InstallAction.Reinstall)
                 return LaunchAction.Install;
 
             return (LaunchAction)Enum.Parse(typeof(LaunchAction), value.ToString());

@@ -21,11 +21,11 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
 
 				// Info and Warning share the installer message type, so the tag alone separates
 				// them.
-				if (msgType == MessageType.Info.WixMessageType && e.Data[0] == MessageType.Info.Tag)
+				if ((int)msgType == (int)MessageType.Info.WixMessageType && e.Data[0] == MessageType.Info.Tag)
 				{
 					return DeserializeMessageObj<MSIInfo>(e.Message);
 				}
-				else if (msgType == MessageType.Warning.WixMessageType && e.Data[0] == MessageType.Warning.Tag)
+				else if ((int)msgType == (int)MessageType.Warning.WixMessageType && e.Data[0] == MessageType.Warning.Tag)
 				{
 					return DeserializeMessageObj<MSIWarning>(e.Message);
 				}

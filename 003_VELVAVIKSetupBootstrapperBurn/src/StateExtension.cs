@@ -47,9 +47,32 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
             {InstallState.Absent,   VELVAVIKInstallState.NotInstalled},
             {InstallState.Unknown,  VELVAVIKInstallState.Unknown}
         };
+
+        /// <summary>
+        /// A cached package is not installed. Obsolete (a newer version is installed) has no core
+        /// counterpart and is reported as Unknown.
+        /// </summary>
+        private static readonly Dictionary<PackageState, VELVAVIKInstallState> _packageStatesMapping = new Dictionary<PackageState, VELVAVIKInstallState>
+        {
+            {PackageState.Present,      VELVAVIKInstallState.Installed},
+            {PackageState.Superseded,   VELVAVIKInstallState.Installed},
+            {PackageState.Absent,       VELVAVIKInstallState.NotInstalled},
+            {PackageState.Cached,       VELVAVIKInstallState.NotInstalled},
+            {PackageState.Obsolete,     VELVAVIKInstallState.Unknown},
+            {PackageState.Unknown,      VELVAVIKInstallState.Unknown},
+        };
         #endregion
 
         #region Methods
+        public static VELVAVIKInstallState ToVELVAVIKInstallState(this PackageState value)
+        {
+            if (_packageStatesMapping.ContainsKey(value))
+            {
+                return _packageStatesMapping[value];
+            }
+            throw new EnumTypeNotSupportedException(value.ToString());
+        }
+
         public static VELVAVIKInstallState ToVELVAVIKInstallState(this RequestState value)
         {
             if (_requestStatesMapping.ContainsKey(value))

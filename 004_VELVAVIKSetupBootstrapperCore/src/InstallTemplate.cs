@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using VELVAVIK.Setup.Bootstrapper.Core.Modules;
 using System.Linq;
 
 namespace VELVAVIK.Setup.Bootstrapper.Core

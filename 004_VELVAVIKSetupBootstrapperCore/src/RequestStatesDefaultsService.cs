@@ -37,6 +37,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
                 case InstallAction.Modify:
                     SetDefaultRequestStatesForModify();
                     break;
+                case InstallAction.Reinstall:
                 case InstallAction.UpdateReplace:
                     SetDefaultRequestStatesForUpdateReplace();
                     break;

@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 
 namespace VELVAVIK.Setup.Bootstrapper.Core
 {
@@ -10,6 +11,18 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
 				throw new ArgumentNullException(nameof(value));
 
 			return @this.IndexOf(value, comparison) != -1;
+		}
+
+		public static SecureString ToSecureString(this string @this)
+		{
+			var secureString = new SecureString();
+			foreach (char c in @this)
+			{
+				secureString.AppendChar(c);
+			}
+
+			secureString.MakeReadOnly();
+			return secureString;
 		}
 	}
 }

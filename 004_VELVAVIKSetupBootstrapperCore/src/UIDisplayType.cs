@@ -1,0 +1,13 @@
+namespace VELVAVIK.Setup.Bootstrapper.Core
+{
+    /// <summary>
+    /// Anzeigemodus der Oberfläche, abgeleitet vom Burn-Anzeigemodus.
+    /// </summary>
+    public enum UIDisplayType
+    {
+        Hidden,
+        Passive,
+        Full,
+        Basic,
+    }
+}

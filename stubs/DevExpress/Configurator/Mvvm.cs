@@ -1,0 +1,139 @@
+// Stand-in for DevExpress.Mvvm (DevExpress MVVM framework, not served), the members the server
+// configurator UI uses: ViewModelBase raises PropertyChanged from SetProperty, the message box
+// service contract with its extension methods and enums, and commands that re-query CanExecute
+// through the WPF CommandManager, AsyncCommand refusing to run again while its task is running.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+
+namespace DevExpress.Mvvm
+{
+	public abstract class ViewModelBase : INotifyPropertyChanged
+	{
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		/// <summary>Stores the value and raises PropertyChanged; false when the value was already set.</summary>
+		protected bool SetProperty<T>(ref T storage, T value, string propertyName)
+		{
+			if (EqualityComparer<T>.Default.Equals(storage, value))
+				return false;
+			storage = value;
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+			return true;
+		}
+	}
+
+	// The numbers are those of MessageBoxButton, MessageBoxImage and MessageBoxResult.
+	public enum MessageButton
+	{
+		OK = (int)MessageBoxButton.OK,
+		YesNo = (int)MessageBoxButton.YesNo
+	}
+
+	public enum MessageIcon
+	{
+		Error = (int)MessageBoxImage.Error,
+		Question = (int)MessageBoxImage.Question,
+		Information = (int)MessageBoxImage.Information
+	}
+
+	public enum MessageResult
+	{
+		None = (int)MessageBoxResult.None,
+		OK = (int)MessageBoxResult.OK,
+		Yes = (int)MessageBoxResult.Yes,
+		No = (int)MessageBoxResult.No
+	}
+
+	public interface IMessageBoxService
+	{
+		MessageResult Show(string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult);
+	}
+
+	public static class MessageBoxServiceExtensions
+	{
+		public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult)
+		{
+			return service.Show(messageBoxText, caption, button, icon, defaultResult);
+		}
+
+		public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText, string caption, MessageButton button, MessageIcon icon)
+		{
+			return service.Show(messageBoxText, caption, button, icon, MessageResult.None);
+		}
+	}
+
+	public class DelegateCommand : ICommand
+	{
+		private readonly Action _executeMethod;
+		private readonly Func<bool> _canExecuteMethod;
+
+		public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
+		{
+			_executeMethod = executeMethod;
+			_canExecuteMethod = canExecuteMethod;
+		}
+
+		public event EventHandler CanExecuteChanged
+		{
+			add { CommandManager.RequerySuggested += value; }
+			remove { CommandManager.RequerySuggested -= value; }
+		}
+
+		public bool CanExecute(object parameter)
+		{
+			return _canExecuteMethod == null || _canExecuteMethod();
+		}
+
+		public void Execute(object parameter)
+		{
+			if (CanExecute(parameter))
+				_executeMethod();
+		}
+	}
+
+	public class AsyncCommand : ICommand
+	{
+		private readonly Func<Task> _executeMethod;
+		private readonly Func<bool> _canExecuteMethod;
+		private bool _isExecuting;
+
+		public AsyncCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod)
+		{
+			_executeMethod = executeMethod;
+			_canExecuteMethod = canExecuteMethod;
+		}
+
+		public event EventHandler CanExecuteChanged
+		{
+			add { CommandManager.RequerySuggested += value; }
+			remove { CommandManager.RequerySuggested -= value; }
+		}
+
+		public bool CanExecute(object parameter)
+		{
+			return !_isExecuting && (_canExecuteMethod == null || _canExecuteMethod());
+		}
+
+		public async void Execute(object parameter)
+		{
+			if (!CanExecute(parameter))
+				return;
+
+			_isExecuting = true;
+			CommandManager.InvalidateRequerySuggested();
+			try
+			{
+				await _executeMethod();
+			}
+			finally
+			{
+				_isExecuting = false;
+				CommandManager.InvalidateRequerySuggested();
+			}
+		}
+	}
+}

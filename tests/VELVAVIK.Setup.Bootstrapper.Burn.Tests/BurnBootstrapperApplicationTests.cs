@@ -1,0 +1,45 @@
+using System;
+using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using Xunit;
+
+namespace VELVAVIK.Setup.Bootstrapper.Burn.Tests
+{
+    public class BurnBootstrapperApplicationTests
+    {
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void StartedAsBurnStartsIt_RunsTheConfiguredHost_AndHandsItsExitCodeAndRestartToBurn(bool restart)
+        {
+            var engine = TestBurn.CreateEngine();
+            BurnContext hostContext = null;
+            TestHost.OnMain = (context, args) =>
+            {
+                hostContext = context;
+                context.BA.Engine.Apply(IntPtr.Zero);
+                // As the UI does: exit code and restart are decided after the apply has completed.
+                context.ExitCode = BurnExitCode.UserExit;
+                context.Restart = restart;
+            };
+
+            var ba = engine.Start(LaunchAction.Install, Display.Full);
+
+            Assert.True(engine.WaitForQuit(TimeSpan.FromSeconds(20)));
+            Assert.Same(ba, hostContext.BA);
+            Assert.Equal((int)BurnExitCode.UserExit, engine.ExitCode);
+            Assert.Equal(restart, engine.RestartInitiated);
+        }
+
+        [Fact]
+        public void HostThatThrows_EndsWithFailure()
+        {
+            var engine = TestBurn.CreateEngine();
+            TestHost.OnMain = (context, args) => throw new InvalidOperationException("kaputt");
+
+            engine.Start(LaunchAction.Install, Display.Full);
+
+            Assert.True(engine.WaitForQuit(TimeSpan.FromSeconds(20)));
+            Assert.Equal((int)BurnExitCode.Failure, engine.ExitCode);
+        }
+    }
+}
