@@ -3,7 +3,6 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
     public enum InstallResult
     {
         Succeeded,
-        Success = Succeeded,
         Cancelled,
         Failed,
     }
