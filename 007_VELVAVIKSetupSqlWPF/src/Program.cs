@@ -82,13 +82,19 @@ namespace VELVAVIK.Setup.Sql.WPF
                 if (_wizardVM != null && _wizardWindow != null)
                 {
                     _wizardVM.ShowErrorPage(messageBoxText);
+                    // The exception has left Dispatcher.Run, so the loop runs again to show the
+                    // error page until the window is closed.
+                    if (_wizardWindow.IsVisible)
+                    {
+                        Dispatcher.Run();
+                    }
                 }
                 else
                 {
                     MessageBox.Show(messageBoxText, AppName, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
 
-                _context.ExitCode = BurnExitCode.ERROR_INSTALL_FAILURE;
+                _context.ExitCode = BurnExitCode.Failure;
             }
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.Xpf.Bars (DevExpress WPF menus and bar items, not served): bar items are
-// FrameworkContentElements that keep their content, glyph and command; clicking an item raises
-// ItemClick and runs its command. A menu header lists its items through links.
+// FrameworkContentElements that keep their content, glyph and command; the stand-in shows no menus,
+// so nothing clicks an item. A menu header lists its items through links.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -46,20 +46,6 @@ namespace DevExpress.Xpf.Bars
 		public bool ShowScreenTip { get; set; } = true;
 
 		public event ItemClickEventHandler ItemClick;
-
-		/// <summary>What a click on the item does: ItemClick, then the command unless a handler handled the click.</summary>
-		public void PerformClick()
-		{
-			OnClick();
-			var args = new ItemClickEventArgs(this);
-			ItemClick?.Invoke(this, args);
-			if (!args.Handled && Command != null && Command.CanExecute(CommandParameter))
-				Command.Execute(CommandParameter);
-		}
-
-		internal virtual void OnClick()
-		{
-		}
 	}
 
 	public class BarButtonItem : BarItem
@@ -74,11 +60,6 @@ namespace DevExpress.Xpf.Bars
 		{
 			get { return (bool?)GetValue(IsCheckedProperty); }
 			set { SetValue(IsCheckedProperty, value); }
-		}
-
-		internal override void OnClick()
-		{
-			IsChecked = IsChecked != true;
 		}
 	}
 

@@ -319,8 +319,8 @@ namespace DevExpress.Xpf.Editors
 				if (PopupCloseMode == PopupCloseMode.Normal)
 					AcceptPopupValue();
 				Popup.IsOpen = false;
-				DestroyPopupContent(Popup);
 				OnPopupClosed();
+				DestroyPopupContent(Popup);
 			}
 		}
 	}

@@ -1,5 +1,5 @@
-// Stand-in for DevExpress.Mvvm.UI (DevExpress MVVM behaviors, not served): KeyToCommand runs its
-// command when its key gesture is pressed on the element it is attached to.
+// Stand-in for DevExpress.Mvvm.UI (DevExpress MVVM behaviors, not served): KeyToCommand keeps its
+// command and key gesture; Invoke runs the command.
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -16,8 +16,6 @@ namespace DevExpress.Mvvm.UI
 		public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(KeyToCommand));
 		public static readonly DependencyProperty KeyGestureProperty = DependencyProperty.Register("KeyGesture", typeof(KeyGesture), typeof(KeyToCommand));
 
-		private UIElement _associatedObject;
-
 		public ICommand Command
 		{
 			get { return (ICommand)GetValue(CommandProperty); }
@@ -28,26 +26,6 @@ namespace DevExpress.Mvvm.UI
 		{
 			get { return (KeyGesture)GetValue(KeyGestureProperty); }
 			set { SetValue(KeyGestureProperty, value); }
-		}
-
-		public void Attach(UIElement element)
-		{
-			Detach();
-			_associatedObject = element;
-			element.KeyDown += OnKeyDown;
-		}
-
-		public void Detach()
-		{
-			if (_associatedObject != null)
-				_associatedObject.KeyDown -= OnKeyDown;
-			_associatedObject = null;
-		}
-
-		private void OnKeyDown(object sender, KeyEventArgs e)
-		{
-			if (KeyGesture != null && KeyGesture.Matches(sender, e))
-				Invoke(sender, e);
 		}
 
 		protected virtual void Invoke(object sender, object eventArgs)

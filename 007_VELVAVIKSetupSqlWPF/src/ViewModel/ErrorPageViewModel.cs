@@ -6,6 +6,7 @@ using System.Timers;
 using System.Windows.Input;
 using Microsoft.Win32;
 using VELVAVIK.Framework.MVVM;
+using VELVAVIK.Framework.Result;
 using VELVAVIK.Framework.WPF;
 using VELVAVIK.Setup.Bootstrapper.Burn;
 using VELVAVIK.Setup.Bootstrapper.Core;
@@ -50,7 +51,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
         public ErrorPageViewModel(BurnContext context, BurnInfoService infoService, SqlServerModel model, ILogger logger) : base(logger)
         {
             _context = context ?? throw new ArgumentNullException(nameof(context));
-            _infoService = infoService ?? throw new ArgumentNullException(nameof(context));
+            _infoService = infoService ?? throw new ArgumentNullException(nameof(infoService));
             // The model is not checked for null, but Quit and GetLogs dereference it.
             _model = model;
 
@@ -83,7 +84,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
                     _context.Restart = true;
                 }
             }
-            _context.ExitCode = BurnExitCode.ERROR_INSTALL_FAILURE;
+            _context.ExitCode = BurnExitCode.Failure;
 
             return true;
         }
@@ -167,6 +168,8 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
                 if (_errorText != value)
                 {
                     _errorText = value;
+                    // The shown error is also the error message of the logs e-mail.
+                    ResultMessages = new ObservableCollection<SetupResultMessage> { new SetupResultMessage(ResultType.Error, value) };
                     RaisePropertyChanged(nameof(ErrorText));
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using VELVAVIK.Framework.MVVM;
 using VELVAVIK.Framework.WPF;
 using VELVAVIK.Setup.Bootstrapper.Burn;
 using VELVAVIK.Setup.Bootstrapper.Core.UI;
@@ -20,19 +21,19 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
         {
             _context = context ?? throw new ArgumentNullException(nameof(context));
             _infoService = infoService;
-            _model = model ?? throw new ArgumentNullException(nameof(context));
+            _model = model ?? throw new ArgumentNullException(nameof(model));
 
             this.ShowFinish = true;
             this.CanFinish = true;
         }
 
         /// <summary>
-        /// In silent mode a successful install closes the window without user input. A failed one
-        /// stays open.
+        /// In every display type but Full a successful install closes the window without user
+        /// input. A failed one stays open.
         /// </summary>
         protected override void OnViewLoaded(bool isFirstViewLoaded)
         {
-            if (Success && _infoService.DisplayType == VELVAVIK.Setup.Bootstrapper.Core.UIDisplayType.Silent)
+            if (Success && _infoService.DisplayType != VELVAVIK.Setup.Bootstrapper.Core.UIDisplayType.Full)
             {
                 WizardViewModel parentVM = (WizardViewModel)VisibleParentViewModel;
                 parentVM.RaiseWindowClosing();
@@ -40,12 +41,12 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
         }
 
         /// <summary>
-        /// Sets ERROR_SUCCESS only on success. The restart prompt comes after the exit code so it
-        /// cannot change the code.
+        /// Sets Success only on success; the page is otherwise shown only after a cancel, which is
+        /// a user exit. The restart prompt comes after the exit code so it cannot change the code.
         /// </summary>
         public override bool Quit()
         {
-            _context.ExitCode = Success ? BurnExitCode.ERROR_SUCCESS : BurnExitCode.ERROR_INSTALL_FAILURE;
+            _context.ExitCode = Success ? BurnExitCode.Success : BurnExitCode.UserExit;
 
             if (_model.IsRestartRequired)
             {

@@ -77,7 +77,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
                 _logger?.WriteEntry(LogEntryType.Error, ex.ToString());
             }
 
-            _context.ExitCode = BurnExitCode.ERROR_INSTALL_USEREXIT;
+            _context.ExitCode = BurnExitCode.UserExit;
             return true;
         }
 
@@ -105,8 +105,8 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
         }
 
         /// <summary>
-        /// While caching, the header shows megabytes and the bar is reset to 0. Integer division
-        /// truncates: 5,767,168 bytes shows as 5.00 MB.
+        /// While caching, the header shows megabytes and the bar is reset to 0. The bytes are
+        /// divided as doubles, so 5,767,168 bytes shows as 5.50 MB.
         /// </summary>
         private void CacheProgressChanged(object sender, CacheProgressChangedEventArgs e)
         {
@@ -114,7 +114,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
 
             if (e.IsDownloading)
             {
-                Header = $"'{packageName}' wird heruntergeladen ({e.CachedBytes / 1024 / 1024:n2} MB / {e.TotalBytesToCache / 1024 / 1024:n2} MB)";
+                Header = $"'{packageName}' wird heruntergeladen ({e.CachedBytes / 1024d / 1024:n2} MB / {e.TotalBytesToCache / 1024d / 1024:n2} MB)";
             }
             else
             {
@@ -136,7 +136,9 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
             {
                 Header = $"'{packageName}' {packageActionName}";
             }
-            // Install progress reports the overall value, not the value for one package.
+            // Install progress reports the overall value, not the value for one package. From here
+            // on the bar shows that value instead of running indeterminately.
+            IsProgressBarIndeterminate = false;
             Progress = e.OverallProgress;
         }
 
@@ -157,7 +159,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
             _model.IsRestartRequired = e.RestartRequired;
 
             WizardViewModel vm = (WizardViewModel)VisibleParentViewModel;
-            if (e.Result == Bootstrapper.Core.InstallResult.Success)
+            if (e.Result == Bootstrapper.Core.InstallResult.Succeeded)
             {
                 vm.ShowFinishedPage("Microsoft SQL Server wurde erfolgreich installiert.", true);
                 return;

@@ -45,7 +45,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
     public override bool Quit()
     {
       // Leaving from this page is always reported to Burn as a user abort and is never blocked.
-      this._context.ExitCode = BurnExitCode.OperationAbortedByUser;
+      this._context.ExitCode = BurnExitCode.UserExit;
       return true;
     }
 
@@ -103,9 +103,9 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
           SqlServerVO sqlServerVo = this.SqlServers.Last<SqlServerVO>();
           sqlServerVo.Recommended = true;
           this.SelectedSqlServer = sqlServerVo;
-          // Only the InstallUninstall display type starts the installation on its own; every other
-          // display type waits for the user to press Install.
-          if (this._infoService.DisplayType != UIDisplayType.InstallUninstall)
+          // Every display type but Full (an unattended run) starts the installation on its own;
+          // the Full display type waits for the user to press Install.
+          if (this._infoService.DisplayType == UIDisplayType.Full)
             return;
           this.InstallCommand.Execute((object) null);
         }

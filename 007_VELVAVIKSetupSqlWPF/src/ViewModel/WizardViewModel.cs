@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
+using VELVAVIK.Framework.MVVM;
 using VELVAVIK.Setup.Bootstrapper.Burn;
 using VELVAVIK.Setup.Bootstrapper.Core;
 using VELVAVIK.Setup.Bootstrapper.Core.UI;
@@ -43,6 +44,10 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
          this.FinishedPageViewModel,
          this.ErrorPageViewModel
       };
+      // Every page reaches the wizard through VisibleParentViewModel to switch pages.
+      foreach (WizardPageViewModelBase page in this.Pages)
+        page.VisibleParentViewModel = (ViewModelBase) this;
+      this.SelectedPage = (WizardPageViewModelBase) this.WelcomePageViewModel;
     }
 
     public void ShowErrorPage(Exception ex, bool logsVisible = false, bool isRegionSettingsHyperlinkVisible = false)
@@ -72,8 +77,9 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
     public void ShowErrorPage(string errorText, bool logsVisible = false, bool isRegionSettingsHyperlinkVisible = false)
     {
       this.ErrorPageViewModel.ErrorText = errorText;
-      this.ErrorPageViewModel.LogsVisible = logsVisible;
       this.ErrorPageViewModel.IsRegionSettingsHyperlinkVisible = isRegionSettingsHyperlinkVisible;
+      // Set after the hyperlink flag, whose setter rewrites LogsVisible.
+      this.ErrorPageViewModel.LogsVisible = logsVisible;
       this.SelectedPage = (WizardPageViewModelBase) this.ErrorPageViewModel;
     }
 

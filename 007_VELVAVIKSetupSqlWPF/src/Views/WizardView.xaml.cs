@@ -41,5 +41,19 @@ namespace VELVAVIK.Setup.Sql.WPF.Views
             // Ends the Dispatcher.Run loop in Program.RunUI, which lets Main return.
             Closed += (sender, e) => Dispatcher.CurrentDispatcher.InvokeShutdown();
         }
+
+        /// <summary>
+        /// Finish and Cancel close the window, so the selected page's Quit decides through the
+        /// Closing handler.
+        /// </summary>
+        private void WizardControl_Finish(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            Close();
+        }
+
+        private void WizardControl_Cancel(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            Close();
+        }
     }
 }

@@ -42,9 +42,8 @@ namespace VELVAVIK.Framework.IL
             // to be object or a base type, and the value is converted down to the field type.
             if (tmpFieldInfo.FieldType != typeof(T))
             {
-                // Only primitive fields take Unbox_Any here. Any other struct field falls into the
-                // Castclass branch.
-                if (tmpFieldInfo.FieldType.IsPrimitive == true)
+                // Value-type fields take Unbox_Any here; reference-type fields take Castclass.
+                if (tmpFieldInfo.FieldType.IsValueType == true)
                 {
                     gen.Emit(OpCodes.Unbox_Any, tmpFieldInfo.FieldType);
                 }
@@ -339,7 +338,7 @@ namespace VELVAVIK.Framework.IL
                 // For Func, the first argument is the instance and the last is the return type.
                 // For example, Func<Foo,int,string> with a one-parameter method gives Foo, int,
                 // string, and the return type is string.
-                parameters = delegateType.GetGenericArguments().Take(mi.GetParameters().Length + 1).ToArray();
+                parameters = delegateType.GetGenericArguments().Take(mi.GetParameters().Length + 2).ToArray();
             }
             else
             {
@@ -348,7 +347,7 @@ namespace VELVAVIK.Framework.IL
 
             DynamicMethod method = new DynamicMethod(string.Empty, isFuncType ? parameters.Last() : null, delegateType.GetGenericArguments().Take(mi.GetParameters().Length + 1).ToArray(), objType);
             var generator = method.GetILGenerator();
-            generator.DeclareLocal(objType);
+            generator.DeclareLocal(isFuncType ? parameters.Last() : objType);
             generator.Emit(OpCodes.Ldarg, 0);
             for (int i = 0; i < mi.GetParameters().Length; i++)
             {

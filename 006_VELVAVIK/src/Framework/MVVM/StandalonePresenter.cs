@@ -854,7 +854,7 @@ namespace VELVAVIK.Framework.MVVM
                             // expression are skipped.
                             foreach (var bindingExpression in ViewHelper.GetBindingExpressions(childControl).OfType<BindingExpression>())
                             {
-                                if (e.Mode == BindingUpdateMode.Source)
+                                if (e.Mode == RequestUpdateCurrentBindingMode.UpdateSource)
                                 {
                                     bindingExpression.UpdateSource();
                                 }

@@ -1,10 +1,5 @@
-using VELVAVIK.CriticalErrorHandling;
-using VELVAVIK.Framework.Globalization;
-using VELVAVIK.Framework.LogDotNet;
-using VELVAVIK.Framework.Monikers;
-using VELVAVIK.Framework.Observe;
 using VELVAVIK.Framework.WPF;
-using VELVAVIK.Framework.WPF.Helpers;
+using VELVAVIK.Framework.WPF.Helper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -788,12 +783,12 @@ namespace VELVAVIK.Framework.MVVM
 
         /// <summary>
         /// Unlike ShowAsDialog, this waits on LocalDialogTask set by the handler.
-        /// useDispatcherLoopForLocalDialog is passed through but not read here.
         /// </summary>
         protected async Task ShowAsLocalDialog(ViewModelBase viewModelToShow, bool preventAutoDispose = false, bool useDispatcherLoopForLocalDialog = false, int? numberOfPopupOverlayHierarchies = null)
         {
             var args = new DialogOrWindowShowingEventArgs(ShowStyle.LocalDialog, viewModelToShow);
             args.NumberOfPopupOverlayHierarchies = numberOfPopupOverlayHierarchies;
+            args.UseDispatcherLoopForLocalDialog = useDispatcherLoopForLocalDialog;
 
             viewModelToShow.IsShownAsDialog = true;
 

@@ -1,7 +1,3 @@
-using VELVAVIK.CriticalErrorHandling;
-using VELVAVIK.Framework.Globalization;
-using VELVAVIK.Framework.LogDotNet;
-using VELVAVIK.Framework.Monikers;
 using VELVAVIK.Framework.WPF;
 using System;
 using System.Windows;

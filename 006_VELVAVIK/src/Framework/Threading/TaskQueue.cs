@@ -69,7 +69,7 @@ namespace VELVAVIK.Framework.Threading
                     _curTaskCompletionSource = newTaskCompletionSource = nextTaskCompletionSource;
                     curTaskIdle = true;
                 }
-                else if (_mode == TaskQueuingMode.AllInOrder)
+                else if (_mode == TaskQueuingMode.QueueAll)
                 {
                     _curTaskCompletionSource = newTaskCompletionSource = nextTaskCompletionSource;
                 }
@@ -110,7 +110,7 @@ namespace VELVAVIK.Framework.Threading
                     });
                 }
             }
-            else if (_mode == TaskQueuingMode.AllInOrder)
+            else if (_mode == TaskQueuingMode.QueueAll)
             {
                 // Each operation waits for the previous source, so operations run strictly in the
                 // order Run was called.
@@ -130,6 +130,8 @@ namespace VELVAVIK.Framework.Threading
                             }
                         });
                     }
+                    else
+                        nextTaskCompletionSource.SetCanceled();
                 });
             }
             else if (_mode == TaskQueuingMode.OnlyFirstAndLast && curTaskStarted)
@@ -161,10 +163,12 @@ namespace VELVAVIK.Framework.Threading
                             }
                         });
                     }
+                    else
+                        nextTaskCompletionSource.SetCanceled();
                 });
             }
 
-            return newTaskCompletionSource.Task;
+            return (newTaskCompletionSource ?? curTaskCompletionSource).Task;
         }
 
         /// <summary>

@@ -38,7 +38,6 @@ namespace VELVAVIK.Framework.Threading
             if (_action != null)
             {
                 _action();
-                _bgAutoResetEvent.Set();
                 _action = null;
             }
             _bgAutoResetEvent.Set();

@@ -11,7 +11,7 @@ namespace VELVAVIK.Framework.WPF
         /// <summary>
         /// Execute the action when the control is loaded.
         /// </summary>
-        public static void DoWhenLoaded(FrameworkElement control, Action action)
+        public static void DoWhenLoaded(this FrameworkElement control, Action action)
         {
             if(control == null)
                 throw new ArgumentNullException("Das Control darf nicht null sein");

@@ -223,8 +223,7 @@ namespace VELVAVIK.Framework.WPF
                     TemplatedAdornerHelper.HideAdorner(
                         control,
                         () => GetValidationAdorner(control),
-                        (adorner) => SetValidationAdorner(control, adorner),
-                        changeLayerAsync: true);
+                        (adorner) => SetValidationAdorner(control, adorner));
                 }
                 else
                 {
@@ -245,17 +244,13 @@ namespace VELVAVIK.Framework.WPF
                         controlTemplate = GetErrorTemplate(obj);
                     }
 
-                    // The template and message are read through delegates, so the helper receives
-                    // the values current when it runs.
+                    // The template is read through a delegate, so the helper receives the value
+                    // current when it runs.
                     TemplatedAdornerHelper.ShowAdorner(
                         control,
                         () => controlTemplate,
                         () => GetValidationAdorner(control),
-                        (adorner) => SetValidationAdorner(control, adorner),
-                        changeLayerAsync: true,
-                        getJqueryToolsAdornerText: () => GetMessage(control),
-                        tooltipIsOpen: () => GetResultType(control) >= ResultType.Warning,
-                        tooltipUnderMouse: true);
+                        (adorner) => SetValidationAdorner(control, adorner));
                 }
 
                 // Set after the adorner changes, so IsValid follows ResultType; the message

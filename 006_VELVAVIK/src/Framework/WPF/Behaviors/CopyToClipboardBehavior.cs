@@ -156,7 +156,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             {
                 Interaction.GetBehaviors((GridControl)sender).Add(new CopyToClipboardBehavior());
             }
-            else
+            else if (!(bool)e.NewValue)
             {
                 // Removes only the first attached instance, if one exists.
                 var behavior = Interaction.GetBehaviors((GridControl)sender).OfType<CopyToClipboardBehavior>().FirstOrDefault();

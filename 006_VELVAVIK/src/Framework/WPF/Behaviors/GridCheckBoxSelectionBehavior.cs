@@ -171,7 +171,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 				if (rowFilter != null)
 				{
 					selectedRowHandlesAndChecked = (from m in selectedRowHandlesAndChecked
-					where rowFilter(_dataView.GetRowElementByRowHandle(m.Key))
+					where rowFilter(_grid.GetRow(m.Key))
 					select m).ToDictionary((KeyValuePair<int, bool> m) => m.Key, (KeyValuePair<int, bool> m) => m.Value);
 				}
 				// Same rule as the tree path: any unticked row means tick all, else untick all. An
@@ -200,7 +200,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 			if (rowFilter != null)
 			{
 				selectedRowHandlesAndChecked = (from m in selectedRowHandlesAndChecked
-				where rowFilter(_dataView.GetRowElementByRowHandle(m.Key))
+				where rowFilter(_grid.GetRow(m.Key))
 				select m).ToDictionary((KeyValuePair<int, bool> m) => m.Key, (KeyValuePair<int, bool> m) => m.Value);
 			}
 			_unboundSelectorColumnSelectionChangeRowHandle = gridViewHitInfoBase.RowHandle;
@@ -412,9 +412,8 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 					for (int l = 0; l < list2.Count; l++)
 					{
 						// A Reset re-derives every row from list membership; the row is looked up
-						// by visible index while the item comes from the list index, so both
-						// orders are assumed to match.
-						SetRowChecked(gridControl, gridControl.GetRowHandleByVisibleIndex(l), ((IList)list).Contains(list2[l]));
+						// by the list index the item comes from.
+						SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(l), ((IList)list).Contains(list2[l]));
 					}
 				}
 				else if (e.Action == NotifyCollectionChangedAction.Replace)

@@ -206,7 +206,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             {
                 Interaction.GetBehaviors((GridControl)sender).Add(new GridControlColumnEditorBehavior());
             }
-            else
+            else if (!(bool)e.NewValue)
             {
                 GridControlColumnEditorBehavior gridControlChoseColumnsBehavior = Interaction.GetBehaviors((GridControl)sender).OfType<GridControlColumnEditorBehavior>().FirstOrDefault();
                 if (gridControlChoseColumnsBehavior != null)

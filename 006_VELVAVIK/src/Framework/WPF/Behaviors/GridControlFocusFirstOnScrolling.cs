@@ -74,7 +74,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             {
                 Interaction.GetBehaviors((GridControl)sender).Add(new GridControlFocusFirstOnScrolling());
             }
-            else
+            else if (!(bool)e.NewValue)
             {
                 GridControlFocusFirstOnScrolling behavior = Interaction.GetBehaviors((GridControl)sender).OfType<GridControlFocusFirstOnScrolling>().FirstOrDefault();
                 if (behavior != null)

@@ -13,11 +13,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
     /// </summary>
     public class GridControlRemoveColumnFilterIfColumnIsNotVisible : Behavior<UIElement>
     {
-        /// <summary>
-        /// Registered with GridControlColumnEditorBehavior as the owner type, so its owner differs
-        /// from the class that declares it.
-        /// </summary>
-        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.RegisterAttached("IsEnabled", typeof(bool), typeof(GridControlColumnEditorBehavior), new UIPropertyMetadata(true));
+        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.RegisterAttached("IsEnabled", typeof(bool), typeof(GridControlRemoveColumnFilterIfColumnIsNotVisible), new UIPropertyMetadata(true));
 
         protected override void OnAttached()
         {
@@ -77,12 +73,12 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             gridDataControlBase.ClearColumnFilter(fieldName);
         }
 
-        public static bool GetIsEnabledProperty(GridDataControlBase obj)
+        public static bool GetIsEnabled(GridDataControlBase obj)
         {
             return (bool)obj.GetValue(IsEnabledProperty);
         }
 
-        public static void SetIsEnabledProperty(GridDataControlBase obj, bool value)
+        public static void SetIsEnabled(GridDataControlBase obj, bool value)
         {
             obj.SetValue(IsEnabledProperty, value);
         }

@@ -116,7 +116,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
                 Interaction.GetBehaviors(_gridControl).Add(new GridControlFocusFirstOnScrolling());
 
             if (!Interaction.GetBehaviors(_gridControl).OfType<GridControlRemoveColumnFilterIfColumnIsNotVisible>().Any()
-                && GridControlRemoveColumnFilterIfColumnIsNotVisible.GetIsEnabledProperty(_gridControl))
+                && GridControlRemoveColumnFilterIfColumnIsNotVisible.GetIsEnabled(_gridControl))
                 Interaction.GetBehaviors(_gridControl).Add(new GridControlRemoveColumnFilterIfColumnIsNotVisible());
 
             _gridControl.View.ShowGridMenu += View_ShowGridMenu;
@@ -161,7 +161,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
         private static void OnIsActiveChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // This branch adds the behaviour and returns. Every other case falls through to
+            // This branch adds the behaviour and returns. Setting false falls through to
             // removal.
             if ((bool)e.NewValue && !Interaction.GetBehaviors((GridControl)sender).OfType<VELVAVIKGridControlBehavior>().Any())
             {
@@ -171,7 +171,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
             var filterDetailBehavior = Interaction.GetBehaviors((GridControl)sender).OfType<VELVAVIKGridControlBehavior>()
                  .FirstOrDefault();
-            if (filterDetailBehavior != null)
+            if (filterDetailBehavior != null && !(bool)e.NewValue)
                 Interaction.GetBehaviors((GridControl)sender).Remove(filterDetailBehavior);
         }
 

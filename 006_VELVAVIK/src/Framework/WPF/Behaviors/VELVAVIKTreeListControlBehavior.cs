@@ -78,7 +78,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
                 Interaction.GetBehaviors(_treeListControl).Add(new GridControlColumnEditorBehavior());
 
             if (!Interaction.GetBehaviors(_treeListControl).OfType<GridControlRemoveColumnFilterIfColumnIsNotVisible>().Any()
-                && GridControlRemoveColumnFilterIfColumnIsNotVisible.GetIsEnabledProperty(_treeListControl))
+                && GridControlRemoveColumnFilterIfColumnIsNotVisible.GetIsEnabled(_treeListControl))
                 Interaction.GetBehaviors(_treeListControl).Add(new GridControlRemoveColumnFilterIfColumnIsNotVisible());
             _treeListControl.View.ShowGridMenu += View_ShowGridMenu;
         }
@@ -111,7 +111,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
         private static void OnIsActiveChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Setting true adds one instance when none is attached. Any other change removes the
+            // Setting true adds one instance when none is attached. Setting false removes the
             // first attached instance.
             if ((bool)e.NewValue && !Interaction.GetBehaviors((TreeListControl)sender).OfType<VELVAVIKTreeListControlBehavior>().Any())
             {
@@ -121,7 +121,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
             var filterDetailBehavior = Interaction.GetBehaviors((TreeListControl)sender).OfType<VELVAVIKTreeListControlBehavior>()
                  .FirstOrDefault();
-            if (filterDetailBehavior != null)
+            if (filterDetailBehavior != null && !(bool)e.NewValue)
                 Interaction.GetBehaviors((TreeListControl)sender).Remove(filterDetailBehavior);
         }
 

@@ -149,7 +149,7 @@ namespace VELVAVIK.Framework.WPF.Controls
             // Alt+Down in read mode must not open the popup.
             if (e.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Alt) &&
                 Keyboard.IsKeyDown(Key.Down) &&
-                StyleSettings.GetReadMode(this)) return;
+                WPF.StyleSettings.GetReadMode(this)) return;
 
             base.OnPreviewKeyDown(e);
 

@@ -54,7 +54,7 @@ namespace VELVAVIK.Framework.WPF.Controls
             }
             if (e.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Alt) &&
                 Keyboard.IsKeyDown(Key.Down) &&
-                StyleSettings.GetReadMode(this)) return;
+                WPF.StyleSettings.GetReadMode(this)) return;
 
             // Remembers the key until the dispatcher is idle, so OnPopupClosed can tell that a Tab
             // closed the popup.
@@ -104,7 +104,7 @@ namespace VELVAVIK.Framework.WPF.Controls
         protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
         {
             // In read mode with no text editing, a click only focuses, so the popup does not open.
-            if (StyleSettings.GetReadMode(this) && IsTextEditable != true)
+            if (WPF.StyleSettings.GetReadMode(this) && IsTextEditable != true)
             {
                 Focus();
                 e.Handled = true;

@@ -1,0 +1,72 @@
+using System;
+
+namespace VELVAVIK.Framework.Dictionary
+{
+    /// <summary>
+    /// Schwache Referenz auf einen Schlüssel, die den Hashcode des Ziels behält, damit sie auch nach dem
+    /// Einsammeln des Ziels in ihrem Bucket gefunden wird.
+    /// </summary>
+    public class WeakKeyReference<T> : WeakReference where T : class
+    {
+        public WeakKeyReference(T key, WeakKeyComparer<T> comparer)
+            : base(key)
+        {
+            HashCode = comparer.GetHashCode(key);
+        }
+
+        public readonly int HashCode;
+
+        public new T Target
+        {
+            get { return (T)base.Target; }
+        }
+    }
+
+    /// <summary>
+    /// Vergleicht WeakKeyReferences über ihre Ziele. Eine Referenz mit eingesammeltem Ziel ist nur sich selbst gleich.
+    /// </summary>
+    public class WeakKeyComparer<T> : System.Collections.Generic.IEqualityComparer<object> where T : class
+    {
+        private readonly System.Collections.Generic.IEqualityComparer<T> _comparer = System.Collections.Generic.EqualityComparer<T>.Default;
+
+        public int GetHashCode(object obj)
+        {
+            var weakKey = obj as WeakKeyReference<T>;
+            if (weakKey != null)
+                return weakKey.HashCode;
+            return _comparer.GetHashCode((T)obj);
+        }
+
+        public new bool Equals(object x, object y)
+        {
+            bool xIsDead, yIsDead;
+            T first = GetTarget(x, out xIsDead);
+            T second = GetTarget(y, out yIsDead);
+
+            if (xIsDead)
+                return yIsDead ? x == y : false;
+
+            if (yIsDead)
+                return false;
+
+            return _comparer.Equals(first, second);
+        }
+
+        private static T GetTarget(object obj, out bool isDead)
+        {
+            var weakKey = obj as WeakKeyReference<T>;
+            T target;
+            if (weakKey != null)
+            {
+                target = weakKey.Target;
+                isDead = !weakKey.IsAlive;
+            }
+            else
+            {
+                target = (T)obj;
+                isDead = false;
+            }
+            return target;
+        }
+    }
+}

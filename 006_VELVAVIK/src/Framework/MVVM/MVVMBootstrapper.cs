@@ -1,0 +1,32 @@
+using System;
+using System.Windows;
+
+namespace VELVAVIK.Framework.MVVM
+{
+    /// <summary>
+    /// Startet eine MVVM-Anwendung: erst Initialize mit dem ViewDependencyManager, dann Run mit dem Haupt-ViewModel.
+    /// </summary>
+    public static class MVVMBootstrapper
+    {
+        public static void Initialize(ViewDependencyManager viewDependencyManager)
+        {
+            MVVMApplication.ViewDependencyManager = viewDependencyManager ?? throw new ArgumentNullException(nameof(viewDependencyManager));
+        }
+
+        /// <summary>
+        /// Erzeugt die zum ViewModel gehörende View, verbindet beide über einen Presenter und zeigt das Fenster an.
+        /// </summary>
+        public static Window Run(ViewModelBase viewModel)
+        {
+            if (MVVMApplication.ViewDependencyManager == null)
+            {
+                throw new InvalidOperationException("MVVMBootstrapper.Initialize wurde nicht aufgerufen.");
+            }
+
+            var presenter = StandalonePresenterFactory.Default.GetOrCreatePresenter(viewModel, null);
+            presenter.ShowView(new DialogOrWindowShowingEventArgs(ShowStyle.Window, viewModel), null);
+
+            return presenter.View as Window ?? Window.GetWindow(presenter.View);
+        }
+    }
+}

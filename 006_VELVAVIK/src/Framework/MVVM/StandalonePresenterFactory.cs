@@ -1,0 +1,52 @@
+using System.Runtime.CompilerServices;
+
+namespace VELVAVIK.Framework.MVVM
+{
+    /// <summary>
+    /// Erzeugt zu einem ViewModel den Presenter mit der registrierten View; solange das ViewModel nicht
+    /// disposed ist, wird derselbe Presenter wieder geliefert.
+    /// </summary>
+    public class StandalonePresenterFactory
+    {
+        public static readonly StandalonePresenterFactory Default = new StandalonePresenterFactory();
+
+        private readonly ConditionalWeakTable<ViewModelBase, StandalonePresenter> _presenterByViewModel = new ConditionalWeakTable<ViewModelBase, StandalonePresenter>();
+
+        private readonly object _lockObject = new object();
+
+        public StandalonePresenter GetOrCreatePresenter(ViewModelBase viewModel, StandalonePresenter parentPresenter)
+        {
+            lock (_lockObject)
+            {
+                StandalonePresenter presenter;
+                if (_presenterByViewModel.TryGetValue(viewModel, out presenter))
+                {
+                    return presenter;
+                }
+
+                var viewType = MVVMApplication.ViewDependencyManager.GetViewType(viewModel.GetType());
+                presenter = new StandalonePresenter(viewType, parentPresenter);
+
+                // das ViewModel eines Kind-Presenters liegt sichtbar im ViewModel des Eltern-Presenters
+                if (parentPresenter?.ViewModel != null)
+                {
+                    viewModel.VisibleParentViewModel = parentPresenter.ViewModel;
+                }
+
+                presenter.RegisterViewModel(viewModel);
+                presenter.Initialize();
+
+                _presenterByViewModel.Add(viewModel, presenter);
+                ((IViewModel)viewModel).Disposing += (s, e) =>
+                {
+                    lock (_lockObject)
+                    {
+                        _presenterByViewModel.Remove(viewModel);
+                    }
+                };
+
+                return presenter;
+            }
+        }
+    }
+}

@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+using VELVAVIK.Framework.Threading;
+using VELVAVIK.Framework.WPF.Command;
+
+namespace VELVAVIK.Framework.WPF
+{
+    /// <summary>
+    /// Befehl, der eine asynchrone Aktion ausführt. IsRunning ist während der Ausführung gesetzt; die
+    /// Ereignisse werden über den Ausgabe-Dispatcher gemeldet, sofern einer angegeben ist.
+    /// </summary>
+    public class AsyncDelegateCommand<T> : UICommand, IAsyncDelegateCommand<T>
+    {
+        private readonly Func<T, Task> _executeMethod;
+        private readonly Func<T, bool> _canExecuteMethod;
+        private readonly Dispatcher _outputDispatcher;
+        private readonly HashSet<string> _propertiesToObserve = new HashSet<string>();
+        private INotifyPropertyChanged _inpc;
+        private bool _isRunning;
+        private Task _completeTask = Task.FromResult(true);
+
+        public AsyncDelegateCommand(Func<T, Task> executeMethod, Func<T, bool> canExecuteMethod, Dispatcher outputDispatcher)
+        {
+            _executeMethod = executeMethod ?? throw new ArgumentNullException(nameof(executeMethod));
+            _canExecuteMethod = canExecuteMethod;
+            _outputDispatcher = outputDispatcher;
+        }
+
+        public override event EventHandler CanExecuteChanged;
+
+        public event EventHandler IsRunningChanged;
+
+        public bool IsRunning
+        {
+            get { return _isRunning; }
+            private set
+            {
+                if (_isRunning == value)
+                    return;
+                _isRunning = value;
+                RunOnOutputDispatcher(() =>
+                {
+                    RaisePropertyChanged(nameof(IsRunning));
+                    IsRunningChanged?.Invoke(this, EventArgs.Empty);
+                });
+            }
+        }
+
+        /// <summary>
+        /// Die Task der letzten Ausführung.
+        /// </summary>
+        public Task CompleteTask
+        {
+            get { return _completeTask; }
+        }
+
+        public async Task ExecuteAsync(T parameter)
+        {
+            IsRunning = true;
+            try
+            {
+                _completeTask = _executeMethod(parameter);
+                await _completeTask;
+            }
+            finally
+            {
+                IsRunning = false;
+            }
+        }
+
+        public bool CanExecute(T parameter)
+        {
+            return _canExecuteMethod == null || _canExecuteMethod(parameter);
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            return CommandHelper.CheckParameter<T>(parameter) && CanExecute(parameter == null ? default(T) : (T)parameter);
+        }
+
+        /// <summary>
+        /// ICommand.Execute startet die Ausführung, ohne auf ihr Ende zu warten.
+        /// </summary>
+        public override void Execute(object parameter)
+        {
+            if (CommandHelper.CheckParameter<T>(parameter))
+                ExecuteAsync(parameter == null ? default(T) : (T)parameter).ObserveErrors();
+        }
+
+        public override void RaiseCanExecuteChanged()
+        {
+            RunOnOutputDispatcher(() => CanExecuteChanged?.Invoke(this, EventArgs.Empty));
+        }
+
+        public IAsyncDelegateCommand<T> ObservesProperty<TProperty>(Expression<Func<TProperty>> propertyExpression)
+        {
+            _inpc = _inpc.ObservesPropertyInternal(_propertiesToObserve, OnObservedPropertyChanged, propertyExpression);
+            return this;
+        }
+
+        private void OnObservedPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (_propertiesToObserve.Contains(e.PropertyName))
+                RaiseCanExecuteChanged();
+        }
+
+        private void RunOnOutputDispatcher(Action action)
+        {
+            if (_outputDispatcher == null || _outputDispatcher.CheckAccess())
+                action();
+            else
+                _outputDispatcher.BeginInvoke(action);
+        }
+    }
+
+    /// <summary>
+    /// Asynchroner Befehl ohne Parameter.
+    /// </summary>
+    public class AsyncDelegateCommand : AsyncDelegateCommand<object>, IAsyncDelegateCommand
+    {
+        public AsyncDelegateCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod, Dispatcher outputDispatcher)
+            : base(o => executeMethod(), canExecuteMethod == null ? (Func<object, bool>)null : o => canExecuteMethod(), outputDispatcher)
+        {
+            if (executeMethod == null)
+                throw new ArgumentNullException(nameof(executeMethod));
+        }
+
+        public Task ExecuteAsync()
+        {
+            return ExecuteAsync(null);
+        }
+
+        public bool CanExecute()
+        {
+            return CanExecute((object)null);
+        }
+
+        public new IAsyncDelegateCommand ObservesProperty<TProperty>(Expression<Func<TProperty>> propertyExpression)
+        {
+            base.ObservesProperty(propertyExpression);
+            return this;
+        }
+    }
+}

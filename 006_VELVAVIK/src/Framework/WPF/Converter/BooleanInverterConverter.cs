@@ -1,0 +1,22 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace VELVAVIK.Framework.WPF.Converter
+{
+    /// <summary>
+    /// Kehrt einen booleschen Wert um (in beide Richtungen).
+    /// </summary>
+    public class BooleanInverterConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(bool)value;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(bool)value;
+        }
+    }
+}

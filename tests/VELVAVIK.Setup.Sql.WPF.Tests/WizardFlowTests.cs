@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Threading;
+using BurnEngine.Stub;
+using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using VELVAVIK.Setup.Bootstrapper.Burn;
+using VELVAVIK.Setup.Bootstrapper.Core;
+using VELVAVIK.Setup.Bootstrapper.Core.UI;
+using VELVAVIK.Setup.Sql.WPF.Service;
+using VELVAVIK.Setup.Sql.WPF.ViewModel;
+using VELVAVIK.Setup.Sql.WPF.ViewObject;
+using Xunit;
+
+namespace VELVAVIK.Setup.Sql.WPF.Tests
+{
+    /// <summary>
+    /// The wizard from the welcome page's install to the page the result leads to, with the page
+    /// loads the views would trigger.
+    /// </summary>
+    public class WizardFlowTests
+    {
+        private class Succeeds { }
+        private class Fails { }
+
+        private readonly BurnEngineStandIn _engine;
+
+        public WizardFlowTests()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "sql-setup-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var data = Path.Combine(Path.GetDirectoryName(typeof(WizardFlowTests).Assembly.Location), "BootstrapperApplicationData.xml");
+            _engine = new BurnEngineStandIn(data, new Version(1, 0, 0, 0), folder);
+            _engine.InstalledPackages.Add("NetFx48Web");
+        }
+
+        private WizardViewModel InstallSql2022<TTest>()
+        {
+            var ba = new LoadedApplication();
+            _engine.Load(ba, LaunchAction.Install, Display.Full);
+            var context = new BurnContext(ba);
+            var bundle = new BurnBundleInitializer<TestBundle<TTest>>(context, null).GetBundle();
+            var wizard = new WizardViewModel(context, bundle, new BurnInfoService(context), new BurnLogger(context));
+            Assert.Same(wizard.WelcomePageViewModel, wizard.SelectedPage);
+
+            wizard.WelcomePageViewModel.SelectedSqlServer = new SqlServerVO(new SQL2022_64(bundle));
+            wizard.WelcomePageViewModel.InstallCommand.Execute(null);
+            Assert.Same(wizard.ProgressPageViewModel, wizard.SelectedPage);
+
+            wizard.ProgressPageViewModel.ViewLoadedCommand.Execute(true);
+            Assert.True(SpinWait.SpinUntil(() => wizard.SelectedPage != wizard.ProgressPageViewModel, TimeSpan.FromSeconds(20)));
+            return wizard;
+        }
+
+        [Fact]
+        public void Install_WhenItSucceeds_ShowsTheFinishedPage()
+        {
+            var wizard = InstallSql2022<Succeeds>();
+
+            Assert.Same(wizard.FinishedPageViewModel, wizard.SelectedPage);
+            Assert.True(wizard.FinishedPageViewModel.Success);
+            Assert.Equal("Microsoft SQL Server wurde erfolgreich installiert.", wizard.FinishedPageViewModel.Header);
+            Assert.Contains("SQL2022_64", _engine.InstalledPackages);
+        }
+
+        [Fact]
+        public void Install_WhenItFails_ShowsTheErrorOnTheErrorPage()
+        {
+            _engine.FailingPackages.Add("SQL2022_64");
+
+            var wizard = InstallSql2022<Fails>();
+
+            Assert.Same(wizard.ErrorPageViewModel, wizard.SelectedPage);
+            Assert.False(string.IsNullOrEmpty(wizard.ErrorPageViewModel.ErrorText));
+            Assert.False(wizard.ErrorPageViewModel.LogsVisible);
+            // The e-mail with the logs carries the shown error.
+            Assert.Equal(wizard.ErrorPageViewModel.ErrorText, Assert.Single(wizard.ErrorPageViewModel.ResultMessages).Message);
+        }
+    }
+}

@@ -1,0 +1,185 @@
+using System;
+using System.ComponentModel;
+using VELVAVIK.Framework.MVVM;
+using Xunit;
+
+namespace VELVAVIK.Tests
+{
+    public class ButtonIdentifierTests
+    {
+        [Fact]
+        public void Variants_EqualTheirOriginButton()
+        {
+            Assert.True(ButtonIdentifier.Ok_Default == ButtonIdentifier.Ok);
+            Assert.Equal(ButtonIdentifier.Ok.GetHashCode(), ButtonIdentifier.Ok_Default_DefaultCancel.GetHashCode());
+            Assert.True(ButtonIdentifier.Yes.WithDisplayText("_Gern") == ButtonIdentifier.Yes);
+            Assert.True(ButtonIdentifier.Yes != ButtonIdentifier.No);
+            Assert.True((ButtonIdentifier)null == null);
+            Assert.False(ButtonIdentifier.Ok == null);
+            Assert.NotEqual(ButtonIdentifier.Create("_X"), ButtonIdentifier.Create("_X"));
+        }
+
+        [Fact]
+        public void Options_AreCombined()
+        {
+            Assert.Equal(ButtonIdentifierOptions.Default | ButtonIdentifierOptions.DefaultCancel, ButtonIdentifier.Ok_Default_DefaultCancel.DefaultOption);
+            Assert.Equal(ButtonIdentifierOptions.DefaultCancel, ButtonIdentifier.Cancel_DefaultCancel.DefaultOption);
+            Assert.Equal("_Abbrechen", ButtonIdentifier.Cancel_DefaultCancel.DisplayText);
+        }
+    }
+
+    public class ViewModelBaseTests
+    {
+        private class TestViewModel : ViewModelBase
+        {
+            public bool? ShowDialog(ViewModelBase viewModel, bool preventAutoDispose = false)
+            {
+                return ((IViewModelForVMX)this).ShowAsDialog(viewModel, preventAutoDispose);
+            }
+        }
+
+        private class Extension : IViewModelExtension, IDisposable
+        {
+            public bool IsDisposed { get; private set; }
+
+            public void Dispose()
+            {
+                IsDisposed = true;
+            }
+        }
+
+        private class Context : ViewModelContextBase
+        {
+            public Context(IViewModel viewModel) : base(viewModel) { }
+        }
+
+        [Fact]
+        public void VisibleParentViewModel_RejectsItself()
+        {
+            var parent = new TestViewModel();
+            var child = new TestViewModel();
+            child.VisibleParentViewModel = parent;
+
+            child.VisibleParentViewModel = child;
+
+            Assert.Same(parent, child.VisibleParentViewModel);
+        }
+
+        [Fact]
+        public void Dispose_DisposesExtensionsAndStoredViewModels()
+        {
+            var viewModel = new TestViewModel();
+            var extension = ((IViewModelForVMX)viewModel).AddViewModelExtension(new Extension());
+            var stored = new TestViewModel();
+            viewModel.ViewModelStore.AddViewModel(stored);
+            var disposing = false;
+            ((IViewModel)viewModel).Disposing += (s, e) => disposing = true;
+
+            viewModel.Dispose();
+
+            Assert.True(disposing);
+            Assert.True(extension.IsDisposed);
+            Assert.True(stored.IsDisposed);
+            Assert.True(viewModel.IsDisposed);
+        }
+
+        [Fact]
+        public void AddViewModelExtension_RejectsASecondOfTheSameType()
+        {
+            IViewModelForVMX viewModel = new TestViewModel();
+            var first = viewModel.AddViewModelExtension(new Extension());
+
+            Assert.Throws<ArgumentException>(() => viewModel.AddViewModelExtension(new Extension()));
+            viewModel.AddViewModelExtension(new Extension(), preventAddingToTypeMapping: true);
+
+            Assert.Same(first, viewModel.GetViewModelExtension<Extension>());
+        }
+
+        [Fact]
+        public void GetContext_CreatesOneContextPerType()
+        {
+            var viewModel = new TestViewModel();
+
+            var context = viewModel.GetContext<Context>();
+
+            Assert.Same(context, viewModel.GetContext<Context>());
+        }
+
+        [Fact]
+        public void ViewState_IsFalseWithoutAView()
+        {
+            var viewModel = new TestViewModel();
+            Assert.False(viewModel.IsVisible);
+            Assert.False(viewModel.IsViewLoaded);
+
+            ((IViewModel)viewModel).RequestIsViewVisible += (s, e) => e.Value = true;
+            Assert.True(viewModel.IsVisible);
+        }
+
+        [Fact]
+        public void ShowAsDialog_ReturnsTheResultAndDisposesTheDialog()
+        {
+            var owner = new TestViewModel();
+            var dialog = new TestViewModel();
+            ((IViewModel)owner).DialogOrWindowShowing += args =>
+            {
+                Assert.True(args.ViewModel.IsShownAsDialog);
+                args.DialogResult = true;
+            };
+
+            Assert.True(owner.ShowDialog(dialog));
+            Assert.False(dialog.IsShownAsDialog);
+            Assert.True(dialog.IsDisposed);
+        }
+
+        [Fact]
+        public void ShowMessageBox_ReturnsThePressedButton()
+        {
+            var owner = new TestViewModel();
+            ((IViewModel)owner).DialogOrWindowShowing += args =>
+                ((DefaultMessageBoxViewModel)args.ViewModel).ButtonCommand.Execute(ButtonIdentifier.No);
+
+            var result = owner.ShowMessageBox<DefaultMessageBoxViewModel>("Weiter?", "Frage", ButtonIdentifier.Yes_Default, ButtonIdentifier.No);
+
+            Assert.Equal(ButtonIdentifier.No, result);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void MessageBox_ClosedByTheUser_IsCancelledOnlyWithACancelButton(bool withCancelButton)
+        {
+            var messageBox = new DefaultMessageBoxViewModel();
+            messageBox.SetEnvironment("Text", "Titel", null, withCancelButton
+                ? new[] { ButtonIdentifier.Ok, ButtonIdentifier.Cancel_DefaultCancel }
+                : new[] { ButtonIdentifier.Yes, ButtonIdentifier.No });
+            var closing = new ViewClosingEventArgs(null);
+
+            messageBox.UserWindowClosingCommand.Execute(closing);
+
+            Assert.Equal(!withCancelButton, closing.Cancel);
+            Assert.Equal(withCancelButton ? ButtonIdentifier.Cancel : null, messageBox.GetResult());
+        }
+    }
+
+    public class ViewModelStoreTests
+    {
+        private class TestViewModel : ViewModelBase
+        {
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public void FindViewModel_FiltersByTypeAndCondition()
+        {
+            var store = new ViewModelStore();
+            var a = new TestViewModel { Name = "a" };
+            store.AddViewModel(a);
+            store.AddViewModel(a);
+            store.AddViewModel(new TestViewModel { Name = "b" });
+
+            Assert.Equal(2, store.GetAllViewModels<TestViewModel>().Count);
+            Assert.Equal(new[] { a }, store.FindViewModel<TestViewModel>(vm => vm.Name == "a"));
+        }
+    }
+}
