@@ -14,7 +14,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
         public string StartupMethodName { get; private set; }
         public string MutexName { get; private set; }
 
-        public AppHostAttribute(Type type, string startupMethodName, string mutexName = null)
+        public AppHostAttribute(Type type, string startupMethodName, string mutexName)
         {
             Type = type;
             StartupMethodName = startupMethodName;

@@ -27,10 +27,14 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
             _context = new BurnContext(this);
             try
             {
+                // name=value arguments override the bundle's OVERRIDABLE_ variables before the host starts.
+                string[] args = Command.GetCommandLineArgs();
+                new OverridableVariableService(_context).SetVariableValues(args);
+
                 MethodInfo startupMethod;
                 string mutexName;
                 var host = new ApplicationHostFactory().Create(_context, out startupMethod, out mutexName);
-                startupMethod.Invoke(host, new object[] { Command.GetCommandLineArgs() });
+                startupMethod.Invoke(host, new object[] { args });
             }
             catch (Exception ex)
             {

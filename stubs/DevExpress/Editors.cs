@@ -169,11 +169,6 @@ namespace DevExpress.Xpf.Editors
 			_editCore.Select(start, length);
 		}
 
-		public void SelectAll()
-		{
-			_editCore.SelectAll();
-		}
-
 		private void OnTextChanged(string text)
 		{
 			if (_syncing)
@@ -262,11 +257,6 @@ namespace DevExpress.Xpf.Editors
 		public PopupCloseMode PopupCloseMode { get; private set; }
 
 		public EditorPopupBase Popup { get; private set; }
-
-		public void ShowPopup()
-		{
-			IsPopupOpen = true;
-		}
 
 		public void ClosePopup(PopupCloseMode closeMode = PopupCloseMode.Normal)
 		{

@@ -187,8 +187,7 @@ namespace DevExpress.Xpf.Grid
 	{
 		public const int InvalidRowHandle = int.MinValue;
 
-		public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(DataControlBase),
-			new PropertyMetadata(null, (d, e) => ((DataControlBase)d).OnItemsSourceChanged()));
+		public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(DataControlBase));
 		public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(DataControlBase),
 			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 		public static readonly DependencyProperty CurrentItemProperty = DependencyProperty.Register("CurrentItem", typeof(object), typeof(DataControlBase),
@@ -283,10 +282,6 @@ namespace DevExpress.Xpf.Grid
 			if (row == null || string.IsNullOrEmpty(column.FieldName))
 				return null;
 			return row.GetType().GetProperty(column.FieldName)?.GetValue(row);
-		}
-
-		protected virtual void OnItemsSourceChanged()
-		{
 		}
 
 		protected void RaiseFilterChanged()

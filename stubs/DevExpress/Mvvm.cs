@@ -1,5 +1,5 @@
 // Stand-in for DevExpress.Mvvm.UI (DevExpress MVVM behaviors, not served): KeyToCommand keeps its
-// command and key gesture; Invoke runs the command.
+// command; Invoke runs the command.
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -14,18 +14,11 @@ namespace DevExpress.Mvvm.UI
 	public class KeyToCommand : Freezable
 	{
 		public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(KeyToCommand));
-		public static readonly DependencyProperty KeyGestureProperty = DependencyProperty.Register("KeyGesture", typeof(KeyGesture), typeof(KeyToCommand));
 
 		public ICommand Command
 		{
 			get { return (ICommand)GetValue(CommandProperty); }
 			set { SetValue(CommandProperty, value); }
-		}
-
-		public KeyGesture KeyGesture
-		{
-			get { return (KeyGesture)GetValue(KeyGestureProperty); }
-			set { SetValue(KeyGestureProperty, value); }
 		}
 
 		protected virtual void Invoke(object sender, object eventArgs)

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Xunit;
 
@@ -16,8 +17,12 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn.Tests
             TestHost.OnMain = (context, args) =>
             {
                 hostContext = context;
+                var applied = new ManualResetEventSlim(false);
+                context.BA.ApplyComplete += (s, e) => applied.Set();
                 context.BA.Engine.Apply(IntPtr.Zero);
-                // As the UI does: exit code and restart are decided after the apply has completed.
+                // As the UI does: exit code and restart are decided after Burn has reported
+                // ApplyComplete, so its answer must wait for the host.
+                Assert.True(applied.Wait(TimeSpan.FromSeconds(20)));
                 context.ExitCode = BurnExitCode.UserExit;
                 context.Restart = restart;
             };

@@ -7,7 +7,7 @@ using VELVAVIK.Setup.Bootstrapper.Burn;
 using VELVAVIK.Setup.Bootstrapper.Core;
 
 // This test assembly is the application host the test configuration (App.config) names.
-[assembly: AppHost(typeof(VELVAVIK.Setup.Bootstrapper.Burn.Tests.TestHost), "Main")]
+[assembly: AppHost(typeof(VELVAVIK.Setup.Bootstrapper.Burn.Tests.TestHost), "Main", "VELVAVIK.Setup.Bootstrapper.Burn.Tests")]
 
 namespace VELVAVIK.Setup.Bootstrapper.Burn.Tests
 {

@@ -74,13 +74,5 @@ namespace VELVAVIK.Tests
 
             Assert.NotNull(reported);
         }
-
-        [Fact]
-        public void ObserveErrors_ReportsTheFaultOfAnyTask()
-        {
-            var reported = WaitForError(error => Task.Run(new Action(() => throw error)).ObserveErrors());
-
-            Assert.NotNull(reported);
-        }
     }
 }

@@ -15,9 +15,6 @@ namespace VELVAVIK.Framework.Expression
         /// </summary>
         public static string ExtractPropertyName(LambdaExpression expression, bool fullPath)
         {
-            if (expression == null)
-                throw new ArgumentNullException(nameof(expression));
-
             var steps = GetMemberInfoExpressions(expression.Body);
             if (steps.Count == 0)
                 throw new ArgumentException("Der Ausdruck '" + expression + "' verweist auf keine Eigenschaft.", nameof(expression));

@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 
 namespace VELVAVIK.Framework.MVVM
@@ -10,7 +9,7 @@ namespace VELVAVIK.Framework.MVVM
     {
         public static void Initialize(ViewDependencyManager viewDependencyManager)
         {
-            MVVMApplication.ViewDependencyManager = viewDependencyManager ?? throw new ArgumentNullException(nameof(viewDependencyManager));
+            MVVMApplication.ViewDependencyManager = viewDependencyManager;
         }
 
         /// <summary>
@@ -18,11 +17,6 @@ namespace VELVAVIK.Framework.MVVM
         /// </summary>
         public static Window Run(ViewModelBase viewModel)
         {
-            if (MVVMApplication.ViewDependencyManager == null)
-            {
-                throw new InvalidOperationException("MVVMBootstrapper.Initialize wurde nicht aufgerufen.");
-            }
-
             var presenter = StandalonePresenterFactory.Default.GetOrCreatePresenter(viewModel, null);
             presenter.ShowView(new DialogOrWindowShowingEventArgs(ShowStyle.Window, viewModel), null);
 

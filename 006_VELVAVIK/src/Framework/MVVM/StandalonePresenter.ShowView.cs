@@ -143,14 +143,11 @@ namespace VELVAVIK.Framework.MVVM
 
             var popupDialog = this.View as PopupDialog ?? (this.View.Parent as PopupDialog) ?? new PopupDialog { Content = this.View };
 
-            this._isPopupOrAdornerClosed = false;
-
             EventHandler closedHandler = null;
             closedHandler = (s, e) =>
             {
                 popupDialog.Closed -= closedHandler;
                 container.RemovePopupDialog(popupDialog);
-                this._isPopupOrAdornerClosed = true;
             };
             popupDialog.Closed += closedHandler;
 

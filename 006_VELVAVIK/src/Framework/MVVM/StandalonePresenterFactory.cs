@@ -27,12 +27,6 @@ namespace VELVAVIK.Framework.MVVM
                 var viewType = MVVMApplication.ViewDependencyManager.GetViewType(viewModel.GetType());
                 presenter = new StandalonePresenter(viewType, parentPresenter);
 
-                // das ViewModel eines Kind-Presenters liegt sichtbar im ViewModel des Eltern-Presenters
-                if (parentPresenter?.ViewModel != null)
-                {
-                    viewModel.VisibleParentViewModel = parentPresenter.ViewModel;
-                }
-
                 presenter.RegisterViewModel(viewModel);
                 presenter.Initialize();
 

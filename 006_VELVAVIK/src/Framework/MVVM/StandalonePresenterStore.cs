@@ -15,11 +15,6 @@ namespace VELVAVIK.Framework.MVVM
             view.SetValue(PresenterProperty, presenter);
         }
 
-        public static StandalonePresenter GetPresenter(FrameworkElement view)
-        {
-            return (StandalonePresenter)view.GetValue(PresenterProperty);
-        }
-
         public static void RemovePresenter(FrameworkElement view)
         {
             view.ClearValue(PresenterProperty);

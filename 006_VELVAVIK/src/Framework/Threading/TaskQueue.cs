@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 namespace VELVAVIK.Framework.Threading
 {
     /// <summary>
-    /// Serializes async operations: AllInOrder chains each one after the previous, OnlyFirstAndLast
+    /// Serializes async operations: QueueAll chains each one after the previous, OnlyFirstAndLast
     /// runs the current one and at most the latest one queued after it.
     /// </summary>
     public class TaskQueue

@@ -25,7 +25,7 @@ namespace VELVAVIK.Framework.WPF
 
         public AsyncDelegateCommand(Func<T, Task> executeMethod, Func<T, bool> canExecuteMethod, Dispatcher outputDispatcher)
         {
-            _executeMethod = executeMethod ?? throw new ArgumentNullException(nameof(executeMethod));
+            _executeMethod = executeMethod;
             _canExecuteMethod = canExecuteMethod;
             _outputDispatcher = outputDispatcher;
         }
@@ -125,8 +125,6 @@ namespace VELVAVIK.Framework.WPF
         public AsyncDelegateCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod, Dispatcher outputDispatcher)
             : base(o => executeMethod(), canExecuteMethod == null ? (Func<object, bool>)null : o => canExecuteMethod(), outputDispatcher)
         {
-            if (executeMethod == null)
-                throw new ArgumentNullException(nameof(executeMethod));
         }
 
         public Task ExecuteAsync()

@@ -24,7 +24,7 @@ namespace VELVAVIK.Framework.WPF
 
         public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
         {
-            _executeMethod = executeMethod ?? throw new ArgumentNullException(nameof(executeMethod));
+            _executeMethod = executeMethod;
             _canExecuteMethod = canExecuteMethod;
         }
 
@@ -82,8 +82,6 @@ namespace VELVAVIK.Framework.WPF
         public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
             : base(o => executeMethod(), canExecuteMethod == null ? (Func<object, bool>)null : o => canExecuteMethod())
         {
-            if (executeMethod == null)
-                throw new ArgumentNullException(nameof(executeMethod));
         }
 
         public void Execute()

@@ -39,11 +39,6 @@ namespace VELVAVIK.Framework.WPF
             element.AddHandler(PreviewTabDownEvent, handler, handledEventsToo);
         }
 
-        public static void RemovePreviewTabDownHandler(UIElement element, NumPadRoutedEventHandler handler)
-        {
-            element.RemoveHandler(PreviewTabDownEvent, handler);
-        }
-
         private static void HandlePreviewKeyDown(object sender, KeyEventArgs e)
         {
             if (e.IsTabKey() || e.IsShiftTabKey() || e.IsNumPadKey())

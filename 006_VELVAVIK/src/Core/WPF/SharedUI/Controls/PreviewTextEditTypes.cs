@@ -5,9 +5,6 @@ namespace VELVAVIK.Core.WPF.SharedUI.Controls
     /// </summary>
     public enum ColumnSearchMode
     {
-        None,
-        StartsWith,
-        Contains
     }
 
     /// <summary>
@@ -15,9 +12,6 @@ namespace VELVAVIK.Core.WPF.SharedUI.Controls
     /// </summary>
     public enum ColumnType
     {
-        Text,
-        Number,
-        Date
     }
 
     public delegate void PreviewTextEditSelectionConfirmedEventHandler(object sender, PreviewTextEditSelectionConfirmedEventArgs e);
