@@ -37,7 +37,6 @@ namespace VELVAVIK.Setup.Sql.WPF.Tests
     public class SqlInstallerTests
     {
         private class Succeeds { }
-        private class Fails { }
 
         private readonly BurnEngineStandIn _engine;
         private readonly List<string> _progress = new List<string>();
@@ -91,18 +90,6 @@ namespace VELVAVIK.Setup.Sql.WPF.Tests
             Assert.Contains("cache SQL2022_CU7_64", _progress);
             Assert.Contains("install SQL2022_CU7_64 100", _progress);
             Assert.DoesNotContain(_progress, p => p.Contains("SQL2019_64") || p.Contains("SQL2016_SP2_64") || p.Contains("SQL2017_64"));
-        }
-
-        [Fact]
-        public void Install_WhenTheEditionFails_EndsFailed()
-        {
-            _engine.FailingPackages.Add("SQL2022_64");
-
-            var result = InstallSql2022<Fails>();
-
-            Assert.Equal(InstallResult.Failed, result.Result);
-            Assert.NotNull(result.Exception);
-            Assert.Equal(new[] { "NetFx48Web" }, _engine.InstalledPackages);
         }
     }
 }

@@ -72,6 +72,7 @@ namespace VELVAVIK.Setup.Sql.WPF.Tests
             Assert.Same(wizard.ErrorPageViewModel, wizard.SelectedPage);
             Assert.False(string.IsNullOrEmpty(wizard.ErrorPageViewModel.ErrorText));
             Assert.False(wizard.ErrorPageViewModel.LogsVisible);
+            Assert.Equal(new[] { "NetFx48Web" }, _engine.InstalledPackages);
             // The e-mail with the logs carries the shown error.
             Assert.Equal(wizard.ErrorPageViewModel.ErrorText, Assert.Single(wizard.ErrorPageViewModel.ResultMessages).Message);
         }
