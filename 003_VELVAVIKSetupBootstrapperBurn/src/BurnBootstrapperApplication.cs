@@ -19,8 +19,8 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
 
         /// <summary>
         /// Runs the host's startup method with the command-line arguments and ends the engine with
-        /// the exit code the host left in the context. A host that cannot be started or throws
-        /// ends with Failure.
+        /// the exit code the host left in the context. A host that cannot be started, throws or
+        /// whose mutex another setup holds ends with Failure.
         /// </summary>
         protected override void Run()
         {
@@ -34,7 +34,27 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
                 MethodInfo startupMethod;
                 string mutexName;
                 var host = new ApplicationHostFactory().Create(_context, out startupMethod, out mutexName);
-                startupMethod.Invoke(host, new object[] { args });
+
+                // One setup at a time: the host's mutex is held while its startup method runs.
+                using (var mutex = new Mutex(false, mutexName))
+                {
+                    if (!mutex.WaitOne(0))
+                    {
+                        Engine.Log(LogLevel.Error, "Another setup is running (mutex " + mutexName + ").");
+                        _context.ExitCode = BurnExitCode.Failure;
+                    }
+                    else
+                    {
+                        try
+                        {
+                            startupMethod.Invoke(host, new object[] { args });
+                        }
+                        finally
+                        {
+                            mutex.ReleaseMutex();
+                        }
+                    }
+                }
             }
             catch (Exception ex)
             {

@@ -13,12 +13,6 @@ namespace DevExpress.Xpf.Bars
 {
 	public class ItemClickEventArgs : RoutedEventArgs
 	{
-		public ItemClickEventArgs(BarItem item)
-		{
-			Item = item;
-		}
-
-		public BarItem Item { get; private set; }
 	}
 
 	public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);

@@ -13,26 +13,22 @@ namespace DevExpress.Xpf.Docking.Base
 {
 	public class SelectedItemChangedEventArgs : EventArgs
 	{
-		public SelectedItemChangedEventArgs(BaseLayoutItem item, BaseLayoutItem oldItem)
+		public SelectedItemChangedEventArgs(BaseLayoutItem item)
 		{
 			Item = item;
-			OldItem = oldItem;
 		}
 
 		public BaseLayoutItem Item { get; private set; }
-		public BaseLayoutItem OldItem { get; private set; }
 	}
 
 	public class DockItemActivatedEventArgs : EventArgs
 	{
-		public DockItemActivatedEventArgs(BaseLayoutItem item, BaseLayoutItem oldItem)
+		public DockItemActivatedEventArgs(BaseLayoutItem item)
 		{
 			Item = item;
-			OldItem = oldItem;
 		}
 
 		public BaseLayoutItem Item { get; private set; }
-		public BaseLayoutItem OldItem { get; private set; }
 	}
 }
 
@@ -69,9 +65,8 @@ namespace DevExpress.Xpf.Docking
 			{
 				if (_selectedTabIndex == value)
 					return;
-				var oldItem = SelectedItem;
 				_selectedTabIndex = value;
-				SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(SelectedItem, oldItem));
+				SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(SelectedItem));
 			}
 		}
 
@@ -135,7 +130,6 @@ namespace DevExpress.Xpf.Docking
 		{
 			if (ActiveDockItem == item)
 				return;
-			var oldItem = ActiveDockItem;
 			ActiveDockItem = item;
 			foreach (var group in GetItems().OfType<LayoutGroup>())
 			{
@@ -143,7 +137,7 @@ namespace DevExpress.Xpf.Docking
 				if (index >= 0)
 					group.SelectedTabIndex = index;
 			}
-			DockItemActivated?.Invoke(this, new DockItemActivatedEventArgs(item, oldItem));
+			DockItemActivated?.Invoke(this, new DockItemActivatedEventArgs(item));
 		}
 	}
 }

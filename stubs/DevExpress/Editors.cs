@@ -14,9 +14,9 @@ using DevExpress.Xpf.Editors.Popups;
 
 namespace DevExpress.Xpf.Editors
 {
-	public enum MaskType { None, Simple, Regular, RegEx, Numeric, DateTime }
+	public enum MaskType { None, Simple }
 	public enum PopupCloseMode { Normal, Cancel }
-	public enum HighlightedTextCriteria { StartsWith, Contains }
+	public enum HighlightedTextCriteria { StartsWith }
 
 	public class EditValueChangedEventArgs : RoutedEventArgs
 	{
@@ -38,7 +38,6 @@ namespace DevExpress.Xpf.Editors
 		}
 		public object OldValue { get; private set; }
 		public object NewValue { get; private set; }
-		public bool IsCancel { get; set; }
 	}
 
 	public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
@@ -89,7 +88,7 @@ namespace DevExpress.Xpf.Editors
 				return value;
 			var args = new EditValueChangingEventArgs(EditValue, value);
 			handler(this, args);
-			return args.IsCancel ? EditValue : value;
+			return value;
 		}
 
 		private void OnEditValueChanged(object oldValue, object newValue)
@@ -240,18 +239,10 @@ namespace DevExpress.Xpf.Editors
 		public static readonly DependencyProperty IsPopupOpenProperty = DependencyProperty.Register("IsPopupOpen", typeof(bool), typeof(PopupBaseEdit),
 			new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((PopupBaseEdit)d).OnIsPopupOpenChanged((bool)e.NewValue)));
 
-		public static readonly DependencyProperty PopupContentTemplateProperty = DependencyProperty.Register("PopupContentTemplate", typeof(DataTemplate), typeof(PopupBaseEdit));
-
 		public bool IsPopupOpen
 		{
 			get { return (bool)GetValue(IsPopupOpenProperty); }
 			set { SetValue(IsPopupOpenProperty, value); }
-		}
-
-		public DataTemplate PopupContentTemplate
-		{
-			get { return (DataTemplate)GetValue(PopupContentTemplateProperty); }
-			set { SetValue(PopupContentTemplateProperty, value); }
 		}
 
 		public PopupCloseMode PopupCloseMode { get; private set; }
@@ -281,7 +272,7 @@ namespace DevExpress.Xpf.Editors
 
 		internal virtual object CreatePopupContent()
 		{
-			return PopupContentTemplate?.LoadContent();
+			return null;
 		}
 
 		protected virtual void DestroyPopupContent(EditorPopupBase popup)
@@ -396,9 +387,6 @@ namespace DevExpress.Xpf.Editors
 
 		internal override object CreatePopupContent()
 		{
-			var content = base.CreatePopupContent();
-			if (content != null)
-				return content;
 			var list = new ListBox { ItemsSource = Items, DisplayMemberPath = DisplayMember };
 			list.SelectedIndex = SelectedIndex;
 			return list;
@@ -456,11 +444,6 @@ namespace DevExpress.Xpf.Editors
 
 	public class CheckEdit : BaseEdit
 	{
-		public bool? IsChecked
-		{
-			get { return EditValue as bool?; }
-			set { EditValue = value; }
-		}
 	}
 }
 
@@ -590,10 +573,7 @@ namespace DevExpress.Xpf.Editors.Popups
 	{
 		public PopupSettings(PopupBaseEdit editor)
 		{
-			Editor = editor;
 		}
-
-		protected PopupBaseEdit Editor { get; private set; }
 
 		internal EditorPopupBase CreatePopupInternal()
 		{

@@ -17,18 +17,18 @@ using DevExpress.Xpf.Editors.Settings;
 
 namespace DevExpress.Data
 {
-	public enum UnboundColumnType { Bound, Integer, Decimal, DateTime, String, Boolean, Object }
-	public enum ColumnSortOrder { None, Ascending, Descending }
+	public enum UnboundColumnType { Bound, Boolean }
+	public enum ColumnSortOrder { None, Ascending }
 }
 
 namespace DevExpress.Utils
 {
-	public enum DefaultBoolean { True, False, Default }
+	public enum DefaultBoolean { False, Default }
 }
 
 namespace DevExpress.XtraGrid
 {
-	public enum ColumnSortMode { Default, Value, DisplayText, Custom }
+	public enum ColumnSortMode { Default, Custom }
 }
 
 namespace DevExpress.Xpf.Printing
@@ -46,9 +46,9 @@ namespace DevExpress.Xpf.Grid
 	using DevExpress.XtraGrid;
 
 	public enum MultiSelectMode { None, Row, Cell, MultipleRow }
-	public enum ClipboardCopyMode { Default, IncludeHeader, ExcludeHeader, None }
-	public enum FixedStyle { None, Left, Right }
-	public enum GridMenuType { Column, RowCell, GroupPanel, TotalSummary, GroupSummary, FixedTotalSummary, Band }
+	public enum ClipboardCopyMode { Default, ExcludeHeader }
+	public enum FixedStyle { None, Left }
+	public enum GridMenuType { Column }
 
 	public struct GridColumnWidth
 	{
@@ -337,14 +337,12 @@ namespace DevExpress.Xpf.Grid
 
 	public class CustomColumnSortEventArgs : EventArgs
 	{
-		public CustomColumnSortEventArgs(GridColumn column, object value1, object value2)
+		public CustomColumnSortEventArgs(object value1, object value2)
 		{
-			Column = column;
 			Value1 = value1;
 			Value2 = value2;
 		}
 
-		public GridColumn Column { get; private set; }
 		public object Value1 { get; private set; }
 		public object Value2 { get; private set; }
 		public int Result { get; set; }
@@ -494,12 +492,6 @@ namespace DevExpress.Xpf.Grid
 
 	public class FocusedRowHandleChangedEventArgs : RoutedEventArgs
 	{
-		public FocusedRowHandleChangedEventArgs(int rowHandle)
-		{
-			RowHandle = rowHandle;
-		}
-
-		public int RowHandle { get; private set; }
 	}
 
 	public delegate void FocusedRowHandleChangedEventHandler(object sender, FocusedRowHandleChangedEventArgs e);
@@ -558,7 +550,7 @@ namespace DevExpress.Xpf.Grid
 				_focusedRowHandle = value;
 				if (DataControl != null)
 					DataControl.CurrentItem = DataControl.GetRow(value);
-				FocusedRowHandleChanged?.Invoke(this, new FocusedRowHandleChangedEventArgs(value));
+				FocusedRowHandleChanged?.Invoke(this, new FocusedRowHandleChangedEventArgs());
 			}
 		}
 
@@ -568,8 +560,7 @@ namespace DevExpress.Xpf.Grid
 		public ObservableCollection<object> ColumnMenuCustomizations { get; private set; }
 		public ObservableCollection<object> RowCellMenuCustomizations { get; private set; }
 
-		public bool ShowSearchPanel { get; set; }
-		public bool ActualShowSearchPanel { get { return ShowSearchPanel; } }
+		public bool ActualShowSearchPanel { get; }
 		public SearchControl SearchControl { get; set; }
 		public FrameworkElement ScrollContentPresenter { get; set; }
 		public int TopRowIndex { get; set; }

@@ -1,7 +1,8 @@
 // Stand-in for IWshRuntimeLibrary.WshShell and IWshShortcut (the COM interop assembly generated
 // from wshom.ocx, Windows only). It reaches the real Windows Script Host object "WScript.Shell"
 // through late binding, so on Windows shortcuts are read and saved for real. Where that COM object
-// does not exist (e.g. Linux/Mono), creating a WshShell throws PlatformNotSupportedException.
+// does not exist or the system is not Windows (e.g. Linux/Mono), creating a WshShell throws
+// PlatformNotSupportedException.
 using System;
 using System.Reflection;
 
@@ -22,7 +23,7 @@ namespace IWshRuntimeLibrary
 
         public WshShell()
         {
-            Type shellType = Type.GetTypeFromProgID("WScript.Shell");
+            Type shellType = Environment.OSVersion.Platform == PlatformID.Win32NT ? Type.GetTypeFromProgID("WScript.Shell") : null;
             if (shellType == null)
             {
                 throw new PlatformNotSupportedException("Windows Script Host (WScript.Shell) ist auf diesem System nicht verfügbar; Verknüpfungen (.lnk) können nicht gelesen oder gespeichert werden.");

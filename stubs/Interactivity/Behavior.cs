@@ -9,14 +9,7 @@ using System.Windows.Media.Animation;
 
 namespace System.Windows.Interactivity
 {
-	public interface IAttachedObject
-	{
-		DependencyObject AssociatedObject { get; }
-		void Attach(DependencyObject dependencyObject);
-		void Detach();
-	}
-
-	public abstract class Behavior : Animatable, IAttachedObject
+	public abstract class Behavior : Animatable
 	{
 		private readonly Type _associatedType;
 		private DependencyObject _associatedObject;
@@ -27,11 +20,6 @@ namespace System.Windows.Interactivity
 		}
 
 		protected DependencyObject AssociatedObject
-		{
-			get { return _associatedObject; }
-		}
-
-		DependencyObject IAttachedObject.AssociatedObject
 		{
 			get { return _associatedObject; }
 		}
@@ -137,40 +125,8 @@ namespace System.Windows.Interactivity
 		}
 	}
 
-	public abstract class TriggerAction<T> : Animatable, IAttachedObject where T : DependencyObject
+	public abstract class TriggerAction<T> : Animatable where T : DependencyObject
 	{
-		private T _associatedObject;
-
-		protected T AssociatedObject
-		{
-			get { return _associatedObject; }
-		}
-
-		DependencyObject IAttachedObject.AssociatedObject
-		{
-			get { return _associatedObject; }
-		}
-
-		public void Attach(DependencyObject dependencyObject)
-		{
-			_associatedObject = (T)dependencyObject;
-			OnAttached();
-		}
-
-		public void Detach()
-		{
-			OnDetaching();
-			_associatedObject = null;
-		}
-
-		protected virtual void OnAttached()
-		{
-		}
-
-		protected virtual void OnDetaching()
-		{
-		}
-
 		protected abstract void Invoke(object parameter);
 
 		protected override Freezable CreateInstanceCore()

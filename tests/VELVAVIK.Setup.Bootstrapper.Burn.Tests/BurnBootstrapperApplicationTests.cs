@@ -46,5 +46,33 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn.Tests
             Assert.True(engine.WaitForQuit(TimeSpan.FromSeconds(20)));
             Assert.Equal((int)BurnExitCode.Failure, engine.ExitCode);
         }
+
+        [Fact]
+        public void SecondSetupWhileTheFirstRuns_EndsWithFailure_WithoutStartingItsHost()
+        {
+            var first = TestBurn.CreateEngine();
+            var second = TestBurn.CreateEngine();
+            var started = new ManualResetEventSlim(false);
+            var release = new ManualResetEventSlim(false);
+            int mainCalls = 0;
+            TestHost.OnMain = (context, args) =>
+            {
+                Interlocked.Increment(ref mainCalls);
+                started.Set();
+                release.Wait(TimeSpan.FromSeconds(20));
+                context.ExitCode = BurnExitCode.UserExit;
+            };
+
+            first.Start(LaunchAction.Install, Display.Full);
+            Assert.True(started.Wait(TimeSpan.FromSeconds(20)));
+            second.Start(LaunchAction.Install, Display.Full);
+            Assert.True(second.WaitForQuit(TimeSpan.FromSeconds(20)));
+            release.Set();
+
+            Assert.True(first.WaitForQuit(TimeSpan.FromSeconds(20)));
+            Assert.Equal((int)BurnExitCode.Failure, second.ExitCode);
+            Assert.Equal(1, mainCalls);
+            Assert.Equal((int)BurnExitCode.UserExit, first.ExitCode);
+        }
     }
 }

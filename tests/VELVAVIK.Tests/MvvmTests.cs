@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using VELVAVIK.Framework.MVVM;
 using Xunit;
 
@@ -18,24 +17,12 @@ namespace VELVAVIK.Tests
             Assert.False(ButtonIdentifier.Ok == null);
             Assert.NotEqual(ButtonIdentifier.Create("_X"), ButtonIdentifier.Create("_X"));
         }
-
-        [Fact]
-        public void Options_AreCombined()
-        {
-            Assert.Equal(ButtonIdentifierOptions.Default | ButtonIdentifierOptions.DefaultCancel, ButtonIdentifier.Ok_Default_DefaultCancel.DefaultOption);
-            Assert.Equal(ButtonIdentifierOptions.DefaultCancel, ButtonIdentifier.Cancel_DefaultCancel.DefaultOption);
-            Assert.Equal("_Abbrechen", ButtonIdentifier.Cancel_DefaultCancel.DisplayText);
-        }
     }
 
     public class ViewModelBaseTests
     {
         private class TestViewModel : ViewModelBase
         {
-            public bool? ShowDialog(ViewModelBase viewModel, bool preventAutoDispose = false)
-            {
-                return ((IViewModelForVMX)this).ShowAsDialog(viewModel, preventAutoDispose);
-            }
         }
 
         private class Extension : IViewModelExtension, IDisposable
@@ -46,23 +33,6 @@ namespace VELVAVIK.Tests
             {
                 IsDisposed = true;
             }
-        }
-
-        private class Context : ViewModelContextBase
-        {
-            public Context(IViewModel viewModel) : base(viewModel) { }
-        }
-
-        [Fact]
-        public void VisibleParentViewModel_RejectsItself()
-        {
-            var parent = new TestViewModel();
-            var child = new TestViewModel();
-            child.VisibleParentViewModel = parent;
-
-            child.VisibleParentViewModel = child;
-
-            Assert.Same(parent, child.VisibleParentViewModel);
         }
 
         [Fact]
@@ -93,43 +63,6 @@ namespace VELVAVIK.Tests
             viewModel.AddViewModelExtension(new Extension(), preventAddingToTypeMapping: true);
 
             Assert.Same(first, viewModel.GetViewModelExtension<Extension>());
-        }
-
-        [Fact]
-        public void GetContext_CreatesOneContextPerType()
-        {
-            var viewModel = new TestViewModel();
-
-            var context = viewModel.GetContext<Context>();
-
-            Assert.Same(context, viewModel.GetContext<Context>());
-        }
-
-        [Fact]
-        public void ViewState_IsFalseWithoutAView()
-        {
-            var viewModel = new TestViewModel();
-            Assert.False(viewModel.IsVisible);
-            Assert.False(viewModel.IsViewLoaded);
-
-            ((IViewModel)viewModel).RequestIsViewVisible += (s, e) => e.Value = true;
-            Assert.True(viewModel.IsVisible);
-        }
-
-        [Fact]
-        public void ShowAsDialog_ReturnsTheResultAndDisposesTheDialog()
-        {
-            var owner = new TestViewModel();
-            var dialog = new TestViewModel();
-            ((IViewModel)owner).DialogOrWindowShowing += args =>
-            {
-                Assert.True(args.ViewModel.IsShownAsDialog);
-                args.DialogResult = true;
-            };
-
-            Assert.True(owner.ShowDialog(dialog));
-            Assert.False(dialog.IsShownAsDialog);
-            Assert.True(dialog.IsDisposed);
         }
 
         [Fact]

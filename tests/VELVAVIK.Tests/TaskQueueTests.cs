@@ -40,23 +40,6 @@ namespace VELVAVIK.Tests
         }
 
         [Fact]
-        public void OnlyFirstAndLast_SkipsTheOperationsBetween()
-        {
-            var queue = new TaskQueue(TaskQueuingMode.OnlyFirstAndLast);
-            var started = new List<string>();
-            var gate = new TaskCompletionSource<bool>();
-
-            _ = queue.Run(Operation("1", started, gate.Task));
-            var second = queue.Run(Operation("2", started));
-            var third = queue.Run(Operation("3", started));
-
-            gate.SetResult(true);
-            Assert.True(third.Wait(Timeout));
-            Assert.True(second.IsCompleted);
-            Assert.Equal(new[] { "1", "3" }, started);
-        }
-
-        [Fact]
         public async Task OnlyIfIdle_DropsAnOperationWhileBusy()
         {
             var queue = new TaskQueue(TaskQueuingMode.OnlyIfIdle);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using VELVAVIK.Framework.Threading;
@@ -11,27 +12,35 @@ namespace VELVAVIK.Tests
         [Fact]
         public void Invoke_ReturnsOnlyAfterItsActionRan()
         {
+            // A second signal after an action is left over only if Invoke woke between the two,
+            // which is a matter of timing, so there are many short actions.
+            const int count = 100;
             var dispatcher = new TaskDispatcher();
-            var secondActionDone = false;
-            var secondActionDoneWhenInvokeReturned = false;
+            var actionsDone = 0;
+            var actionsDoneWhenInvokeReturned = new int[count];
 
             var background = Task.Run(() =>
             {
-                dispatcher.Invoke(() => { });
-                dispatcher.Invoke(() =>
+                for (int i = 0; i < count; i++)
                 {
-                    Thread.Sleep(200);
-                    secondActionDone = true;
-                });
-                secondActionDoneWhenInvokeReturned = secondActionDone;
+                    dispatcher.Invoke(() =>
+                    {
+                        Thread.Sleep(1);
+                        actionsDone++;
+                    });
+                    actionsDoneWhenInvokeReturned[i] = actionsDone;
+                }
             });
 
             // the thread that runs the actions
-            dispatcher.DoEvent();
-            dispatcher.DoEvent();
+            new Thread(() =>
+            {
+                for (int i = 0; i < count; i++)
+                    dispatcher.DoEvent();
+            }) { IsBackground = true }.Start();
 
             Assert.True(background.Wait(TimeSpan.FromSeconds(10)));
-            Assert.True(secondActionDoneWhenInvokeReturned);
+            Assert.Equal(Enumerable.Range(1, count), actionsDoneWhenInvokeReturned);
         }
     }
 

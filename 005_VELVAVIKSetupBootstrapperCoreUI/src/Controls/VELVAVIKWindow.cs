@@ -1,6 +1,5 @@
 namespace VELVAVIK.Core.WPF.SharedUI.Controls
 {
-    using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Windows;
     using System.Windows.Controls;
@@ -22,14 +21,6 @@ namespace VELVAVIK.Core.WPF.SharedUI.Controls
 
         public static readonly DependencyProperty IsBlackDialogOverlayVisibleProperty =
             DependencyProperty.Register("IsBlackDialogOverlayVisible", typeof(bool), typeof(VELVAVIKWindow));
-
-        #endregion
-        #region Felder
-
-        /// <summary>
-        /// Die Fenster-Dialoge, die gerade vor diesem Fenster angezeigt werden.
-        /// </summary>
-        private readonly List<Window> _windowDialogs = new List<Window>();
 
         #endregion
         #region Konstruktor
@@ -90,14 +81,13 @@ namespace VELVAVIK.Core.WPF.SharedUI.Controls
             this.PopupDialogs.Remove(popupDialog);
         }
 
+        // A window dialog is a window of its own; this window keeps nothing for it.
         public void AddWindowDialog(Window popupDialog)
         {
-            _windowDialogs.Add(popupDialog);
         }
 
         public void RemoveWindowDialog(Window popupDialog)
         {
-            _windowDialogs.Remove(popupDialog);
         }
 
         #endregion

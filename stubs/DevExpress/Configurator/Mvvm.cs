@@ -43,7 +43,6 @@ namespace DevExpress.Mvvm
 	public enum MessageResult
 	{
 		None = (int)MessageBoxResult.None,
-		OK = (int)MessageBoxResult.OK,
 		Yes = (int)MessageBoxResult.Yes,
 		No = (int)MessageBoxResult.No
 	}

@@ -59,22 +59,6 @@ namespace VELVAVIK.Framework.MVVM
             throw new InvalidOperationException("Für das ViewModel '" + viewModelType.FullName + "' ist keine View registriert.");
         }
 
-        /// <summary>
-        /// Registriert eine Fabrik, die für Presenter von ViewModels des Typs (oder abgeleiteter Typen) eine Erweiterung erzeugt.
-        /// Die Fabrik darf null liefern.
-        /// </summary>
-        public void AddPresenterExtensionFactory<TViewModel>(Func<StandalonePresenter, TViewModel, IPresenterExtension> factory)
-            where TViewModel : ViewModelBase
-        {
-            IList<Delegate> factories;
-            if (!_presenterExtensionFactories.TryGetValue(typeof(TViewModel), out factories))
-            {
-                factories = new List<Delegate>();
-                _presenterExtensionFactories[typeof(TViewModel)] = factories;
-            }
-            factories.Add(factory);
-        }
-
         public IEnumerable<Delegate> GetPresenterExtensionFactoriesByViewModelType(Type viewModelType)
         {
             var factories = _presenterExtensionFactories

@@ -109,6 +109,8 @@ namespace VELVAVIK.Framework.Threading
                             nextTaskCompletionSource.SetResult(null);
                     });
                 }
+                else
+                    nextTaskCompletionSource.SetCanceled();
             }
             else if (_mode == TaskQueuingMode.QueueAll)
             {
