@@ -25,12 +25,15 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
         /// </summary>
         public static LaunchAction ToBurnLaunchAction(this InstallAction value)
         {
-            if (value != InstallAction.Reinstall && !Enum.IsDefined(typeof(LaunchAction), value.ToString()))
+            if (value == InstallAction.Reinstall)
+                return LaunchAction.Install;
+
+            if (!Enum.IsDefined(typeof(LaunchAction), value.ToString()))
             {
                 throw new ArgumentException(string.Empty, nameof(value));
             }
 
-            if (value == InstallAction.Install || value == InstallAction.Reinstall)
+            if (value == InstallAction.Install)
                 return LaunchAction.Install;
 
             return (LaunchAction)Enum.Parse(typeof(LaunchAction), value.ToString());

@@ -1,8 +1,8 @@
 namespace VELVAVIK.Setup.Bootstrapper.Core
 {
     /// <summary>
-    /// Aktion des gesamten Bundles. Install, Uninstall, Modify und Repair tragen die Namen der
-    /// Burn-Startaktionen, da die Umwandlung über den Namen erfolgt.
+    /// Aktion des gesamten Bundles. Install, Uninstall, Modify, Repair und UpdateReplace tragen die
+    /// Namen der Burn-Startaktionen, da die Umwandlung über den Namen erfolgt.
     /// </summary>
     public enum InstallAction
     {

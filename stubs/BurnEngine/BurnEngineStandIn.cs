@@ -169,9 +169,9 @@ namespace BurnEngine.Stub
         /// As Burn starts a managed application: BootstrapperApplicationFactory creates it from the
         /// host section of the configuration, then OnStartup runs it.
         /// </summary>
-        public BootstrapperApplication Start(LaunchAction action, Display display, string commandLine = null)
+        public BootstrapperApplication Start(LaunchAction action, Display display)
         {
-            var command = CreateCommand(action, display, commandLine, ResumeType.None);
+            var command = CreateCommand(action, display);
             var ba = (BootstrapperApplication)new BootstrapperApplicationFactory().Create(this, ref command);
             _ba = ba;
             _ba.OnStartup();
@@ -182,27 +182,25 @@ namespace BurnEngine.Stub
         /// Gives an application its engine and command the way BootstrapperApplicationFactory does,
         /// without running it.
         /// </summary>
-        public void Load(BootstrapperApplication ba, LaunchAction action, Display display, ResumeType resume = ResumeType.None)
+        public void Load(BootstrapperApplication ba, LaunchAction action, Display display)
         {
             var engine = typeof(Engine).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(IBootstrapperEngine) }, null)
                 .Invoke(new object[] { this });
             var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             typeof(BootstrapperApplication).GetProperty("Engine", flags).SetValue(ba, engine);
-            typeof(BootstrapperApplication).GetProperty("Command", flags).SetValue(ba, CreateCommand(action, display, null, resume));
+            typeof(BootstrapperApplication).GetProperty("Command", flags).SetValue(ba, CreateCommand(action, display));
             _ba = ba;
         }
 
         /// <summary>
         /// Command keeps its values in private fields that only native Burn fills in.
         /// </summary>
-        private static Command CreateCommand(LaunchAction action, Display display, string commandLine, ResumeType resume)
+        private static Command CreateCommand(LaunchAction action, Display display)
         {
             object command = default(Command);
             void Set(string field, object value) => typeof(Command).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(command, value);
             Set("action", action);
             Set("display", display);
-            Set("wzCommandLine", commandLine);
-            Set("resume", resume);
             return (Command)command;
         }
 
@@ -573,14 +571,12 @@ namespace BurnEngine.Stub
 
         public void SetLocalSource(string wzPackageOrContainerId, string wzPayloadId, string wzPath)
         {
-            lock (_localSources)
-                _localSources[wzPackageOrContainerId + "/" + wzPayloadId] = wzPath;
+            _localSources[wzPackageOrContainerId + "/" + wzPayloadId] = wzPath;
         }
 
         public void SetDownloadSource(string wzPackageOrContainerId, string wzPayloadId, string wzUrl, string wzUser, string wzPassword)
         {
-            lock (_downloadSources)
-                _downloadSources[wzPackageOrContainerId + "/" + wzPayloadId] = wzUrl;
+            _downloadSources[wzPackageOrContainerId + "/" + wzPayloadId] = wzUrl;
         }
 
         public void SendEmbeddedProgress(int dwProgressPercentage, int dwOverallProgressPercentage, out int pnResult)
@@ -630,12 +626,8 @@ namespace BurnEngine.Stub
         /// </summary>
         public int GetVariableString(string wzVariable, IntPtr wzValue, ref int pcchValue)
         {
-            object value;
-            lock (_variables)
-            {
-                if (!_variables.TryGetValue(wzVariable, out value))
-                    return E_NOTFOUND;
-            }
+            if (!TryGetVariable(wzVariable, out object value))
+                return E_NOTFOUND;
             string text = Convert.ToString(value, CultureInfo.InvariantCulture);
             if (wzValue == IntPtr.Zero || pcchValue <= text.Length)
             {
@@ -651,12 +643,8 @@ namespace BurnEngine.Stub
         public int GetVariableNumeric(string wzVariable, out long pllValue)
         {
             pllValue = 0;
-            object value;
-            lock (_variables)
-            {
-                if (!_variables.TryGetValue(wzVariable, out value))
-                    return E_NOTFOUND;
-            }
+            if (!TryGetVariable(wzVariable, out object value))
+                return E_NOTFOUND;
             if (value is long number)
             {
                 pllValue = number;
@@ -668,12 +656,8 @@ namespace BurnEngine.Stub
         public int GetVariableVersion(string wzVariable, out long pqwValue)
         {
             pqwValue = 0;
-            object value;
-            lock (_variables)
-            {
-                if (!_variables.TryGetValue(wzVariable, out value))
-                    return E_NOTFOUND;
-            }
+            if (!TryGetVariable(wzVariable, out object value))
+                return E_NOTFOUND;
             if (value is Version version || (value is string text && Version.TryParse(text.TrimStart('v', 'V'), out version)))
             {
                 pqwValue = Engine.VersionToLong(version);
@@ -706,13 +690,18 @@ namespace BurnEngine.Stub
         public void SetVariableVersion(string wzVariable, long qwValue) => SetVariable(wzVariable, Engine.LongToVersion(qwValue));
 
         /// <summary>
-        /// For a test: sets a variable with its type (string, long or Version), as the bundle's
-        /// authoring would.
+        /// Keeps a variable with its type (string, long or Version).
         /// </summary>
-        public void SetVariable(string name, object value)
+        private void SetVariable(string name, object value)
         {
             lock (_variables)
                 _variables[name] = value;
+        }
+
+        private bool TryGetVariable(string name, out object value)
+        {
+            lock (_variables)
+                return _variables.TryGetValue(name, out value);
         }
 
         #endregion

@@ -1,7 +1,6 @@
 // Stand-in for DevExpress.Xpf.Bars (DevExpress WPF menus and bar items, not served): bar items are
 // FrameworkContentElements that keep their content, glyph and command; the stand-in shows no menus,
 // so nothing clicks an item. A menu header lists its items through links.
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -182,13 +182,8 @@ namespace DevExpress.Xpf.Editors
 			if (_syncing)
 				return;
 			_syncing = true;
-			try { Text = GetDisplayText(newValue); }
+			try { Text = Convert.ToString(newValue, CultureInfo.CurrentCulture) ?? string.Empty; }
 			finally { _syncing = false; }
-		}
-
-		internal virtual string GetDisplayText(object editValue)
-		{
-			return Convert.ToString(editValue, CultureInfo.CurrentCulture) ?? string.Empty;
 		}
 
 		protected override int VisualChildrenCount
@@ -230,11 +225,7 @@ namespace DevExpress.Xpf.Editors
 		public char MaskPlaceHolder { get; set; } = '_';
 	}
 
-	public class ButtonEdit : TextEdit
-	{
-	}
-
-	public class PopupBaseEdit : ButtonEdit
+	public class PopupBaseEdit : TextEdit
 	{
 		public static readonly DependencyProperty IsPopupOpenProperty = DependencyProperty.Register("IsPopupOpen", typeof(bool), typeof(PopupBaseEdit),
 			new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((PopupBaseEdit)d).OnIsPopupOpenChanged((bool)e.NewValue)));
@@ -257,7 +248,7 @@ namespace DevExpress.Xpf.Editors
 
 		protected void AcceptPopupValue()
 		{
-			EditStrategy.AcceptPopupValue(GetPopupValue());
+			EditStrategy.AcceptPopupValueInternal(GetPopupValue());
 		}
 
 		internal virtual object GetPopupValue()
@@ -289,7 +280,7 @@ namespace DevExpress.Xpf.Editors
 			if (isOpen)
 			{
 				PopupCloseMode = PopupCloseMode.Normal;
-				Popup = CreatePopupSettings().CreatePopupInternal();
+				Popup = CreatePopupSettings().CreatePopup();
 				Popup.PlacementTarget = this;
 				Popup.Placement = PlacementMode.Bottom;
 				Popup.PopupContent = CreatePopupContent();
@@ -326,8 +317,6 @@ namespace DevExpress.Xpf.Editors
 			set { SetValue(SelectedIndexProperty, value); }
 		}
 
-		public string ValueMember { get; set; }
-		public string DisplayMember { get; set; }
 		public bool? IsTextEditable { get; set; } = true;
 
 		internal IList Items
@@ -342,31 +331,12 @@ namespace DevExpress.Xpf.Editors
 			}
 		}
 
-		internal object GetValueOfItem(object item)
-		{
-			return ReadMember(item, ValueMember);
-		}
-
-		private static object ReadMember(object item, string member)
-		{
-			if (item == null || string.IsNullOrEmpty(member))
-				return item;
-			var property = item.GetType().GetProperty(member);
-			return property != null ? property.GetValue(item) : item;
-		}
-
 		public object GetItemByKeyValue(object value)
 		{
 			foreach (var item in Items)
-				if (Equals(GetValueOfItem(item), value))
+				if (Equals(item, value))
 					return item;
 			return null;
-		}
-
-		internal override string GetDisplayText(object editValue)
-		{
-			var item = GetItemByKeyValue(editValue);
-			return item != null ? Convert.ToString(ReadMember(item, DisplayMember), CultureInfo.CurrentCulture) ?? string.Empty : base.GetDisplayText(editValue);
 		}
 
 		internal override void OnEditValueChangedCore(object oldValue, object newValue)
@@ -382,12 +352,12 @@ namespace DevExpress.Xpf.Editors
 			if (_syncingIndex)
 				return;
 			var items = Items;
-			EditValue = index >= 0 && index < items.Count ? GetValueOfItem(items[index]) : null;
+			EditValue = index >= 0 && index < items.Count ? items[index] : null;
 		}
 
 		internal override object CreatePopupContent()
 		{
-			var list = new ListBox { ItemsSource = Items, DisplayMemberPath = DisplayMember };
+			var list = new ListBox { ItemsSource = Items };
 			list.SelectedIndex = SelectedIndex;
 			return list;
 		}
@@ -395,7 +365,7 @@ namespace DevExpress.Xpf.Editors
 		internal override object GetPopupValue()
 		{
 			if (Popup?.PopupContent is Selector selector && selector.SelectedItem != null)
-				return GetValueOfItem(selector.SelectedItem);
+				return selector.SelectedItem;
 			return EditValue;
 		}
 	}
@@ -413,7 +383,7 @@ namespace DevExpress.Xpf.Editors
 			if (!e.Handled)
 			{
 				var strategy = (ComboBoxEditStrategy)EditStrategy;
-				e.Handled = e.Delta < 0 ? strategy.DoSpinDown() : strategy.DoSpinUp();
+				e.Handled = e.Delta < 0 ? strategy.SpinDown() : strategy.SpinUp();
 			}
 		}
 	}
@@ -445,10 +415,7 @@ namespace DevExpress.Xpf.Editors
 	public class CheckEdit : BaseEdit
 	{
 	}
-}
 
-namespace DevExpress.Xpf.Editors
-{
 	public class EditStrategyBase
 	{
 		public EditStrategyBase(BaseEdit editor)
@@ -463,17 +430,31 @@ namespace DevExpress.Xpf.Editors
 			Editor.RaiseEditValueChanged(oldValue, newValue);
 		}
 
-		internal void AcceptPopupValue(object value)
-		{
-			AcceptPopupValueInternal(value);
-		}
-
-		protected virtual void AcceptPopupValueInternal(object editValue)
+		protected internal virtual void AcceptPopupValueInternal(object editValue)
 		{
 			Editor.EditValue = editValue;
 		}
 	}
 
+	/// <summary>Calendar of a date editor; DateTime holds the chosen date.</summary>
+	public class DateEditCalendar : Control
+	{
+		public static readonly DependencyProperty DateTimeProperty = DependencyProperty.Register("DateTime", typeof(DateTime), typeof(DateEditCalendar),
+			new FrameworkPropertyMetadata(DateTime.MinValue, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+		public DateTime DateTime
+		{
+			get { return (DateTime)GetValue(DateTimeProperty); }
+			private set { SetValue(DateTimeProperty, value); }
+		}
+
+		protected Button ClearButton { get; set; }
+
+		public void SetNewDateTime(DateTime dateTime)
+		{
+			DateTime = dateTime;
+		}
+	}
 }
 
 namespace DevExpress.Xpf.Editors.EditStrategy
@@ -525,17 +506,7 @@ namespace DevExpress.Xpf.Editors.EditStrategy
 			get { return ItemsProvider.CurrentDataViewHandle; }
 		}
 
-		internal bool DoSpinDown()
-		{
-			return SpinDown();
-		}
-
-		internal bool DoSpinUp()
-		{
-			return SpinUp();
-		}
-
-		protected virtual bool SpinDown()
+		protected internal virtual bool SpinDown()
 		{
 			int next = Editor.SelectedIndex + 1;
 			if (next >= ItemsProvider.GetCount(CurrentDataViewHandle))
@@ -544,7 +515,7 @@ namespace DevExpress.Xpf.Editors.EditStrategy
 			return true;
 		}
 
-		protected virtual bool SpinUp()
+		protected internal virtual bool SpinUp()
 		{
 			int previous = Editor.SelectedIndex - 1;
 			if (previous < 0)
@@ -575,12 +546,7 @@ namespace DevExpress.Xpf.Editors.Popups
 		{
 		}
 
-		internal EditorPopupBase CreatePopupInternal()
-		{
-			return CreatePopup();
-		}
-
-		protected virtual EditorPopupBase CreatePopup()
+		protected internal virtual EditorPopupBase CreatePopup()
 		{
 			return new EditorPopupBase();
 		}
@@ -591,29 +557,6 @@ namespace DevExpress.Xpf.Editors.Popups.Calendar
 {
 	public class CalendarCellButton : Button
 	{
-	}
-}
-
-namespace DevExpress.Xpf.Editors
-{
-	/// <summary>Calendar of a date editor; DateTime holds the chosen date.</summary>
-	public class DateEditCalendar : Control
-	{
-		public static readonly DependencyProperty DateTimeProperty = DependencyProperty.Register("DateTime", typeof(DateTime), typeof(DateEditCalendar),
-			new FrameworkPropertyMetadata(DateTime.MinValue, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-
-		public DateTime DateTime
-		{
-			get { return (DateTime)GetValue(DateTimeProperty); }
-			private set { SetValue(DateTimeProperty, value); }
-		}
-
-		protected Button ClearButton { get; set; }
-
-		public void SetNewDateTime(DateTime dateTime)
-		{
-			DateTime = dateTime;
-		}
 	}
 }
 

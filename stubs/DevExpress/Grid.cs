@@ -6,12 +6,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
 
@@ -165,12 +163,6 @@ namespace DevExpress.Xpf.Grid
 				item.VisibleIndex = Count;
 			base.InsertItem(index, item);
 		}
-
-		internal void SetView(DataViewBase view)
-		{
-			foreach (var column in this)
-				column.View = view;
-		}
 	}
 
 	public class GridColumnCollection : ColumnCollectionBase<GridColumn>
@@ -194,6 +186,8 @@ namespace DevExpress.Xpf.Grid
 			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 		public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register("SelectedItems", typeof(IList), typeof(DataControlBase),
 			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+		private DataViewBase _view;
 
 		protected DataControlBase()
 		{
@@ -229,8 +223,17 @@ namespace DevExpress.Xpf.Grid
 
 		public event RoutedEventHandler FilterChanged;
 
-		internal abstract DataViewBase ViewCore { get; }
+		internal DataViewBase ViewCore { get { return _view; } }
 		internal abstract IEnumerable<ColumnBase> ColumnsCore { get; }
+
+		internal void SetViewCore(DataViewBase view)
+		{
+			_view = view;
+			if (view != null)
+				view.DataControl = this;
+			foreach (var column in ColumnsCore)
+				column.View = view;
+		}
 
 		/// <summary>The rows in list order.</summary>
 		internal IList Rows
@@ -353,8 +356,6 @@ namespace DevExpress.Xpf.Grid
 
 	public class GridControl : GridDataControlBase
 	{
-		private DataViewBase _view;
-
 		public GridControl()
 		{
 			Columns = new GridColumnCollection(this);
@@ -364,17 +365,10 @@ namespace DevExpress.Xpf.Grid
 
 		public DataViewBase View
 		{
-			get { return _view; }
-			set
-			{
-				_view = value;
-				if (value != null)
-					value.DataControl = this;
-				Columns.SetView(value);
-			}
+			get { return ViewCore; }
+			set { SetViewCore(value); }
 		}
 
-		internal override DataViewBase ViewCore { get { return _view; } }
 		internal override IEnumerable<ColumnBase> ColumnsCore { get { return Columns; } }
 
 		public event CustomColumnSortEventHandler CustomColumnSort;
@@ -465,8 +459,6 @@ namespace DevExpress.Xpf.Grid
 
 	public class TreeListControl : GridDataControlBase
 	{
-		private TreeListView _view;
-
 		public TreeListControl()
 		{
 			Columns = new TreeListColumnCollection(this);
@@ -476,17 +468,10 @@ namespace DevExpress.Xpf.Grid
 
 		public TreeListView View
 		{
-			get { return _view; }
-			set
-			{
-				_view = value;
-				if (value != null)
-					value.DataControl = this;
-				Columns.SetView(value);
-			}
+			get { return (TreeListView)ViewCore; }
+			set { SetViewCore(value); }
 		}
 
-		internal override DataViewBase ViewCore { get { return _view; } }
 		internal override IEnumerable<ColumnBase> ColumnsCore { get { return Columns; } }
 	}
 

@@ -1,6 +1,5 @@
 // Stand-in for DevExpress.Mvvm.UI (DevExpress MVVM behaviors, not served): KeyToCommand keeps its
 // command; Invoke runs the command.
-using System;
 using System.Windows;
 using System.Windows.Input;
 
@@ -11,7 +10,7 @@ namespace DevExpress.Mvvm.UI
 		object Convert(object sender, object args);
 	}
 
-	public class KeyToCommand : Freezable
+	public class KeyToCommand : DependencyObject
 	{
 		public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(KeyToCommand));
 
@@ -25,11 +24,6 @@ namespace DevExpress.Mvvm.UI
 		{
 			if (Command != null && Command.CanExecute(eventArgs))
 				Command.Execute(eventArgs);
-		}
-
-		protected override Freezable CreateInstanceCore()
-		{
-			return (Freezable)Activator.CreateInstance(GetType());
 		}
 	}
 }

@@ -2,7 +2,6 @@
 // BehaviorCollection, Interaction.GetBehaviors and TriggerAction<T>. Behaviors attach to the
 // element their collection belongs to and detach when removed.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Media.Animation;
@@ -43,11 +42,10 @@ namespace System.Windows.Interactivity
 				return;
 			if (_associatedObject != null)
 				throw new InvalidOperationException("A behavior can be attached to one object only.");
-			if (dependencyObject != null && !_associatedType.IsInstanceOfType(dependencyObject))
+			if (!_associatedType.IsInstanceOfType(dependencyObject))
 				throw new InvalidOperationException(GetType().Name + " cannot be attached to " + dependencyObject.GetType().Name + ".");
 			_associatedObject = dependencyObject;
-			if (dependencyObject != null)
-				OnAttached();
+			OnAttached();
 		}
 
 		public void Detach()

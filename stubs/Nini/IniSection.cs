@@ -78,7 +78,7 @@ namespace Nini.Ini
 
         private Item Find(string key)
         {
-            return _items.FirstOrDefault(i => i.Key != null && i.Key == key);
+            return _items.FirstOrDefault(i => i.Key == key);
         }
 
         private class Item

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Threading;
 using BurnEngine.Stub;
-using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using VELVAVIK.Setup.Bootstrapper.Burn;
 using VELVAVIK.Setup.Bootstrapper.Core;
 using VELVAVIK.Setup.Bootstrapper.Core.UI;
@@ -22,22 +20,11 @@ namespace VELVAVIK.Setup.Sql.WPF.Tests
         private class Succeeds { }
         private class Fails { }
 
-        private readonly BurnEngineStandIn _engine;
-
-        public WizardFlowTests()
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "sql-setup-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            var data = Path.Combine(Path.GetDirectoryName(typeof(WizardFlowTests).Assembly.Location), "BootstrapperApplicationData.xml");
-            _engine = new BurnEngineStandIn(data, new Version(1, 0, 0, 0), folder);
-            _engine.InstalledPackages.Add("NetFx48Web");
-        }
+        private readonly BurnEngineStandIn _engine = TestBurn.CreateEngine();
 
         private WizardViewModel InstallSql2022<TTest>()
         {
-            var ba = new LoadedApplication();
-            _engine.Load(ba, LaunchAction.Install, Display.Full);
-            var context = new BurnContext(ba);
+            var context = TestBurn.Load(_engine);
             var bundle = new BurnBundleInitializer<TestBundle<TTest>>(context, null).GetBundle();
             var wizard = new WizardViewModel(context, bundle, new BurnInfoService(context), new BurnLogger(context));
             Assert.Same(wizard.WelcomePageViewModel, wizard.SelectedPage);

@@ -34,7 +34,7 @@ namespace VELVAVIK.Server.Configurator.UI.ViewModels
             {
                 _ribbonControl = value;
 
-                RibbonControl contextualRibbonControl = ((IContextualRibbonPageOwner)Content).ContextualRibbonControl;
+                RibbonControl contextualRibbonControl = Content.ContextualRibbonControl;
                 _ribbonControl.Merge(contextualRibbonControl);
                 contextualRibbonControl.Visibility = Visibility.Collapsed;
             }

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 namespace VELVAVIK.Framework
 {
     /// <summary>
-    /// Kurzschreibweisen.
+    /// Shorthands.
     /// </summary>
     public static class F
     {
         /// <summary>
-        /// Liefert die übergebenen Elemente als Aufzählung.
+        /// Returns the given items as a sequence.
         /// </summary>
         public static IEnumerable<T> List<T>(params T[] items)
         {

@@ -3,7 +3,7 @@ namespace VELVAVIK.Framework
     public static class StringExtensions
     {
         /// <summary>
-        /// Vergleicht zwei Zeichenfolgen ordinal; zwei null-Werte sind gleich.
+        /// Compares two strings ordinally; two nulls are equal.
         /// </summary>
         public static bool EqualsNullable(this string value, string other)
         {

@@ -90,9 +90,8 @@ namespace VELVAVIK.Setup.Sql.WPF.Service
         /// </summary>
         public int? GetSummaryLogExitErrorCode()
         {
-            string value = GetSummaryLogValue(SUMMARY_LOG_EXIT_CODE);
             int exitCode;
-            if (value != null && int.TryParse(value, out exitCode))
+            if (int.TryParse(GetSummaryLogValue(SUMMARY_LOG_EXIT_CODE), out exitCode))
             {
                 return exitCode;
             }

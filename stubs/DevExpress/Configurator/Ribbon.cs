@@ -1,9 +1,8 @@
 // Stand-in for DevExpress.Xpf.Ribbon (DevExpress WPF ribbon, not served), the members the server
 // configurator UI uses: the ribbon is a WPF TabControl whose tabs are the pages of its categories,
 // a page shows its groups side by side, a group shows one WPF Button per bar item, bound to the
-// item's content and command. Merge moves another ribbon's pages into this one (the groups of a page
-// whose caption this ribbon already has join that page), still bound to the other ribbon's
-// DataContext.
+// item's content and command. Merge moves another ribbon's pages into this one, still bound to the
+// other ribbon's DataContext.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -38,63 +37,20 @@ namespace DevExpress.Xpf.Ribbon
 			{
 				foreach (RibbonPage page in category.Pages.ToList())
 				{
-					RibbonPage ownPage = Categories.SelectMany(c => c.Pages).FirstOrDefault(p => Equals(p.Caption, page.Caption));
-
-					if (ownPage == null)
-					{
-						category.Pages.Remove(page);
-						KeepDataContext(page, ribbon);
-						Categories[0].Pages.Add(page);
-					}
-					else
-					{
-						foreach (RibbonPageGroup group in page.Groups.ToList())
-						{
-							page.Groups.Remove(group);
-							KeepDataContext(group, ribbon);
-							ownPage.Groups.Add(group);
-						}
-					}
+					category.Pages.Remove(page);
+					page.SetBinding(DataContextProperty, new Binding("DataContext") { Source = ribbon });
+					Categories[0].Pages.Add(page);
 				}
 			}
-		}
-
-		private static void KeepDataContext(FrameworkElement element, RibbonControl ribbon)
-		{
-			if (element.ReadLocalValue(DataContextProperty) == DependencyProperty.UnsetValue)
-				element.SetBinding(DataContextProperty, new Binding("DataContext") { Source = ribbon });
-		}
-
-		internal void AddPage(RibbonPage page)
-		{
-			Items.Add(page);
-		}
-
-		internal void RemovePage(RibbonPage page)
-		{
-			Items.Remove(page);
 		}
 
 		private void OnCategoriesChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			if (e.OldItems != null)
+			foreach (RibbonPageCategoryBase category in e.NewItems)
 			{
-				foreach (RibbonPageCategoryBase category in e.OldItems)
-				{
-					foreach (RibbonPage page in category.Pages)
-						RemovePage(page);
-					category.Ribbon = null;
-				}
-			}
-
-			if (e.NewItems != null)
-			{
-				foreach (RibbonPageCategoryBase category in e.NewItems)
-				{
-					category.Ribbon = this;
-					foreach (RibbonPage page in category.Pages)
-						AddPage(page);
-				}
+				category.Ribbon = this;
+				foreach (RibbonPage page in category.Pages)
+					Items.Add(page);
 			}
 		}
 	}
@@ -120,13 +76,13 @@ namespace DevExpress.Xpf.Ribbon
 			if (e.OldItems != null)
 			{
 				foreach (RibbonPage page in e.OldItems)
-					Ribbon.RemovePage(page);
+					Ribbon.Items.Remove(page);
 			}
 
 			if (e.NewItems != null)
 			{
 				foreach (RibbonPage page in e.NewItems)
-					Ribbon.AddPage(page);
+					Ribbon.Items.Add(page);
 			}
 		}
 	}
@@ -158,17 +114,8 @@ namespace DevExpress.Xpf.Ribbon
 
 		private void OnGroupsChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			if (e.OldItems != null)
-			{
-				foreach (RibbonPageGroup group in e.OldItems)
-					_groupsPanel.Children.Remove(group);
-			}
-
-			if (e.NewItems != null)
-			{
-				foreach (RibbonPageGroup group in e.NewItems)
-					_groupsPanel.Children.Add(group);
-			}
+			foreach (RibbonPageGroup group in e.NewItems)
+				_groupsPanel.Children.Add(group);
 		}
 	}
 
@@ -180,7 +127,6 @@ namespace DevExpress.Xpf.Ribbon
 	public class RibbonPageGroup : GroupBox
 	{
 		private readonly StackPanel _itemsPanel = new StackPanel { Orientation = Orientation.Horizontal };
-		private readonly Dictionary<BarItem, Button> _buttons = new Dictionary<BarItem, Button>();
 
 		public RibbonPageGroup()
 		{
@@ -213,27 +159,13 @@ namespace DevExpress.Xpf.Ribbon
 
 		private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			if (e.OldItems != null)
+			foreach (BarItem item in e.NewItems)
 			{
-				foreach (BarItem item in e.OldItems)
-				{
-					_itemsPanel.Children.Remove(_buttons[item]);
-					_buttons.Remove(item);
-					RemoveLogicalChild(item);
-				}
-			}
-
-			if (e.NewItems != null)
-			{
-				foreach (BarItem item in e.NewItems)
-				{
-					AddLogicalChild(item);
-					Button button = new Button { Margin = new Thickness(2) };
-					button.SetBinding(ContentControl.ContentProperty, new Binding("Content") { Source = item });
-					button.SetBinding(ButtonBase.CommandProperty, new Binding("Command") { Source = item });
-					_buttons.Add(item, button);
-					_itemsPanel.Children.Add(button);
-				}
+				AddLogicalChild(item);
+				Button button = new Button { Margin = new Thickness(2) };
+				button.SetBinding(ContentControl.ContentProperty, new Binding("Content") { Source = item });
+				button.SetBinding(ButtonBase.CommandProperty, new Binding("Command") { Source = item });
+				_itemsPanel.Children.Add(button);
 			}
 		}
 	}

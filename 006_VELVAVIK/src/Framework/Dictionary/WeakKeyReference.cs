@@ -3,8 +3,8 @@ using System;
 namespace VELVAVIK.Framework.Dictionary
 {
     /// <summary>
-    /// Schwache Referenz auf einen Schlüssel, die den Hashcode des Ziels behält, damit sie auch nach dem
-    /// Einsammeln des Ziels in ihrem Bucket gefunden wird.
+    /// Weak reference to a key that keeps the target's hash code, so it is still found in its bucket
+    /// after the target has been collected.
     /// </summary>
     public class WeakKeyReference<T> : WeakReference where T : class
     {
@@ -23,7 +23,8 @@ namespace VELVAVIK.Framework.Dictionary
     }
 
     /// <summary>
-    /// Vergleicht WeakKeyReferences über ihre Ziele. Eine Referenz mit eingesammeltem Ziel ist nur sich selbst gleich.
+    /// Compares WeakKeyReferences by their targets. A reference whose target was collected equals only
+    /// itself.
     /// </summary>
     public class WeakKeyComparer<T> : System.Collections.Generic.IEqualityComparer<object> where T : class
     {

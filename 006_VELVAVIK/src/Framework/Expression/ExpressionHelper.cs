@@ -10,8 +10,8 @@ namespace VELVAVIK.Framework.Expression
     public static class ExpressionHelper
     {
         /// <summary>
-        /// Liefert den Namen der Eigenschaft aus einem Ausdruck wie () => Name oder x => x.Name. Mit fullPath wird der
-        /// ganze Pfad geliefert, z.B. "Adresse.Zeilen[1]" für x => x.Adresse.Zeilen[1].
+        /// Returns the property name from an expression such as () => Name or x => x.Name. With fullPath
+        /// the whole path is returned, e.g. "Adresse.Zeilen[1]" for x => x.Adresse.Zeilen[1].
         /// </summary>
         public static string ExtractPropertyName(LambdaExpression expression, bool fullPath)
         {

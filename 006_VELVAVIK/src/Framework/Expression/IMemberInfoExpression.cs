@@ -3,7 +3,7 @@ using System;
 namespace VELVAVIK.Framework.Expression
 {
     /// <summary>
-    /// Ein Schritt in einem Member-Pfad (Eigenschaft oder Indexer).
+    /// One step in a member path (property or indexer).
     /// </summary>
     public interface IMemberInfoExpression
     {

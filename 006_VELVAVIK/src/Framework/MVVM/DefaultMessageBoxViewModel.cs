@@ -5,8 +5,8 @@ using System.Linq;
 namespace VELVAVIK.Framework.MVVM
 {
     /// <summary>
-    /// ViewModel der Standard-MessageBox (DefaultMessageBoxView): zeigt Text, Titel und Schaltflächen und merkt
-    /// sich die gedrückte Schaltfläche. Schließt der Benutzer das Fenster, gilt die Abbrechen-Schaltfläche.
+    /// View model of the default message box (DefaultMessageBoxView): shows text, caption and buttons and
+    /// keeps the button pressed. When the user closes the window, the cancel button counts.
     /// </summary>
     public class DefaultMessageBoxViewModel : ViewModelBase, IMessageBoxViewModel
     {
@@ -26,7 +26,7 @@ namespace VELVAVIK.Framework.MVVM
         public IList<DefaultMessageBoxButton> Buttons { get; private set; }
 
         /// <summary>
-        /// Das Fenster lässt sich nur schließen, wenn es eine Abbrechen-Schaltfläche gibt.
+        /// The window can be closed only if there is a cancel button.
         /// </summary>
         public bool Cancelable
         {
@@ -73,7 +73,7 @@ namespace VELVAVIK.Framework.MVVM
     }
 
     /// <summary>
-    /// Eine Schaltfläche der Standard-MessageBox.
+    /// A button of the default message box.
     /// </summary>
     public class DefaultMessageBoxButton
     {

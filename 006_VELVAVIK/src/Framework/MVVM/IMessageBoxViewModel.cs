@@ -3,7 +3,7 @@ using VELVAVIK.Framework.WPF;
 namespace VELVAVIK.Framework.MVVM
 {
     /// <summary>
-    /// ViewModel einer MessageBox. Das Ergebnis bleibt auch nach Dispose lesbar.
+    /// View model of a message box. The result can still be read after Dispose.
     /// </summary>
     public interface IMessageBoxViewModel
     {

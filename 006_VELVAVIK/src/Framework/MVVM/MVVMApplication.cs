@@ -1,7 +1,7 @@
 namespace VELVAVIK.Framework.MVVM
 {
     /// <summary>
-    /// Hält die anwendungsweiten MVVM-Einstellungen; wird durch den MVVMBootstrapper gesetzt.
+    /// Holds the application-wide MVVM settings; set by MVVMBootstrapper.
     /// </summary>
     public static class MVVMApplication
     {

@@ -3,7 +3,8 @@ using System.Windows;
 namespace VELVAVIK.Framework.MVVM
 {
     /// <summary>
-    /// Startet eine MVVM-Anwendung: erst Initialize mit dem ViewDependencyManager, dann Run mit dem Haupt-ViewModel.
+    /// Starts an MVVM application: first Initialize with the ViewDependencyManager, then Run with the main
+    /// view model.
     /// </summary>
     public static class MVVMBootstrapper
     {
@@ -13,7 +14,7 @@ namespace VELVAVIK.Framework.MVVM
         }
 
         /// <summary>
-        /// Erzeugt die zum ViewModel gehörende View, verbindet beide über einen Presenter und zeigt das Fenster an.
+        /// Creates the view model's view, joins both through a presenter and shows the window.
         /// </summary>
         public static Window Run(ViewModelBase viewModel)
         {

@@ -5,7 +5,7 @@ using System.Windows.Threading;
 namespace VELVAVIK.Framework.MVVM
 {
     /// <summary>
-    /// Wird ausgelöst, wenn ein ViewModel ein anderes ViewModel als Fenster, Dialog oder Popup anzeigen will.
+    /// Raised when a view model wants to show another view model as a window, dialog or popup.
     /// </summary>
     public class DialogOrWindowShowingEventArgs : ShowingEventArgs
     {
@@ -23,7 +23,7 @@ namespace VELVAVIK.Framework.MVVM
     public delegate void ClosingEventHandler();
 
     /// <summary>
-    /// Auftrag an den Presenter, eine Aktion im UI-Thread auszuführen.
+    /// Asks the presenter to run an action on the UI thread.
     /// </summary>
     public class InvokeInUIEventArgs : EventArgs
     {
@@ -41,7 +41,7 @@ namespace VELVAVIK.Framework.MVVM
         public IgnoreWindowsMessageHandler IgnoreWindowsMessagesWhileExecuting { get; private set; }
 
         /// <summary>
-        /// Wird vom Presenter bei BeginInvokeInUI gesetzt.
+        /// Set by the presenter on BeginInvokeInUI.
         /// </summary>
         public DispatcherOperation BeginInvokeDispatcherOperation { get; set; }
     }
@@ -69,7 +69,7 @@ namespace VELVAVIK.Framework.MVVM
     }
 
     /// <summary>
-    /// Art, wie eine View während einer Aktion überdeckt wird.
+    /// How a view is covered while an action runs.
     /// </summary>
     public enum DisableOverlayMode
     {
@@ -80,7 +80,7 @@ namespace VELVAVIK.Framework.MVVM
     }
 
     /// <summary>
-    /// Wird beim Schließen einer View durch den Benutzer ausgelöst; Cancel verhindert das Schließen.
+    /// Raised when the user closes a view; Cancel keeps it open.
     /// </summary>
     public class ViewClosingEventArgs : CancelEventArgs
     {

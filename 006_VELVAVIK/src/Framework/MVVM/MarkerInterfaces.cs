@@ -1,21 +1,21 @@
 namespace VELVAVIK.Framework.MVVM
 {
     /// <summary>
-    /// Kontext eines ViewModels; wird je Typ über GetContext/SetContext verwaltet.
+    /// Context of a view model; kept per type through GetContext/SetContext.
     /// </summary>
     public interface IViewModelContext
     {
     }
 
     /// <summary>
-    /// Erweiterung eines ViewModels; wird je Typ über AddViewModelExtension/GetViewModelExtension verwaltet.
+    /// Extension of a view model; kept per type through AddViewModelExtension/GetViewModelExtension.
     /// </summary>
     public interface IViewModelExtension
     {
     }
 
     /// <summary>
-    /// Erweiterung eines Presenters; wird je Typ über AddPresenterExtension/GetPresenterExtension verwaltet.
+    /// Extension of a presenter; kept per type through AddPresenterExtension/GetPresenterExtension.
     /// </summary>
     public interface IPresenterExtension
     {

@@ -9,14 +9,15 @@ using System.Windows.Threading;
 namespace VELVAVIK.Framework.MVVM
 {
     /// <summary>
-    /// Anzeigen der View als Fenster, Dialog, lokaler Dialog oder Popup.
+    /// Shows the view as a window, dialog, local dialog or popup.
     /// </summary>
     public partial class StandalonePresenter
     {
         #region Anzeigen von ViewModels
 
         /// <summary>
-        /// Zeigt die View in der gewünschten Art an. ownerView ist die View des ViewModels, das die Anzeige angefordert hat (oder null).
+        /// Shows the view in the requested style. ownerView is the view of the view model that asked for it
+        /// (or null).
         /// </summary>
         internal void ShowView(DialogOrWindowShowingEventArgs eventArgs, FrameworkElement ownerView)
         {
@@ -52,9 +53,9 @@ namespace VELVAVIK.Framework.MVVM
             var window = this.GetOrCreateWindow();
             var ownerWindow = this.SetOwner(window, eventArgs, ownerView);
 
-            // hinter dem Dialog wird das Besitzer-Fenster abgedunkelt
+            // The owner window is darkened behind the dialog.
             var blackDialogOverlayContainer = ownerWindow != null ? this.GetBlackDialogOverlayContainerByWindow(ownerWindow) : null;
-            // VELVAVIK-Fenster werden zusätzlich im Dialog-Container des Besitzers angemeldet
+            // VELVAVIK windows are also registered in the owner's dialog container.
             var windowDialogContainer = ownerWindow != null && this.GetVELVAVIKWindowType(window.GetType()) != null
                 ? ownerWindow as IPopupOrWindowDialogContainer ?? ownerWindow.FindChildControlElementInVisualTreeHierachySearch<IPopupOrWindowDialogContainer>()
                 : null;
@@ -75,8 +76,8 @@ namespace VELVAVIK.Framework.MVVM
         }
 
         /// <summary>
-        /// Ein lokaler Dialog sperrt nur sein Besitzer-Fenster, nicht die ganze Anwendung. Die gelieferte Task endet,
-        /// wenn der Dialog geschlossen ist. Mit UseDispatcherLoopForLocalDialog kehrt der Aufruf erst danach zurück.
+        /// A local dialog disables only its owner window, not the whole application. The returned task ends
+        /// when the dialog is closed. With UseDispatcherLoopForLocalDialog the call returns only then.
         /// </summary>
         private Task ShowAsLocalDialog(DialogOrWindowShowingEventArgs eventArgs, FrameworkElement ownerView)
         {
@@ -86,7 +87,7 @@ namespace VELVAVIK.Framework.MVVM
             {
                 var window = (Window)this.View;
                 var ownerWindow = this.SetOwner(window, eventArgs, ownerView);
-                IntPtr ownerHwnd = ownerWindow != null ? new WindowInteropHelper(ownerWindow).Handle : (IntPtr)(eventArgs.ParentWindowHwnd ?? IntPtr.Zero);
+                IntPtr ownerHwnd = ownerWindow != null ? new WindowInteropHelper(ownerWindow).Handle : eventArgs.ParentWindowHwnd ?? IntPtr.Zero;
 
                 if (ownerHwnd != IntPtr.Zero)
                     EnableWindow(ownerHwnd, false);
@@ -97,7 +98,7 @@ namespace VELVAVIK.Framework.MVVM
                     window.Closed -= closedHandler;
                     if (ownerHwnd != IntPtr.Zero)
                         EnableWindow(ownerHwnd, true);
-                    // das Besitzer-Fenster wieder nach vorne holen
+                    // Brings the owner window back to the front.
                     ownerWindow?.Activate();
                     closedTaskCompletionSource.TrySetResult(true);
                 };
@@ -119,7 +120,7 @@ namespace VELVAVIK.Framework.MVVM
 
             if (eventArgs.UseDispatcherLoopForLocalDialog && !closedTaskCompletionSource.Task.IsCompleted)
             {
-                // wie bei ShowDialog wird hier gewartet, wobei die Nachrichten weiter verarbeitet werden
+                // Waits as ShowDialog does, while messages are still processed.
                 var frame = new DispatcherFrame();
                 closedTaskCompletionSource.Task.ContinueWith(t => frame.Continue = false, TaskScheduler.FromCurrentSynchronizationContext());
                 Dispatcher.PushFrame(frame);
@@ -157,7 +158,7 @@ namespace VELVAVIK.Framework.MVVM
         }
 
         /// <summary>
-        /// Liefert die View als Fenster. Eine View, die kein Fenster ist, wird in ein Fenster gelegt.
+        /// Returns the view as a window. A view that is not a window is put into one.
         /// </summary>
         private Window GetOrCreateWindow()
         {
@@ -181,7 +182,8 @@ namespace VELVAVIK.Framework.MVVM
         }
 
         /// <summary>
-        /// Setzt das Fenster der ownerView als Besitzer, sonst das Fenster-Handle aus den Argumenten. Liefert das Besitzer-Fenster.
+        /// Sets the ownerView's window as the owner, otherwise the window handle from the args. Returns the
+        /// owner window.
         /// </summary>
         private Window SetOwner(Window window, DialogOrWindowShowingEventArgs eventArgs, FrameworkElement ownerView)
         {

@@ -3,8 +3,8 @@ using System.Runtime.CompilerServices;
 namespace VELVAVIK.Framework.MVVM
 {
     /// <summary>
-    /// Erzeugt zu einem ViewModel den Presenter mit der registrierten View; solange das ViewModel nicht
-    /// disposed ist, wird derselbe Presenter wieder geliefert.
+    /// Creates the presenter with the registered view for a view model; until the view model is disposed,
+    /// the same presenter is returned again.
     /// </summary>
     public class StandalonePresenterFactory
     {

@@ -3,7 +3,7 @@ using System.Windows;
 namespace VELVAVIK.Framework.MVVM
 {
     /// <summary>
-    /// Merkt sich zu jeder View ihren Presenter (als angefügte Eigenschaft der View).
+    /// Keeps each view's presenter as an attached property of the view.
     /// </summary>
     public static class StandalonePresenterStore
     {

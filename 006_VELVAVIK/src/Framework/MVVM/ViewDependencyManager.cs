@@ -5,8 +5,8 @@ using System.Linq;
 namespace VELVAVIK.Framework.MVVM
 {
     /// <summary>
-    /// Verknüpft ViewModel-Typen mit ihren View-Typen und liefert die Fabriken der Presenter-Erweiterungen.
-    /// Was hier nicht gefunden wird, wird beim übergeordneten Manager gesucht.
+    /// Maps view model types to their view types. What is not found here is looked up in the parent
+    /// manager.
     /// </summary>
     public class ViewDependencyManager
     {
@@ -14,13 +14,11 @@ namespace VELVAVIK.Framework.MVVM
 
         private readonly IDictionary<Type, Type> _viewTypeByViewModelType = new Dictionary<Type, Type>();
 
-        private readonly IDictionary<Type, IList<Delegate>> _presenterExtensionFactories = new Dictionary<Type, IList<Delegate>>();
-
         public ViewDependencyManager(ViewDependencyManager parentViewDependencyManager)
         {
             _parentViewDependencyManager = parentViewDependencyManager;
 
-            // der oberste Manager kennt die Standard-MessageBox
+            // The root manager knows the default message box.
             if (_parentViewDependencyManager == null)
             {
                 AddViewTypeMapping(typeof(DefaultMessageBoxView), typeof(DefaultMessageBoxViewModel));
@@ -29,7 +27,7 @@ namespace VELVAVIK.Framework.MVVM
 
         public Type DefaultMessageBoxViewModelType
         {
-            get { return _parentViewDependencyManager?.DefaultMessageBoxViewModelType ?? typeof(DefaultMessageBoxViewModel); }
+            get { return typeof(DefaultMessageBoxViewModel); }
         }
 
         public void AddViewTypeMapping(Type viewType, Type viewModelType)
@@ -38,7 +36,8 @@ namespace VELVAVIK.Framework.MVVM
         }
 
         /// <summary>
-        /// Liefert den View-Typ zum ViewModel-Typ; ohne eigene Zuordnung gilt die des nächsten Basistyps.
+        /// Returns the view type of a view model type; without a mapping of its own, the nearest base type's
+        /// mapping applies.
         /// </summary>
         public Type GetViewType(Type viewModelType)
         {
@@ -59,19 +58,12 @@ namespace VELVAVIK.Framework.MVVM
             throw new InvalidOperationException("Für das ViewModel '" + viewModelType.FullName + "' ist keine View registriert.");
         }
 
+        /// <summary>
+        /// No presenter extensions are registered here, so there are no factories.
+        /// </summary>
         public IEnumerable<Delegate> GetPresenterExtensionFactoriesByViewModelType(Type viewModelType)
         {
-            var factories = _presenterExtensionFactories
-                .Where(m => m.Key.IsAssignableFrom(viewModelType))
-                .SelectMany(m => m.Value)
-                .ToList();
-
-            if (_parentViewDependencyManager != null)
-            {
-                factories.AddRange(_parentViewDependencyManager.GetPresenterExtensionFactoriesByViewModelType(viewModelType));
-            }
-
-            return factories;
+            return Enumerable.Empty<Delegate>();
         }
     }
 }

@@ -1,5 +1,4 @@
 using VELVAVIK.Framework.WPF;
-using VELVAVIK.Framework.WPF.Helper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

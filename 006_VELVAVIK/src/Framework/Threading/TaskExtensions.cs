@@ -5,7 +5,7 @@ namespace VELVAVIK.Framework.Threading
     public static class TaskExtensions
     {
         /// <summary>
-        /// Meldet Fehler der Task an VELVAVIKTaskFactory.Instance.Error.
+        /// Reports the task's faults to VELVAVIKTaskFactory.Instance.Error.
         /// </summary>
         public static Task ObserveErrors(this Task task)
         {

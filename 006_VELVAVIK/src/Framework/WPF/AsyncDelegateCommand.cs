@@ -10,8 +10,8 @@ using VELVAVIK.Framework.WPF.Command;
 namespace VELVAVIK.Framework.WPF
 {
     /// <summary>
-    /// Befehl, der eine asynchrone Aktion ausführt. IsRunning ist während der Ausführung gesetzt; die
-    /// Ereignisse werden über den Ausgabe-Dispatcher gemeldet, sofern einer angegeben ist.
+    /// Command that runs an async action. IsRunning is set while it runs; the events are raised through
+    /// the output dispatcher when one is given.
     /// </summary>
     public class AsyncDelegateCommand<T> : UICommand, IAsyncDelegateCommand<T>
     {
@@ -51,7 +51,7 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// Die Task der letzten Ausführung.
+        /// The task of the last run.
         /// </summary>
         public Task CompleteTask
         {
@@ -83,7 +83,7 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// ICommand.Execute startet die Ausführung, ohne auf ihr Ende zu warten.
+        /// ICommand.Execute starts the run without waiting for its end.
         /// </summary>
         public override void Execute(object parameter)
         {
@@ -118,7 +118,7 @@ namespace VELVAVIK.Framework.WPF
     }
 
     /// <summary>
-    /// Asynchroner Befehl ohne Parameter.
+    /// Async command without a parameter.
     /// </summary>
     public class AsyncDelegateCommand : AsyncDelegateCommand<object>, IAsyncDelegateCommand
     {

@@ -7,8 +7,8 @@ using VELVAVIK.Framework.WPF.Command;
 namespace VELVAVIK.Framework.WPF
 {
     /// <summary>
-    /// Befehl, der eine Aktion ausführt; CanExecute fragt die optionale Bedingung. Mit ObservesProperty wird
-    /// CanExecuteChanged bei Änderung der beobachteten Eigenschaften ausgelöst.
+    /// Command that runs an action; CanExecute asks the optional condition. With ObservesProperty,
+    /// CanExecuteChanged is raised when an observed property changes.
     /// </summary>
     public class DelegateCommand<T> : UICommand, IDelegateCommand<T>
     {
@@ -70,7 +70,7 @@ namespace VELVAVIK.Framework.WPF
     }
 
     /// <summary>
-    /// Befehl ohne Parameter.
+    /// Command without a parameter.
     /// </summary>
     public class DelegateCommand : DelegateCommand<object>, IDelegateCommand
     {

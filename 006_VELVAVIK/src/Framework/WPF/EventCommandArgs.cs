@@ -1,7 +1,8 @@
 namespace VELVAVIK.Framework.WPF
 {
     /// <summary>
-    /// Argument eines DelegateCommand, das ExecuteCommandAction aus den Ereignis-Argumenten und dem CommandParameter packt.
+    /// DelegateCommand argument that ExecuteCommandAction packs from the event args and the
+    /// CommandParameter.
     /// </summary>
     public class EventCommandArgs<TEventArgs>
     {

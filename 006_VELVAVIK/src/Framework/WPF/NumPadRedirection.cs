@@ -4,7 +4,7 @@ using System.Windows.Input;
 namespace VELVAVIK.Framework.WPF
 {
     /// <summary>
-    /// Argumente des PreviewTabDown-Ereignisses; enthält den auslösenden Tastendruck.
+    /// Args of the PreviewTabDown event; holds the key press that raised it.
     /// </summary>
     public class NumPadRoutedEventArgs : RoutedEventArgs
     {
@@ -18,7 +18,7 @@ namespace VELVAVIK.Framework.WPF
     }
 
     /// <summary>
-    /// Meldet Tab, Umschalt+Tab sowie Enter und + des Ziffernblocks als ein gemeinsames Tunnel-Ereignis PreviewTabDown.
+    /// Reports Tab, Shift+Tab and the number pad's Enter and + as one tunneling event, PreviewTabDown.
     /// </summary>
     public static class NumPadRedirection
     {

@@ -7,7 +7,7 @@ using VELVAVIK.Framework.Expression;
 namespace VELVAVIK.Framework.WPF
 {
     /// <summary>
-    /// Basisklasse für Objekte, die Änderungen ihrer Eigenschaften melden.
+    /// Base class for objects that report changes of their properties.
     /// </summary>
     public abstract class ObservableObject : INotifyPropertyChanged
     {

@@ -7,8 +7,9 @@ using System.Windows.Media;
 namespace VELVAVIK.Framework.WPF
 {
     /// <summary>
-    /// Adorner, der ein AdornerContentControl mit Template als einziges visuelles Kind über dem geschmückten Element zeigt.
-    /// Mit autoAlignAroundAdornedElement wird es auf die Größe des Elements gelegt, sonst in seiner eigenen Größe oben links.
+    /// Adorner that shows a templated AdornerContentControl as its only visual child over the adorned
+    /// element. With autoAlignAroundAdornedElement it takes the element's size, otherwise its own size at
+    /// the top left.
     /// </summary>
     public class TemplatedAdorner : Adorner
     {
@@ -26,7 +27,7 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// Löst das AdornerContentControl vom Adorner.
+        /// Detaches the AdornerContentControl from the adorner.
         /// </summary>
         public void ClearChild()
         {

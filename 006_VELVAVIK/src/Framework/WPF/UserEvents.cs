@@ -29,17 +29,17 @@ namespace VELVAVIK.Framework.WPF
     }
 
     /// <summary>
-    /// Merkt sich, dass eine Änderung an einem Element vom Benutzer ausgeht (z.B. ein Klick). Die Markierung gilt,
-    /// bis der Dispatcher die laufende Benutzeraktion abgearbeitet hat (ContextIdle).
+    /// Marks that a change of an element comes from the user (e.g. a click). The mark holds until the
+    /// dispatcher has processed the current user action (ContextIdle).
     /// </summary>
     public static class UserEvents
     {
         private static readonly DependencyProperty HasUserChangedProperty =
             DependencyProperty.RegisterAttached("HasUserChanged", typeof(bool), typeof(UserEvents), new PropertyMetadata(false));
 
-        /// <param name="element">Element, dessen nächste Änderung als Benutzeränderung gilt.</param>
-        /// <param name="userEventArgs">Das Benutzerereignis; ein bereits behandeltes Ereignis markiert nichts.</param>
-        /// <param name="hasUserChanged">True markiert, false nimmt die Markierung zurück.</param>
+        /// <param name="element">Element whose next change counts as a user change.</param>
+        /// <param name="userEventArgs">The user event; an event already handled marks nothing.</param>
+        /// <param name="hasUserChanged">True sets the mark, false takes it back.</param>
         public static void MarkUserChanged(DependencyObject element, RoutedEventArgs userEventArgs, bool hasUserChanged)
         {
             if (hasUserChanged && userEventArgs != null && userEventArgs.Handled)

@@ -7,7 +7,7 @@ using System.Windows.Media.Imaging;
 namespace VELVAVIK.Framework.WPF
 {
     /// <summary>
-    /// Symbol einer MessageBox (Windows-Systemsymbol).
+    /// Icon of a message box (a Windows system icon).
     /// </summary>
     public class VELVAVIKSystemIcon
     {

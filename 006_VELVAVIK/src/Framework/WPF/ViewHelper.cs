@@ -11,12 +11,12 @@ using System.Windows.Media.Media3D;
 namespace VELVAVIK.Framework.WPF
 {
     /// <summary>
-    /// Hilfsmethoden für den visuellen und logischen Baum.
+    /// Helpers for the visual and logical tree.
     /// </summary>
     public static class ViewHelper
     {
         /// <summary>
-        /// Liefert das Elternelement im visuellen Baum (bzw. im logischen Baum, wo es keines gibt).
+        /// Returns the parent in the visual tree, or in the logical tree where there is none.
         /// </summary>
         private static DependencyObject GetParent(DependencyObject element)
         {
@@ -35,7 +35,7 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// Liefert den nächsten Vorfahren vom Typ T (T darf ein Interface sein), ohne das Element selbst.
+        /// Returns the nearest ancestor of type T (T may be an interface), not the element itself.
         /// </summary>
         public static T GetParentElement<T>(this DependencyObject element) where T : class
         {
@@ -48,7 +48,7 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// Liefert den äußersten Vorfahren vom Typ T, das Element selbst eingeschlossen.
+        /// Returns the outermost ancestor of type T, the element itself included.
         /// </summary>
         public static T GetTopLevelParent<T>(this DependencyObject element) where T : class
         {
@@ -62,7 +62,7 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// Liefert das erste Element in der Tab-Reihenfolge innerhalb des Elements.
+        /// Returns the first element in tab order within the element.
         /// </summary>
         public static DependencyObject GetFirstTabControl(this FrameworkElement element)
         {
@@ -86,7 +86,8 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// Prüft, ob ancestor ein Vorfahre des Elements ist. Mit includeSelf zählt auch das Element selbst.
+        /// Tells whether ancestor is an ancestor of the element. With includeSelf the element itself counts
+        /// too.
         /// </summary>
         public static bool IsAncestor(this DependencyObject element, DependencyObject ancestor, bool includeSelf = true)
         {
@@ -105,7 +106,7 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// Sucht in Breitensuche im visuellen Baum das erste Kind vom Typ T, das die Bedingung erfüllt.
+        /// Searches the visual tree breadth-first for the first child of type T that meets the condition.
         /// </summary>
         public static T FindChildControlElementInVisualTreeHierachySearch<T>(this DependencyObject element, Func<T, bool> condition = null) where T : class
         {
@@ -127,7 +128,7 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// Liefert alle Elemente vom Typ T im visuellen Baum unterhalb des Elements.
+        /// Returns all elements of type T in the visual tree below the element.
         /// </summary>
         public static IEnumerable<T> GetControlsInVisualTree<T>(this DependencyObject element) where T : DependencyObject
         {
@@ -143,7 +144,7 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// Liefert das Element und die Kette seiner TemplatedParents.
+        /// Returns the element and the chain of its TemplatedParents.
         /// </summary>
         public static IEnumerable<DependencyObject> GetTemplatedParentControls(DependencyObject element)
         {
@@ -154,7 +155,7 @@ namespace VELVAVIK.Framework.WPF
         }
 
         /// <summary>
-        /// Liefert die Binding-Ausdrücke aller lokal gesetzten Eigenschaften des Elements.
+        /// Returns the binding expressions of all locally set properties of the element.
         /// </summary>
         public static IEnumerable<BindingExpressionBase> GetBindingExpressions(DependencyObject element)
         {

@@ -7,7 +7,7 @@ using System.Windows.Input;
 namespace VELVAVIK.Framework.WPF.Behaviors
 {
     /// <summary>
-    /// Markiert den gesamten Text einer TextBox, die während ForceSelectAll den Tastaturfokus bekommt.
+    /// Selects the whole text of a TextBox that gets the keyboard focus during ForceSelectAll.
     /// </summary>
     public static class TextBoxSelectAllBehavior
     {
@@ -20,7 +20,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
         }
 
         /// <summary>
-        /// Führt die Aktion aus; eine TextBox, die dabei fokussiert wird, markiert ihren ganzen Text.
+        /// Runs the action; a TextBox focused meanwhile selects its whole text.
         /// </summary>
         public static void ForceSelectAll(Action action)
         {

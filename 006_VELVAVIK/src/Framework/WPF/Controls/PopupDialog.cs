@@ -4,8 +4,8 @@ using System.Windows.Controls;
 namespace VELVAVIK.Framework.WPF.Controls
 {
     /// <summary>
-    /// Rahmen einer View, die als Popup in einem IPopupOrWindowDialogContainer angezeigt wird. Close meldet dem
-    /// Container über Closed, dass das Popup entfernt werden soll.
+    /// Frame of a view shown as a popup in an IPopupOrWindowDialogContainer. Close tells the container
+    /// through Closed that the popup is to be removed.
     /// </summary>
     public class PopupDialog : ContentControl
     {

@@ -1,7 +1,7 @@
 namespace VELVAVIK.Framework.WPF.Controls
 {
     /// <summary>
-    /// Ergebnis eines Speichervorgangs, das die Statusleiste anzeigt.
+    /// Result of a save, shown by the status bar.
     /// </summary>
     public enum SavingResult
     {

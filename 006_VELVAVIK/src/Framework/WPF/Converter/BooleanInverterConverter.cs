@@ -5,7 +5,7 @@ using System.Windows.Data;
 namespace VELVAVIK.Framework.WPF.Converter
 {
     /// <summary>
-    /// Kehrt einen booleschen Wert um (in beide Richtungen).
+    /// Inverts a boolean value, in both directions.
     /// </summary>
     public class BooleanInverterConverter : IValueConverter
     {

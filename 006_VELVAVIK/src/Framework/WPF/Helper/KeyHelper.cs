@@ -22,7 +22,7 @@ namespace VELVAVIK.Framework.WPF.Helper
         private static extern uint MapVirtualKey(uint uCode, MapType uMapType);
 
         /// <summary>
-        /// Liefert das Zeichen, das die Taste mit dem aktuellen Tastaturlayout und Tastaturzustand erzeugt, sonst null.
+        /// Returns the character the key produces with the current keyboard layout and state, else null.
         /// </summary>
         public static char? GetCharFromKey(Key key)
         {

@@ -5,7 +5,8 @@ using System.Windows.Data;
 namespace VELVAVIK.Framework.WPF.Helper
 {
     /// <summary>
-    /// Beobachtet eine Eigenschaft (Pfad) eines Objekts über eine Bindung und meldet jede Änderung mit ValueChanged.
+    /// Watches a property (path) of an object through a binding and reports each change with
+    /// ValueChanged.
     /// </summary>
     public sealed class PropertyChangeNotifier : DependencyObject
     {

@@ -8,8 +8,8 @@ namespace VELVAVIK.Framework.WPF.Helper
     public static class UILanguageInitHelper
     {
         /// <summary>
-        /// Stellt Kultur und UI-Kultur des Threads und aller neuen Threads auf Deutsch (de-DE) und lässt WPF-Elemente
-        /// (Bindungen, Formatierung) diese Sprache verwenden.
+        /// Sets the culture and UI culture of this thread and of all new threads to German (de-DE) and makes
+        /// WPF elements (bindings, formatting) use that language.
         /// </summary>
         public static void InitGermanCulture()
         {

@@ -1,14 +1,14 @@
 namespace VELVAVIK.Core.WPF.SharedUI.Controls
 {
     /// <summary>
-    /// Wie in einer Spalte der Vorschau gesucht wird.
+    /// How a preview column is searched.
     /// </summary>
     public enum ColumnSearchMode
     {
     }
 
     /// <summary>
-    /// Datentyp einer Spalte der Vorschau.
+    /// Data type of a preview column.
     /// </summary>
     public enum ColumnType
     {
