@@ -28,7 +28,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
 
         public T GetBundle()
         {
-            // Detection, tree building and planning run only on the first call for a given T.
+            // Detection, tree building and planning run only until a call for a given T succeeds.
             if (_bundle != null)
             {
                 return _bundle;
@@ -68,18 +68,21 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
 
             // T needs a public constructor taking these six arguments in this order. Otherwise
             // this fails at run time rather than at compile time. relatedBundleInfo may be null.
-            _bundle = (T)System.Activator.CreateInstance(typeof(T), _bootAppDataParser.Id, _bootAppDataParser.DisplayName,
+            var bundle = (T)System.Activator.CreateInstance(typeof(T), _bootAppDataParser.Id, _bootAppDataParser.DisplayName,
                 bundlageVersionPmc, _bootAppDataParser.UpgradeCode, pmcPackages, relatedBundleInfo);
-            SetInstallAction(_context, _bundle);
+            SetInstallAction(_context, bundle);
            
             // Defaults are set before OnPlanBundle, so an override sees them and can change them
             // before the planner reads them.
-            new RequestStatesDefaultsService(_bundle).SetDefaultStates();
-            OnPlanBundle(_bundle);
+            new RequestStatesDefaultsService(bundle).SetDefaultStates();
+            OnPlanBundle(bundle);
             var planner = new BurnPlanner(_context, _logger);
-            planner.Plan(_bundle);
-            OnBundleCreated(_bundle);
+            planner.Plan(bundle);
+            OnBundleCreated(bundle);
 
+            // Kept only once built and planned, so a failed call does not leave an unplanned bundle
+            // for later calls.
+            _bundle = bundle;
             return _bundle;
         }
 
@@ -176,8 +179,9 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
                 if (!string.IsNullOrEmpty(feature.Parent))
                 {
                     // Throws if the parent feature is absent. A feature may therefore name only a
-                    // parent that appears in the same list.
-                    var parentFeature = featureTemplates.First(f => f.Feature == feature.Parent);
+                    // parent of its own package that appears in the same list; feature ids are
+                    // unique only within their package.
+                    var parentFeature = featureTemplates.First(f => f.Package == feature.Package && f.Feature == feature.Parent);
                     parentFeature.Features.Add(feature);
                 }
             }

@@ -83,9 +83,9 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
             //  Note that logging information may also be written to additional log files created by Windows Installer and by each package in the bundle. 
             //  Windows Installer typically appends "_<counter>" to the filename (as in "C:\LogFile_001.txt"), but may change its naming behavior in the future.
             var logFilesDir = Path.GetDirectoryName(LogFile);
-            // The wildcard matches the main log and numbered siblings such as "Setup_001.log", but
-            // only files ending in ".log".
-            var searchFilter = Path.GetFileNameWithoutExtension(LogFile) + "*.log";
+            // The wildcard matches the main log and numbered siblings such as "Setup_001.log", with
+            // the extension of the main log.
+            var searchFilter = Path.GetFileNameWithoutExtension(LogFile) + "*" + Path.GetExtension(LogFile);
             files.AddRange(Directory.EnumerateFiles(logFilesDir, searchFilter, SearchOption.TopDirectoryOnly));
 
             //add also the given files

@@ -109,10 +109,11 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
             // while nothing is listening.
             AddEventHandlers();
 
-            _context.BA.Engine.Apply(_windowHandle);
-
-            // Until this line Cancel returns true without recording a request.
+            // Until this line Cancel returns true without recording a request. Set before Apply,
+            // so an apply that completes on the engine thread first is not marked busy afterwards.
             IsBusy = true;
+
+            _context.BA.Engine.Apply(_windowHandle);
         }
 
         /// <summary>

@@ -17,8 +17,8 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
 
 		public static bool IsCurrentLogFileType(string path)
 		{
-			// First() throws on an empty file.
-			string firstLine = ReadForwards(path, DEFAULT_ENCODING).First();
+			// An empty file has no first line and is read as an empty one.
+			string firstLine = ReadForwards(path, DEFAULT_ENCODING).FirstOrDefault() ?? string.Empty;
 
 			// Matches a first line such as "[2020-01-31T12:00:00]i001: Burn v".
 			return Regex.IsMatch(firstLine, @"\[\d{4}-\d{2}-\d{2}T\d{2}:\d{2}:\d{2}\]i001: Burn v");

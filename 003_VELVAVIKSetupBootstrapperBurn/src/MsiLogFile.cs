@@ -28,7 +28,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
 
 		public override string GetLastError()
 		{
-			IEnumerator<string> lineEnumerator = ReadBackwards().GetEnumerator();
+			using IEnumerator<string> lineEnumerator = ReadBackwards().GetEnumerator();
 			while (lineEnumerator.MoveNext())
 			{
 				string currentLine = lineEnumerator.Current;

@@ -58,6 +58,10 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
 							if (message != null)
 								// Fire new message received for protocol
 								OnMessageReceived(type, message);
+
+							// Client hat die Verbindung getrennt - Pipe für den nächsten Client freigeben
+							if (!Pipe.IsConnected)
+								Pipe.Disconnect();
 						}
 						catch (Exception ex)
 						{

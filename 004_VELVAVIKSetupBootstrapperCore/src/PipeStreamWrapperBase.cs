@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
+using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
@@ -28,7 +31,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
 
 			PipeName = pipeName;
 			_textMessageEncoding = Encoding.UTF8;
-			_serializer = new BinaryFormatter();
+			_serializer = new BinaryFormatter { Binder = new MessageTypeBinder() };
 		}
 
 
@@ -140,6 +143,46 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
 					default:
 						return null;
 				}
+			}
+		}
+
+		#endregion
+
+		#region Serialization
+
+		/// <summary>
+		/// Lässt beim Lesen von Objekt-Nachrichten nur die Typen zu, die über die Pipe gesendet werden:
+		/// Typen dieser Bibliothek, Exceptions, einfache Werte sowie Arrays und Listen davon.
+		/// </summary>
+		private sealed class MessageTypeBinder : SerializationBinder
+		{
+			private static readonly Type[] SIMPLE_TYPES = { typeof(string), typeof(decimal), typeof(DateTime), typeof(TimeSpan), typeof(Guid) };
+			// Typ von Exception.Data
+			private static readonly Type EXCEPTION_DATA_TYPE = typeof(Exception).Assembly.GetType("System.Collections.ListDictionaryInternal");
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType($"{typeName}, {assemblyName}", throwOnError: true);
+				if (!IsAllowed(type))
+					throw new SerializationException($"Der Typ '{typeName}' ist in einer Pipe-Nachricht nicht erlaubt.");
+
+				return type;
+			}
+
+			private static bool IsAllowed(Type type)
+			{
+				if (type.IsArray)
+					return IsAllowed(type.GetElementType());
+
+				if (type.IsGenericType)
+					return type.GetGenericTypeDefinition() == typeof(List<>) && type.GetGenericArguments().All(IsAllowed);
+
+				return type.IsPrimitive
+					|| type.IsEnum
+					|| SIMPLE_TYPES.Contains(type)
+					|| typeof(Exception).IsAssignableFrom(type)
+					|| (type.DeclaringType ?? type) == EXCEPTION_DATA_TYPE
+					|| type.Assembly == typeof(MessageTypeBinder).Assembly;
 			}
 		}
 

@@ -33,22 +33,29 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
                 return false;
             }
 
-            string printerSpoolerName = printerKey.GetValue("Printer Driver").ToString(); // Auslesen des Namens des Anzeigespoolertreibers des Druckers aus der Registry.
+            string printerSpoolerName;
+            using (printerKey)
+            {
+                printerSpoolerName = printerKey.GetValue("Printer Driver")?.ToString(); // Auslesen des Namens des Anzeigespoolertreibers des Druckers aus der Registry.
+            }
             if (string.IsNullOrWhiteSpace(printerSpoolerName))
             {
                 throw new PrinterDriverNotFoundException(printerName);
             }
 
             string driverFilename = "";
-            ManagementObjectSearcher printerDriversSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_PrinterDriver")); // Zugriff auf die Windows Management Instrumentation.
-            foreach (ManagementObject driver in printerDriversSearcher.Get()) // Schleife über alle Drucker-Treiber.
+            using (ManagementObjectSearcher printerDriversSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_PrinterDriver"))) // Zugriff auf die Windows Management Instrumentation.
+            using (ManagementObjectCollection printerDrivers = printerDriversSearcher.Get())
             {
-                // The first driver whose name starts with the spooler driver name wins, so a
-                // longer driver name sharing that prefix can match first.
-                if (driver["Name"] != null && driver["Name"].ToString().StartsWith(printerSpoolerName) && driver["DriverPath"] != null) // Prüfen, ob es der gesuchte Druckertreiber ist.
+                foreach (ManagementObject driver in printerDrivers) // Schleife über alle Drucker-Treiber.
                 {
-                    driverFilename = driver["DriverPath"].ToString(); // Pfad im Spoolerordner des gefundenen Druckertreibers.
-                    break;
+                    // The WMI driver name has the form "Name,Version,Environment", so the spooler
+                    // driver name must be followed by the comma.
+                    if (driver["Name"] != null && driver["Name"].ToString().StartsWith(printerSpoolerName + ",") && driver["DriverPath"] != null) // Prüfen, ob es der gesuchte Druckertreiber ist.
+                    {
+                        driverFilename = driver["DriverPath"].ToString(); // Pfad im Spoolerordner des gefundenen Druckertreibers.
+                        break;
+                    }
                 }
             }
 

@@ -88,7 +88,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
 			if (!File.Exists(FilePath))
 			{
 				string directory = Path.GetDirectoryName(FilePath);
-				if (!Directory.Exists(directory))
+				if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
 				{
 					Directory.CreateDirectory(directory);
 				}

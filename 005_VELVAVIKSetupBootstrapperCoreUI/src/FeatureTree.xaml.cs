@@ -96,14 +96,28 @@ namespace VELVAVIK.Setup.Bootstrapper.Core.UI
         {
             base.OnPropertyChanged(e);
 
+            // Handlers on the items of a replaced source are detached, so they no longer call into
+            // this tree.
+            if (e.Property == FeatureTree.ItemsSourceProperty && e.OldValue != null)
+            {
+                foreach (var item in (ObservableCollection<InstallableItemVO>)e.OldValue)
+                {
+                    item.PropertyChanged -= this.HandleRequestedStateChanged;
+
+                    var features = item is MsiPackageVO ? ((MsiPackageVO)item).GetAllFeatures() : (item as FeatureVO)?.GetAllFeatures();
+                    foreach (var feature in features ?? new FeatureVO[0])
+                    {
+                        feature.PropertyChanged -= this.HandleRequestedStateChanged;
+                    }
+                }
+            }
+
             // Handlers are attached only to the items present when the source is set; items added
             // later are not watched.
             if (e.Property == FeatureTree.ItemsSourceProperty && e.NewValue != null)
             {
                 foreach (var item in (ObservableCollection<InstallableItemVO>)e.NewValue)
                 {
-                    // Handlers are never detached, so items from an earlier source still call into
-                    // this tree.
                     item.PropertyChanged += this.HandleRequestedStateChanged;
                     item.RefreshActionText();
 

@@ -62,9 +62,16 @@ namespace VELVAVIK.Setup.Bootstrapper.Core.UI
         {
             foreach (var log in GetLogs())
             {
-                // Each log path is opened with its associated program; a path with no association
-                // throws, and nothing here catches it.
-                Process.Start(log);
+                // Each log path is opened with its associated program; a missing path or one with no
+                // association throws, which is logged so the remaining logs are still opened.
+                try
+                {
+                    Process.Start(log);
+                }
+                catch (Exception ex)
+                {
+                    _logger?.WriteEntry(LogEntryType.Error, ex);
+                }
             }
         }
 

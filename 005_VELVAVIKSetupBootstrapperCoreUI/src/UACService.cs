@@ -27,13 +27,21 @@ namespace VELVAVIK.Setup.Bootstrapper.Core.UI
                 SHGSI.SHGSI_ICON | SHGSI.SHGSI_SMALLICON,
                 ref shinfo);
 
-            // Only the image is copied into the Bitmap; the icon handle in hIcon is left as it is.
+            // Only the image is copied into the Bitmap, so the icon handle in hIcon is destroyed
+            // right after.
             var bitmap = Bitmap.FromHicon(shinfo.hIcon);
-            // Black pixels are made transparent, so any truly black part of the shield disappears
-            // as well.
-            bitmap.MakeTransparent(Color.Black);
-            return bitmap.ToBitmapSource();
+            DestroyIcon(shinfo.hIcon);
+            using (bitmap)
+            {
+                // Black pixels are made transparent, so any truly black part of the shield
+                // disappears as well.
+                bitmap.MakeTransparent(Color.Black);
+                return bitmap.ToBitmapSource();
+            }
         }
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
 
         [DllImport("Shell32.dll")]
         private static extern int SHGetStockIconInfo(SHSTOCKICONID siid, SHGSI uFlags, ref SHSTOCKICONINFO psii);

@@ -38,11 +38,21 @@ namespace VELVAVIK.Server.Configurator.Tests
                 _configurator.GetSetupManualUri().AbsoluteUri);
         }
 
-        private static SqlServerInstance CreateInstance(CultureInfo language)
+        /// <summary>
+        /// A database found by search but no matching service leaves the installation directory
+        /// empty, so there is no updater to start and nothing is run.
+        /// </summary>
+        [Fact]
+        public async Task UpdateDatabaseAsync_WithoutInstallationDirectory_StartsNothing()
         {
-            return new SqlServerInstance("SQLEXPRESS", SqlServerEdition.Express, FilestreamAccessLevel.Disabled, false, false,
+            await _configurator.UpdateDatabaseAsync(CreateInstance(CultureInfo.GetCultureInfo("en-US"), "VELVAVIK"));
+        }
+
+        private static SqlServerInstance CreateInstance(CultureInfo language, string database = "")
+        {
+            return new SqlServerInstance("SQLEXPRESS", SqlServerEdition.Express, FilestreamAccessLevel.Disabled, database.Length > 0, false,
                 false, false, false, false, false, false, true, language,
-                new VELVAVIKInstallationInfo(new DbSettings(@"HOST\SQLEXPRESS", string.Empty), string.Empty, false),
+                new VELVAVIKInstallationInfo(new DbSettings(@"HOST\SQLEXPRESS", database), string.Empty, false),
                 @"HOST\SQLEXPRESS", "MSSQL$SQLEXPRESS", "15.0.2000.5");
         }
     }

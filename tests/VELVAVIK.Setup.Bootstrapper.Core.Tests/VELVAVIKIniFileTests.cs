@@ -58,6 +58,26 @@ namespace VELVAVIK.Setup.Bootstrapper.Core.Tests
         }
 
         [Fact]
+        public void NewFile_SaveWithBareFileNameWritesToCurrentDirectory()
+        {
+            Directory.CreateDirectory(_dir);
+            string oldDirectory = Environment.CurrentDirectory;
+            try
+            {
+                Environment.CurrentDirectory = _dir;
+
+                var ini = new ServerIni("bare.ini", exists: false) { Name = "delta" };
+                ini.Save();
+            }
+            finally
+            {
+                Environment.CurrentDirectory = oldDirectory;
+            }
+
+            Assert.Equal("delta", new ServerIni(Path.Combine(_dir, "bare.ini")).Name);
+        }
+
+        [Fact]
         public void MissingRequiredKey_IsRejectedOnLoad()
         {
             Directory.CreateDirectory(_dir);

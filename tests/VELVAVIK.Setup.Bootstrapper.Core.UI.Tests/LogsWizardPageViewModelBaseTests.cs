@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Reflection;
 using VELVAVIK.Framework.Result;
 using Xunit;
@@ -23,18 +24,26 @@ namespace VELVAVIK.Setup.Bootstrapper.Core.UI.Tests
         private class LogsPage : LogsWizardPageViewModelBase
         {
             private readonly int? _userNumber;
+            private readonly string[] _logs;
 
-            public LogsPage(int? userNumber)
+            public LogsPage(int? userNumber, params string[] logs)
                 : base(new Logger())
             {
                 _userNumber = userNumber;
+                _logs = logs;
             }
+
+            public List<string> RequestedLogs { get; } = new List<string>();
 
             public override ObservableCollection<SetupResultMessage> ResultMessages { get; protected set; }
 
             protected override IEnumerable<string> GetLogs()
             {
-                return new string[0];
+                foreach (var log in _logs)
+                {
+                    RequestedLogs.Add(log);
+                    yield return log;
+                }
             }
 
             protected override int? GetUserNumber()
@@ -73,6 +82,19 @@ namespace VELVAVIK.Setup.Bootstrapper.Core.UI.Tests
             Assert.Contains("Error: Datei fehlt" + Environment.NewLine.Replace("\n", "<br />") + "Warning: Zeile 1<br />Zeile 2", html);
             Assert.DoesNotContain("{userNumberText}", html);
             Assert.DoesNotContain("{errorMessage}", html);
+        }
+
+        [Fact]
+        public void ShowSetupLogsCommand_LogThatCannotBeOpened_DoesNotStopTheOthers()
+        {
+            var missingLog = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".log");
+            var otherLog = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".log");
+            var page = new LogsPage(null, missingLog, otherLog);
+
+            var exception = Record.Exception(() => page.ShowSetupLogsCommand.Execute(null));
+
+            Assert.Null(exception);
+            Assert.Equal(new[] { missingLog, otherLog }, page.RequestedLogs);
         }
     }
 }

@@ -63,5 +63,21 @@ namespace VELVAVIK.Setup.Sql.WPF.Tests
             // The e-mail with the logs carries the shown error.
             Assert.Equal(wizard.ErrorPageViewModel.ErrorText, Assert.Single(wizard.ErrorPageViewModel.ResultMessages).Message);
         }
+
+        private class LoadsAgain { }
+
+        [Fact]
+        public void Install_WhenTheProgressViewLoadsAgain_DoesNotInstallAgain()
+        {
+            _engine.FailingPackages.Add("SQL2022_64");
+            var wizard = InstallSql2022<LoadsAgain>();
+            Assert.Same(wizard.ErrorPageViewModel, wizard.SelectedPage);
+            _engine.FailingPackages.Clear();
+
+            wizard.ProgressPageViewModel.ViewLoadedCommand.Execute(false);
+
+            Assert.False(SpinWait.SpinUntil(() => wizard.SelectedPage != wizard.ErrorPageViewModel, TimeSpan.FromSeconds(3)));
+            Assert.Equal(new[] { "NetFx48Web" }, _engine.InstalledPackages);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using VELVAVIK.Framework.IL;
 using VELVAVIK.Framework.List;
@@ -52,6 +53,7 @@ namespace VELVAVIK.Tests
         public void CollectedItems_DropOut()
         {
             var kept = new object();
+            var other = new object();
             var set = new WeakHashSet<object> { kept };
             AddTemporaryItem(set);
 
@@ -59,6 +61,10 @@ namespace VELVAVIK.Tests
             GC.WaitForPendingFinalizers();
             GC.Collect();
 
+            Assert.True(set.SetEquals(new[] { kept }));
+            Assert.True(set.IsSubsetOf(new[] { kept }));
+            Assert.True(set.IsProperSubsetOf(new[] { kept, other }));
+            Assert.False(set.IsProperSupersetOf(new[] { kept }));
             Assert.Equal(new[] { kept }, set);
             GC.KeepAlive(kept);
         }
@@ -71,11 +77,18 @@ namespace VELVAVIK.Tests
             private int _count = 3;
             private DateTime _date;
             private Sample() { Name = "leer"; }
+            private Sample(int count) { _count = count; }
             public Sample(string name) { Name = name; }
             public string Name { get; set; }
             private string Secret { get { return "geheim"; } }
             public DateTime Date { get { return _date; } }
             public string Describe(int number) { return Name + number; }
+        }
+
+        private struct Point
+        {
+            public int X;
+            public string Label;
         }
 
         [Fact]
@@ -119,6 +132,19 @@ namespace VELVAVIK.Tests
 
             var create = (Func<object, Sample>)ILMemberAccessor.GetConstructorMethod(typeof(Sample), typeof(Func<object, Sample>), typeof(Sample).GetConstructor(new[] { typeof(string) }));
             Assert.Equal("neu", create("neu").Name);
+
+            var createWithCount = (Func<int, Sample>)ILMemberAccessor.GetConstructorMethod(typeof(Sample), typeof(Func<int, Sample>), typeof(Sample).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(int) }, null));
+            Assert.Equal(9, ILMemberAccessor.GetPrivateClassMemberAccessor<int>(typeof(Sample), "_count")(createWithCount(9)));
+        }
+
+        [Fact]
+        public void StructFieldAccessor_ReadsValueAndReferenceFields()
+        {
+            var point = new Point { X = 4, Label = "a" };
+
+            Assert.Equal(4, ILMemberAccessor.GetPublicStructMemberAccessor<int>(typeof(Point), "X")(point));
+            Assert.Equal(4, ILMemberAccessor.GetPublicStructMemberAccessor<object>(typeof(Point), "X")(point));
+            Assert.Equal("a", ILMemberAccessor.GetPublicStructMemberAccessor<string>(typeof(Point), "Label")(point));
         }
 
         [Fact]
@@ -127,6 +153,9 @@ namespace VELVAVIK.Tests
             var wrapper = (Func<Sample, object, string>)ILMemberAccessor.GetInstanceMethodWrapperDelegate(typeof(Sample), typeof(Func<Sample, object, string>), typeof(Sample).GetMethod("Describe"));
 
             Assert.Equal("x5", wrapper(new Sample("x"), 5));
+
+            var dateWrapper = (Func<Sample, object>)ILMemberAccessor.GetInstanceMethodWrapperDelegate(typeof(Sample), typeof(Func<Sample, object>), typeof(Sample).GetProperty("Date").GetGetMethod());
+            Assert.Equal(default(DateTime), dateWrapper(new Sample("x")));
         }
     }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Threading.Tasks;
 using VELVAVIK.Framework.MVVM;
+using VELVAVIK.Framework.WPF.Controls;
 using Xunit;
 
 namespace VELVAVIK.Tests
@@ -113,6 +115,38 @@ namespace VELVAVIK.Tests
 
             Assert.Equal(2, store.GetAllViewModels<TestViewModel>().Count);
             Assert.Equal(new[] { a }, store.FindViewModel<TestViewModel>(vm => vm.Name == "a"));
+        }
+    }
+
+    public class StatusBarContainerExtensionTests
+    {
+        private class Container : IStatusBarContainer
+        {
+            public Container()
+            {
+                StatusBarContainerExtension = new StatusBarContainerExtension(this);
+            }
+
+            public SavingStatusVisualization SavingStatus { get; set; }
+            public string SavingStatusValidationMessages { get; set; }
+            public bool ShowLoadingVisualization { get; set; }
+            public string LoadingVisualizationToolTip { get; set; }
+            public bool ShowStatusBar { get; set; }
+            public StatusBarContainerExtension StatusBarContainerExtension { get; }
+        }
+
+        [Fact]
+        public async Task ShowSavingVisualization_SaveStartedWhileSavedIsShown_KeepsSaving()
+        {
+            var container = new Container();
+            var first = new TaskCompletionSource<Tuple<SavingResult, string>>();
+            container.StatusBarContainerExtension.ShowSavingVisualization(first);
+            first.SetResult(Tuple.Create(SavingResult.Saved, (string)null));
+
+            container.StatusBarContainerExtension.ShowSavingVisualization(new TaskCompletionSource<Tuple<SavingResult, string>>());
+            await Task.Delay(4000);
+
+            Assert.Equal(SavingStatusVisualization.Saving, container.SavingStatus);
         }
     }
 }

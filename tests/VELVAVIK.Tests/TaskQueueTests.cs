@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using VELVAVIK.Framework.Threading;
 using Xunit;
@@ -75,6 +77,31 @@ namespace VELVAVIK.Tests
 
             Assert.True(queue.Run(Operation("3", started)).Wait(Timeout));
             Assert.Equal(new[] { "1", "3" }, started);
+        }
+
+        [Fact]
+        public void OnlyFirstAndLast_ClearQueueWhileTheWaitingOperationIsTaken_CancelsIt()
+        {
+            var queue = new TaskQueue(TaskQueuingMode.OnlyFirstAndLast);
+            var started = new List<string>();
+            var gate = new TaskCompletionSource<bool>();
+            // The queue's lock, held here so that ClearQueue runs while the continuation of the first
+            // operation waits to take the waiting one.
+            var lockObject = typeof(TaskQueue).GetField("_lockObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queue);
+
+            var first = queue.Run(Operation("1", started, gate.Task));
+            var waiting = queue.Run(Operation("2", started));
+            lock (lockObject)
+            {
+                gate.SetResult(true);
+                Assert.True(first.Wait(Timeout));
+                Thread.Sleep(200);
+                queue.ClearQueue();
+            }
+
+            Assert.True(waiting.ContinueWith(t => { }).Wait(Timeout));
+            Assert.True(waiting.IsCanceled);
+            Assert.Equal(new[] { "1" }, started);
         }
 
         [Fact]

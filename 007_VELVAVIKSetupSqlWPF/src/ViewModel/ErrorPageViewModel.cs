@@ -115,7 +115,8 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
             if (IsRegionSettingsHyperlinkVisible == true)
             {
                 // Polls every 250 ms. System.Timers.Timer raises Elapsed on a thread-pool thread,
-                // not on the UI thread.
+                // not on the UI thread. A timer from an earlier load is disposed first.
+                _regionFormatChangedListener?.Dispose();
                 _regionFormatChangedListener = new System.Timers.Timer(250);
                 _regionFormatChangedListener.Elapsed += RegionFormatChangedListener_Elapsed;
                 _regionFormatChangedListener.Start();

@@ -84,7 +84,9 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
         protected override void OnViewLoaded(bool isFirstViewLoaded)
         {
             base.OnViewLoaded(isFirstViewLoaded);
-            // A new installer is created and started on every view load, not only the first.
+            // The installer is created and started only on the first view load.
+            if (!isFirstViewLoaded)
+                return;
             _installer = new SqlInstaller(_context, _bundle, _logger, _windowHandle, _model.SqlServer);
             _installer.CacheProgressChanged += CacheProgressChanged;
             _installer.InstallProgressChanged += InstallProgressChanged;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
+using VELVAVIK.Framework.MVVM;
 using VELVAVIK.Framework.WPF;
 using VELVAVIK.Setup.Bootstrapper.Burn;
 using VELVAVIK.Setup.Bootstrapper.Core;
@@ -80,11 +81,12 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
         {
           return;
         }
-        // On a domain controller the user is only warned; the box offers just OK, so setup carries
-        // on after it is closed.
-        if (WindowsOSHelper.GetOSProductType() == OSProductType.Server_DomainController)
+        // On a domain controller the user is asked whether to go on; anything but Yes closes the
+        // setup.
+        if (WindowsOSHelper.GetOSProductType() == OSProductType.Server_DomainController && this.ShowYesNoMessageBox(WelcomePageViewModel.DOMAIN_CONTROLLER_EXCLAMATION_MESSAGE, "Warnung", VELVAVIKSystemIcon.Exclamation) != ButtonIdentifier.Yes)
         {
-          this.ShowOKMessageBox(WelcomePageViewModel.DOMAIN_CONTROLLER_EXCLAMATION_MESSAGE, "Warnung", VELVAVIKSystemIcon.Exclamation);
+          ((WizardViewModel) this.VisibleParentViewModel).RaiseWindowClosing();
+          return;
         }
         // The list is filtered lazily: TechnicalRequirementsFullfilled runs again each time source
         // is enumerated, once for Any and again for Select.

@@ -96,12 +96,11 @@ namespace VELVAVIK.Server.Configurator
                     ? Environment.MachineName
                     : Environment.MachineName + "\\" + localInstance.InstanceName;
 
-                // Matches a service to this instance by substring of its configured host, so an
-                // instance name contained in another (for example "SQL" in "SQL2019") can pick the
-                // wrong service; only services whose INI resolved to a DbIniConfiguration take
-                // part.
+                // Matches a service to this instance by the instance part of its configured host,
+                // the text after the backslash; a host without one names the default instance.
+                // Only services whose INI resolved to a DbIniConfiguration take part.
                 VELVAVIKServiceInstance? velvavikService = velvavikServices.FirstOrDefault(svc => svc.DbIniConfiguration is DbIniConfiguration im
-                    && im.Server.Contains(localInstance.InstanceName, StringComparison.OrdinalIgnoreCase));
+                    && (im.Server.Split('\\', 2).ElementAtOrDefault(1) ?? DEFAULT_INSTANCE_NAME).Equals(localInstance.InstanceName, StringComparison.OrdinalIgnoreCase));
 
                 DbSettings masterDbSettings = new DbSettings(serverName, MASTER_DATABASE);
                 // The database named in the service's INI wins; otherwise the instance is
@@ -196,7 +195,7 @@ namespace VELVAVIK.Server.Configurator
         public async Task UpdateDatabaseAsync(SqlServerInstance sqlServerInstance)
         {
             // Does nothing unless a product database and its installation directory were found.
-            if (sqlServerInstance.HostsVELVAVIKDatabase && sqlServerInstance.VELVAVIKInstallationInfo is not null)
+            if (sqlServerInstance.HostsVELVAVIKDatabase && !string.IsNullOrEmpty(sqlServerInstance.VELVAVIKInstallationInfo?.VelvavikWinDirectory))
             {
                 await UpdateVELVAVIKDatabase(Path.Combine(sqlServerInstance.VELVAVIKInstallationInfo.VelvavikWinDirectory, "DbInit.exe"),
                     sqlServerInstance.VELVAVIKInstallationInfo.DbSettings.Server, sqlServerInstance.VELVAVIKInstallationInfo.DbSettings.Database);
@@ -380,9 +379,9 @@ namespace VELVAVIK.Server.Configurator
                     return new IniConfiguration.DataDirNotConfigured(configIniPath);
                 }
 
-                // A relative DataDir resolves against the current working directory, not the
-                // service directory.
-                string velvavikIniPath = Path.Combine(dataDir, @"INI\VELVAVIKDb.ini");
+                // A relative DataDir resolves against the service directory; an absolute one is
+                // used as it is.
+                string velvavikIniPath = Path.Combine(velvavikWinDirectory, dataDir, @"INI\VELVAVIKDb.ini");
 
                 if (File.Exists(velvavikIniPath))
                 {

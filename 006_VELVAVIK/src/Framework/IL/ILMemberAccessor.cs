@@ -101,9 +101,13 @@ namespace VELVAVIK.Framework.IL
             // copy. This getter is read-only, so the copy does no harm.
             gen.Emit(OpCodes.Unbox_Any, structType);
             gen.Emit(OpCodes.Ldfld, fieldInfo);
-            // Castclass needs T to be a reference type, and the field value needs a reference type
-            // too. A value-type field would have to be boxed first.
-            gen.Emit(OpCodes.Castclass, typeof(T));
+            // A value-type field is boxed first, so that Unbox_Any can convert it to T; for a
+            // reference type T, Unbox_Any works like Castclass.
+            if (fieldInfo.FieldType.IsValueType)
+            {
+                gen.Emit(OpCodes.Box, fieldInfo.FieldType);
+            }
+            gen.Emit(OpCodes.Unbox_Any, typeof(T));
             gen.Emit(OpCodes.Ret);
             return (Func<object, T>)method.CreateDelegate(typeof(Func<object, T>));
         }
@@ -302,14 +306,14 @@ namespace VELVAVIK.Framework.IL
             //Parameter vom Stack legen
             for (int i = 0; i < ci.GetParameters().Length; i++)
             {
-                generator.Emit(OpCodes.Ldarg, i);
+                generator.Emit(OpCodes.Ldarg, (short)i);
                 // A value-type constructor parameter given as object is unboxed. Every other
-                // parameter is cast, which assumes a reference type.
+                // reference-type parameter is cast; a value-type one is passed as is.
                 if (ci.GetParameters()[i].ParameterType.IsValueType && parameters[i] == typeof(object))
                 {
                     generator.Emit(OpCodes.Unbox_Any, ci.GetParameters()[i].ParameterType);
                 }
-                else
+                else if (!ci.GetParameters()[i].ParameterType.IsValueType)
                 {
                     generator.Emit(OpCodes.Castclass, ci.GetParameters()[i].ParameterType);
                 }
@@ -348,10 +352,10 @@ namespace VELVAVIK.Framework.IL
             DynamicMethod method = new DynamicMethod(string.Empty, isFuncType ? parameters.Last() : null, delegateType.GetGenericArguments().Take(mi.GetParameters().Length + 1).ToArray(), objType);
             var generator = method.GetILGenerator();
             generator.DeclareLocal(isFuncType ? parameters.Last() : objType);
-            generator.Emit(OpCodes.Ldarg, 0);
+            generator.Emit(OpCodes.Ldarg, (short)0);
             for (int i = 0; i < mi.GetParameters().Length; i++)
             {
-                generator.Emit(OpCodes.Ldarg, i + 1);
+                generator.Emit(OpCodes.Ldarg, (short)(i + 1));
                 // A conversion is emitted only when the delegate parameter is a base of the method
                 // parameter. Identical or unrelated types pass through unchanged.
                 if (parameters[i + 1] != mi.GetParameters()[i].ParameterType && parameters[i + 1].IsAssignableFrom(mi.GetParameters()[i].ParameterType))
@@ -372,6 +376,11 @@ namespace VELVAVIK.Framework.IL
             generator.Emit(OpCodes.Call, mi);
             if (isFuncType)
             {
+                // A value-type result is boxed when the Func returns a reference type.
+                if (mi.ReturnType.IsValueType && !parameters.Last().IsValueType)
+                {
+                    generator.Emit(OpCodes.Box, mi.ReturnType);
+                }
                 generator.Emit(OpCodes.Stloc_0);
                 generator.Emit(OpCodes.Ldloc_0);
             }

@@ -43,16 +43,19 @@ namespace VELVAVIK.Framework.List
 
         public bool IsProperSubsetOf(IEnumerable<T> other)
         {
+            _hashSet.RemoveWhere(e => !e.IsAlive);
             return _hashSet.IsProperSubsetOf(other.Select(e => new WeakKeyReference<T>(e, _comparer)));
         }
 
         public bool IsProperSupersetOf(IEnumerable<T> other)
         {
+            _hashSet.RemoveWhere(e => !e.IsAlive);
             return _hashSet.IsProperSupersetOf(other.Select(e => new WeakKeyReference<T>(e, _comparer)));
         }
 
         public bool IsSubsetOf(IEnumerable<T> other)
         {
+            _hashSet.RemoveWhere(e => !e.IsAlive);
             return _hashSet.IsSubsetOf(other.Select(e => new WeakKeyReference<T>(e, _comparer)));
         }
 
@@ -68,6 +71,7 @@ namespace VELVAVIK.Framework.List
 
         public bool SetEquals(IEnumerable<T> other)
         {
+            _hashSet.RemoveWhere(e => !e.IsAlive);
             return _hashSet.SetEquals(other.Select(e => new WeakKeyReference<T>(e, _comparer)));
         }
 

@@ -486,18 +486,23 @@ namespace VELVAVIK.Framework.MVVM
         /// <summary>Führt die gegebene asynchrone Aktion in der UI aus.</summary>
         protected async Task InvokeInUI(Func<Task> action, DispatcherPriority priority = DispatcherPriority.Send)
         {
-            // This task is never scheduled; it only starts after the wrapped async action has
-            // finished. Awaiting it therefore waits for the whole asynchronous action, not just
+            // This completion is only set after the wrapped async action has finished (or failed).
+            // Awaiting it therefore waits for the whole asynchronous action, not just
             // for the dispatcher to accept it.
-            var finishedTask = new Task(() => { });
+            var finishedTask = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
             this.InvokeInUI(new Action(async () =>
             {
-                await action.Invoke().ConfigureAwait(false);
-                // If the awaited action throws, this line is never reached, and the caller's await
-                // never completes.
-                finishedTask.Start();
+                try
+                {
+                    await action.Invoke().ConfigureAwait(false);
+                    finishedTask.SetResult(null);
+                }
+                catch (Exception ex)
+                {
+                    finishedTask.SetException(ex);
+                }
             }), priority);
-            await finishedTask.ConfigureAwait(false);
+            await finishedTask.Task.ConfigureAwait(false);
         }
 
         /// <summary>Führt die gegebene Aktion in der UI aus.</summary>
@@ -1108,11 +1113,16 @@ namespace VELVAVIK.Framework.MVVM
                             };
                         source.AddHook(hook);
 
-                        // Aktion ausführen
-                        action();
-
-                        // Hook wegmachen
-                        source.RemoveHook(hook);
+                        try
+                        {
+                            // Aktion ausführen
+                            action();
+                        }
+                        finally
+                        {
+                            // Hook wegmachen
+                            source.RemoveHook(hook);
+                        }
                     }
                     else
                     {

@@ -398,24 +398,31 @@ namespace VELVAVIK.Framework.MVVM
         }
 
         /// <summary>
-        /// Bridges an async delegate through the synchronous InvokeInUI. An unstarted Task acts as
-        /// a completion signal that is started after the delegate's task finishes. If the delegate
-        /// throws, the task is never started and this await never completes.
+        /// Bridges an async delegate through the synchronous InvokeInUI. A completion source acts as
+        /// a completion signal that is set after the delegate's task finishes. If the delegate
+        /// throws, the exception is set on it, so this await ends with that exception.
         /// </summary>
         protected async Task InvokeInUI(Func<Task> action, System.Windows.Threading.DispatcherPriority priority = System.Windows.Threading.DispatcherPriority.Send, IgnoreWindowsMessageHandler ignoreWindowsMessagesWhileExecuting = null)
         {
-            var finishedTask = new Task(() => { /* Nothing to do */ });
+            var finishedTask = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
 
             // This lambda is async void, so InvokeInUI returns at the delegate's first await, not
             // when it finishes.
             InvokeInUI(new Action(async () =>
             {
-                await action().ConfigureAwait(false);
+                try
+                {
+                    await action().ConfigureAwait(false);
 
-                finishedTask.Start();
+                    finishedTask.SetResult(null);
+                }
+                catch (Exception ex)
+                {
+                    finishedTask.SetException(ex);
+                }
             }), priority, ignoreWindowsMessagesWhileExecuting);
 
-            await finishedTask.ConfigureAwait(false);
+            await finishedTask.Task.ConfigureAwait(false);
         }
 
         /// <summary>

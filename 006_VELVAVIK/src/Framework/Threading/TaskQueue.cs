@@ -143,17 +143,16 @@ namespace VELVAVIK.Framework.Threading
                 curTaskCompletionSource.Task.ContinueWith(t =>
                 {
                     // cancel check must be inside of the ContinueWith because the next NextOperation might be cancelled from another thread.
-                    if (NextOperation != null)
+                    Func<Task> nextOperation = null;
+                    // Taken under the lock so a concurrent Run or ClearQueue cannot change the
+                    // operation between the read and the reset.
+                    lock (_lockObject)
                     {
-                        Func<Task> nextOperation = null;
-                        // Taken under the lock so a concurrent Run or ClearQueue cannot change the
-                        // operation between the read and the reset.
-                        lock (_lockObject)
-                        {
-                            nextOperation = NextOperation;
-                            NextOperation = null;
-                        }
-
+                        nextOperation = NextOperation;
+                        NextOperation = null;
+                    }
+                    if (nextOperation != null)
+                    {
                         nextOperation().ObserveErrors().ContinueWith(t2 =>
                         {
                             if (nextTaskCompletionSource != null)

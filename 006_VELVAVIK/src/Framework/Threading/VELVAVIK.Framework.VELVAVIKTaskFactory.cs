@@ -219,7 +219,7 @@ namespace VELVAVIK.Framework.Threading
                             task2.ObserveErrors();
                     }
 
-                }, TaskContinuationOptions.ExecuteSynchronously);
+                }, TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.ExecuteSynchronously);
             }
             else
             {

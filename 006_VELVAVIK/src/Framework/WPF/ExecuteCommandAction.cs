@@ -52,22 +52,20 @@ namespace VELVAVIK.Framework.WPF
 		private void OnCommandBindingChanged(DependencyPropertyChangedEventArgs e)
 		{
 			_command = (ICommand)e.NewValue;
-			// The argument type is detected only once per action. A later Command of a different
-			// kind keeps the earlier type, and a null Command leaves it unset.
-			if (_commandArgsType == null)
-			{
-				if (_command == null) return;
-				var delegateCommandType = _command.GetType();
-				// Only the generic DelegateCommand type itself is recognized, not subclasses or
-				// other generic commands.
-				if (!(delegateCommandType.IsGenericType && delegateCommandType.GetGenericTypeDefinition() == typeof(DelegateCommand<>)))
-					return;
+			// The argument type is detected anew for each Command, and a null Command leaves it
+			// unset.
+			_commandArgsType = null;
+			if (_command == null) return;
+			var delegateCommandType = _command.GetType();
+			// Only the generic DelegateCommand type itself is recognized, not subclasses or
+			// other generic commands.
+			if (!(delegateCommandType.IsGenericType && delegateCommandType.GetGenericTypeDefinition() == typeof(DelegateCommand<>)))
+				return;
 
-				var delegateCommandArgsType = delegateCommandType.GetGenericArguments()[0];
-				if (!IsEventCommandArgs(delegateCommandArgsType)) return;
+			var delegateCommandArgsType = delegateCommandType.GetGenericArguments()[0];
+			if (!IsEventCommandArgs(delegateCommandArgsType)) return;
 
-				_commandArgsType = delegateCommandArgsType;
-			}
+			_commandArgsType = delegateCommandArgsType;
 		}
 
 		private void OnCommandParameterBindingChanged(DependencyPropertyChangedEventArgs e)

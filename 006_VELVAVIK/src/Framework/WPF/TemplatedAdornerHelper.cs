@@ -70,18 +70,25 @@ namespace VELVAVIK.Framework.WPF
 					{
 						DependencyPropertyChangedEventHandler isVisibleChangedHandler = null;
 						// The handler is declared before it is assigned so the lambda can remove
-						// itself. On show it detaches, because ShowAdorner attaches a fresh
-						// handler. On hide it stays attached to catch the next show.
+						// itself. It detaches once the caller has hid or replaced this adorner. On
+						// show it detaches, because ShowAdorner attaches a fresh handler. On hide it
+						// only takes the adorner off the layer and keeps it saved, so a HideAdorner
+						// or ShowAdorner call while hidden is seen here, and stays attached to catch
+						// the next show.
 						isVisibleChangedHandler = (s, e) =>
 						{
-							if ((bool)e.NewValue)
+							if (getSavedAdornerMethod() != adorner)
+							{
+								control.IsVisibleChanged -= isVisibleChangedHandler;
+							}
+							else if ((bool)e.NewValue)
 							{
 								control.IsVisibleChanged -= isVisibleChangedHandler;
 								ShowAdorner(control, getControlTemplateMethod, getSavedAdornerMethod, saveAdornerMethod, skipUserControlAdornerDecorator, autoAlignAroundAdornedElement, alternativeAdornerDataContext, showingCondition, useWindowAdornerLayer);
 							}
 							else
 							{
-								HideAdorner(control, getSavedAdornerMethod, saveAdornerMethod, skipUserControlAdornerDecorator, useWindowAdornerLayer);
+								(VisualTreeHelper.GetParent(adorner) as AdornerLayer)?.Remove(adorner);
 							}
 						};
 						control.IsVisibleChanged += isVisibleChangedHandler;

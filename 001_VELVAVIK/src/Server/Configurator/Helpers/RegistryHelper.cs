@@ -110,12 +110,12 @@ public static class RegistryHelper
                 return null;
             }
 
-            // Surrounding quotes are stripped, then the lazy match takes everything up to the
-            // first dot and the non-space run after it, which drops trailing arguments. For
-            // example, C:\Svc\a.exe -k x gives C:\Svc\a.exe.
-            Match m = Regex.Match(value.Trim('"'), @"(.*?\.\S*)");
+            // A quoted path is taken up to its closing quote. Otherwise the lazy match takes
+            // everything up to the first dot and the non-space run after it, which drops trailing
+            // arguments. For example, C:\Svc\a.exe -k x gives C:\Svc\a.exe.
+            Match m = Regex.Match(value, @"^(?:""(?<path>[^""]*)""|(?<path>.*?\.\S*))");
 
-            return m is not null && m.Success && m.Groups.Count > 0 ? m.Groups[1].Value : null;
+            return m is not null && m.Success ? m.Groups["path"].Value : null;
         }
     }
 
@@ -125,7 +125,7 @@ public static class RegistryHelper
     /// </summary>
     internal static IEnumerable<(string InstanceName, string InstanceValue)> GetLocalSqlServerInstances(this RegistryKey hive)
     {
-        RegistryKey? instancesKey = hive.OpenSubKey("SOFTWARE\\Microsoft\\Microsoft SQL Server\\Instance Names\\SQL");
+        using RegistryKey? instancesKey = hive.OpenSubKey("SOFTWARE\\Microsoft\\Microsoft SQL Server\\Instance Names\\SQL");
         if (instancesKey is null)
         {
             yield break;
@@ -144,7 +144,7 @@ public static class RegistryHelper
     /// </summary>
     internal static CultureInfo? GetLocalSqlServerLanguage(this RegistryKey hive, string instancePath)
     {
-        RegistryKey? currentVersionKey = hive.OpenSubKey($"SOFTWARE\\Microsoft\\Microsoft SQL Server\\{instancePath}\\MSSQLServer\\CurrentVersion");
+        using RegistryKey? currentVersionKey = hive.OpenSubKey($"SOFTWARE\\Microsoft\\Microsoft SQL Server\\{instancePath}\\MSSQLServer\\CurrentVersion");
         if (currentVersionKey is null)
         {
             return null;
@@ -160,7 +160,7 @@ public static class RegistryHelper
 
     private static bool IsProgramInstalled(RegistryKey hive, string name, Version version)
     {
-        RegistryKey? uninstallKey = hive.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
+        using RegistryKey? uninstallKey = hive.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
         if (uninstallKey is null)
         {
             return false;
@@ -170,6 +170,7 @@ public static class RegistryHelper
         // throws on the next line.
         foreach (RegistryKey programKey in uninstallKey.GetSubKeyNames().Select(keyName => uninstallKey.OpenSubKey(keyName)!))
         {
+            using RegistryKey openedProgramKey = programKey;
             string? programName = (string?)programKey.GetValue("DisplayName");
             if (programName is not null && programName == name)
             {
@@ -188,7 +189,7 @@ public static class RegistryHelper
 
     private static string? GetInstalledProgramId(RegistryKey hive, string name)
     {
-        RegistryKey? uninstallKey = hive.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
+        using RegistryKey? uninstallKey = hive.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
         if (uninstallKey is null)
         {
             return null;
@@ -196,6 +197,7 @@ public static class RegistryHelper
 
         foreach (RegistryKey programKey in uninstallKey.GetSubKeyNames().Select(keyName => uninstallKey.OpenSubKey(keyName)!))
         {
+            using RegistryKey openedProgramKey = programKey;
             string? programName = (string?)programKey.GetValue("DisplayName");
             if (programName is not null && programName == name)
             {

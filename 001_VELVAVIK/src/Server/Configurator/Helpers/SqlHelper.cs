@@ -146,7 +146,7 @@ public static class SqlHelper
     private static async Task<bool> IsVELVAVIKDatabaseAsync(DbSettings dbSettings)
     {
         string command = @"
-IF EXISTS (SELECT 1 FROM sys.tables WHERE name LIKE '__DT_%')
+IF EXISTS (SELECT 1 FROM sys.tables WHERE name LIKE '[_][_]DT[_]%')
 	SELECT 1
 ELSE
 	SELECT 0";

@@ -49,11 +49,15 @@ public static class SystemHelper
 
     public static async Task RestartServiceAsync(string serviceName)
     {
-        var sc = new ServiceController(serviceName);
+        using var sc = new ServiceController(serviceName);
         // Each wait may take up to 30 seconds. WaitForStatus throws on timeout, and in that case
         // Start is not reached.
         var timeout = TimeSpan.FromSeconds(30);
-        sc.Stop();
+        // A stopped service cannot be stopped again, so it is only started.
+        if (sc.Status != ServiceControllerStatus.Stopped)
+        {
+            sc.Stop();
+        }
         // The blocking wait runs on the thread pool so the caller is not blocked.
         await Task.Run(() => 
         {
@@ -80,15 +84,15 @@ public static class SystemHelper
 
     public static bool SystemPathVariableContainsFolder(string folderPath)
     {
-        // This is a plain substring test, so C:\Tools also matches C:\Tools2. The machine Path is
+        // Compares whole entries, so C:\Tools does not match C:\Tools2. The machine Path is
         // assumed to be set.
-        return Environment.GetEnvironmentVariable(SYSTEM_PATH_VARIABLE_NAME, EnvironmentVariableTarget.Machine)!.Contains(folderPath, StringComparison.OrdinalIgnoreCase);
+        return Environment.GetEnvironmentVariable(SYSTEM_PATH_VARIABLE_NAME, EnvironmentVariableTarget.Machine)!.Split(';').Contains(folderPath, StringComparer.OrdinalIgnoreCase);
     }
 
     public static void AddFolderToSystemPathVariable(string folderPath)
     {
         string oldPath = Environment.GetEnvironmentVariable(SYSTEM_PATH_VARIABLE_NAME, EnvironmentVariableTarget.Machine)!;
-        if (!oldPath.Contains(folderPath, StringComparison.OrdinalIgnoreCase))
+        if (!oldPath.Split(';').Contains(folderPath, StringComparer.OrdinalIgnoreCase))
         {
             // Appends with a separator and writes the machine-level Path, which needs
             // administrator rights. Already running processes keep their old value.

@@ -65,7 +65,8 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             _gridControl.Initialized += Grid_Initialized;
 
             // Called here and again on Initialized, because the view or columns may not exist yet
-            // when the behavior attaches. The flag keeps the setup to one run.
+            // when the behavior attaches; setup waits until the grid is initialized. The flag keeps
+            // the setup to one run.
             InitializeBehavior();
         }
 
@@ -76,6 +77,8 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
         protected override void OnDetaching()
         {
+            _gridControl.Initialized -= Grid_Initialized;
+            BindingOperations.ClearBinding(this, VisibleColumnsProperty);
             base.OnDetaching();
         }
 
@@ -100,7 +103,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
         private void InitializeBehavior()
         {
-            if (_isInitialized) return;
+            if (_isInitialized || !_gridControl.IsInitialized) return;
 
             _isInitialized = true;
             // GridViewBase and TreeListView expose VisibleColumns through different properties, so

@@ -61,6 +61,14 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
         protected override void OnDetaching()
         {
+            _gridControl.Initialized -= Grid_Initialized;
+            if (_isInitialized)
+            {
+                foreach (var binding in _gridControl.InputBindings.OfType<InputBinding>().Where(b => b.Command == _copySelectedItemsCommand || b.Command == _copyAllItemsCommand).ToList())
+                    _gridControl.InputBindings.Remove(binding);
+                foreach (var item in _tableView.RowCellMenuCustomizations.OfType<BarButtonItem>().Where(i => i.Command == _copySelectedItemsCommand || i.Command == _copyAllItemsCommand).ToList())
+                    _tableView.RowCellMenuCustomizations.Remove(item);
+            }
             base.OnDetaching();
         }
 

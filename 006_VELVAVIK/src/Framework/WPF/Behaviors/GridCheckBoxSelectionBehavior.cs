@@ -365,7 +365,11 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 				// add to the same list during enumeration.
 				foreach (object item in new List<object>(((IEnumerable)e.NewValue).Cast<object>()))
 				{
-					((TreeListView)(object)gridControl.View).GetNodeByContent(item).IsChecked = true;
+					TreeListNode node = ((TreeListView)(object)gridControl.View).GetNodeByContent(item);
+					if (node != null)
+					{
+						node.IsChecked = true;
+					}
 				}
 			}
 			if (e.NewValue is INotifyCollectionChanged)
@@ -389,80 +393,86 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 			}
 			IList list2 = (IList)gridControl.ItemsSource;
 			// Suppresses the write-back from the check-state callbacks until the end of this
-			// method. An exception thrown below leaves the flag set.
+			// method; the entry is removed again even when an exception is thrown below.
 			_preventNodeCheckStateChangedEventMap[gridControl.View] = true;
-			if (GetEnableUnboundSelectorColumn(gridControl))
+			try
 			{
-				if (e.Action == NotifyCollectionChangedAction.Add)
+				if (GetEnableUnboundSelectorColumn(gridControl))
 				{
-					for (int j = 0; j < e.NewItems.Count; j++)
+					if (e.Action == NotifyCollectionChangedAction.Add)
 					{
-						SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(list2.IndexOf(e.NewItems[j])), check: true);
+						for (int j = 0; j < e.NewItems.Count; j++)
+						{
+							SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(list2.IndexOf(e.NewItems[j])), check: true);
+						}
+					}
+					else if (e.Action == NotifyCollectionChangedAction.Remove)
+					{
+						for (int k = 0; k < e.OldItems.Count; k++)
+						{
+							SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(list2.IndexOf(e.OldItems[k])), check: false);
+						}
+					}
+					else if (e.Action == NotifyCollectionChangedAction.Reset)
+					{
+						for (int l = 0; l < list2.Count; l++)
+						{
+							// A Reset re-derives every row from list membership; the row is looked up
+							// by the list index the item comes from.
+							SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(l), ((IList)list).Contains(list2[l]));
+						}
+					}
+					else if (e.Action == NotifyCollectionChangedAction.Replace)
+					{
+						throw new NotSupportedException("Eine Ersetzung eines Elements wird nicht unterstützt.");
 					}
 				}
-				else if (e.Action == NotifyCollectionChangedAction.Remove)
+				else
 				{
-					for (int k = 0; k < e.OldItems.Count; k++)
+					TreeListView treeListView = (TreeListView)(object)gridControl.View;
+					if (e.Action == NotifyCollectionChangedAction.Add)
 					{
-						SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(list2.IndexOf(e.OldItems[k])), check: false);
+						for (int m = 0; m < e.NewItems.Count; m++)
+						{
+							TreeListNode nodeByContent = treeListView.GetNodeByContent(e.NewItems[m]);
+							if (nodeByContent != null)
+							{
+								nodeByContent.IsChecked = true;
+							}
+						}
 					}
-				}
-				else if (e.Action == NotifyCollectionChangedAction.Reset)
-				{
-					for (int l = 0; l < list2.Count; l++)
+					else if (e.Action == NotifyCollectionChangedAction.Remove)
 					{
-						// A Reset re-derives every row from list membership; the row is looked up
-						// by the list index the item comes from.
-						SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(l), ((IList)list).Contains(list2[l]));
+						for (int n = 0; n < e.OldItems.Count; n++)
+						{
+							TreeListNode nodeByContent2 = treeListView.GetNodeByContent(e.OldItems[n]);
+							if (nodeByContent2 != null)
+							{
+								nodeByContent2.IsChecked = false;
+							}
+						}
 					}
-				}
-				else if (e.Action == NotifyCollectionChangedAction.Replace)
-				{
-					throw new NotSupportedException("Eine Ersetzung eines Elements wird nicht unterstützt.");
+					else if (e.Action == NotifyCollectionChangedAction.Reset)
+					{
+						for (int num = 0; num < list2.Count; num++)
+						{
+							TreeListNode nodeByContent3 = treeListView.GetNodeByContent(list2[num]);
+							if (nodeByContent3 != null)
+							{
+								nodeByContent3.IsChecked = ((IList)list).Contains(list2[num]);
+							}
+						}
+					}
+					else if (e.Action == NotifyCollectionChangedAction.Replace)
+					{
+						throw new NotSupportedException("Eine Ersetzung eines Elements wird nicht unterstützt.");
+					}
 				}
 			}
-			else
+			finally
 			{
-				TreeListView treeListView = (TreeListView)(object)gridControl.View;
-				if (e.Action == NotifyCollectionChangedAction.Add)
-				{
-					for (int m = 0; m < e.NewItems.Count; m++)
-					{
-						TreeListNode nodeByContent = treeListView.GetNodeByContent(e.NewItems[m]);
-						if (nodeByContent != null)
-						{
-							nodeByContent.IsChecked = true;
-						}
-					}
-				}
-				else if (e.Action == NotifyCollectionChangedAction.Remove)
-				{
-					for (int n = 0; n < e.OldItems.Count; n++)
-					{
-						TreeListNode nodeByContent2 = treeListView.GetNodeByContent(e.OldItems[n]);
-						if (nodeByContent2 != null)
-						{
-							nodeByContent2.IsChecked = false;
-						}
-					}
-				}
-				else if (e.Action == NotifyCollectionChangedAction.Reset)
-				{
-					for (int num = 0; num < list2.Count; num++)
-					{
-						TreeListNode nodeByContent3 = treeListView.GetNodeByContent(list2[num]);
-						if (nodeByContent3 != null)
-						{
-							nodeByContent3.IsChecked = ((IList)list).Contains(list2[num]);
-						}
-					}
-				}
-				else if (e.Action == NotifyCollectionChangedAction.Replace)
-				{
-					throw new NotSupportedException("Eine Ersetzung eines Elements wird nicht unterstützt.");
-				}
+				_preventNodeCheckStateChangedEventMap.TryRemove(gridControl.View, out _);
 			}
-			_preventNodeCheckStateChangedEventMap[gridControl.View] = false;
 		}
 
 		private void TreeListView_NodeCheckStateChanged(object sender, TreeListNodeEventArgs e)

@@ -51,23 +51,37 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             {
                 // Any add, remove or reorder of columns rebuilds the menu list so it stays in step
                 // with the grid.
-                _gridControl.Columns.CollectionChanged += (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs eventArgs) =>
-                {
-                    RefreshColumnEditor();
-                };
+                _gridControl.Columns.CollectionChanged += Columns_CollectionChanged;
             }
             else if (_treeListControl != null)
             {
-                _treeListControl.Columns.CollectionChanged += (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs eventArgs) =>
-                {
-                    RefreshColumnEditor();
-                };
+                _treeListControl.Columns.CollectionChanged += Columns_CollectionChanged;
             }
             else
             {
                 throw new NotSupportedException();
             }
 
+            RefreshColumnEditor();
+        }
+
+        protected override void OnDetaching()
+        {
+            if (_gridControl != null)
+            {
+                _gridControl.Columns.CollectionChanged -= Columns_CollectionChanged;
+            }
+            else if (_treeListControl != null)
+            {
+                _treeListControl.Columns.CollectionChanged -= Columns_CollectionChanged;
+            }
+            _dataView.ShowGridMenu -= View_ShowGridMenu;
+            _dataView.ColumnMenuCustomizations.Remove(_columnChooser);
+            base.OnDetaching();
+        }
+
+        private void Columns_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs eventArgs)
+        {
             RefreshColumnEditor();
         }
 
@@ -120,8 +134,8 @@ namespace VELVAVIK.Framework.WPF.Behaviors
                _columnChooser.ItemLinks.Add(columnRow);
             }
 
-            // This runs on every rebuild, so the same handler gets subscribed once more each time.
-            // That is harmless for correctness because the refresh only sets IsChecked.
+            // This runs on every rebuild; removing first keeps the handler subscribed once.
+            _dataView.ShowGridMenu -= View_ShowGridMenu;
             _dataView.ShowGridMenu += View_ShowGridMenu;
         }
 

@@ -33,6 +33,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
         protected override void OnDetaching()
         {
             base.OnDetaching();
+            _gridControl.Loaded -= GridControl_Loaded;
             _gridControl.EndSorting -= GridControl_EndSorting;
         }
 

@@ -15,15 +15,26 @@ namespace VELVAVIK.Framework.WPF.Behaviors
     {
         public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.RegisterAttached("IsEnabled", typeof(bool), typeof(GridControlRemoveColumnFilterIfColumnIsNotVisible), new UIPropertyMetadata(true));
 
+        private List<GridColumnBase> _columns;
+
         protected override void OnAttached()
         {
             base.OnAttached();
             AddVisibilityChangedEventHandlerToAllCollumns();
         }
 
+        protected override void OnDetaching()
+        {
+            foreach (var column in _columns)
+            {
+                DependencyPropertyDescriptor.FromProperty(BaseColumn.VisibleProperty, typeof(GridColumnBase)).RemoveValueChanged(column, GridControlColumnVisibilityChanged);
+            }
+            base.OnDetaching();
+        }
+
         private void AddVisibilityChangedEventHandlerToAllCollumns()
         {
-            // For an associated object that is neither grid type, columns stays null and the loop
+            // For an associated object that is neither grid type, columns stays null and the code
             // below throws.
             IEnumerable<GridColumnBase> columns = null;
 
@@ -40,7 +51,8 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             }
 
             // Only columns present at attach time are watched. Columns added later get no handler.
-            foreach (var column in columns)
+            _columns = columns.ToList();
+            foreach (var column in _columns)
             {
                 DependencyPropertyDescriptor.FromProperty(BaseColumn.VisibleProperty, typeof(GridColumnBase)).AddValueChanged(column, GridControlColumnVisibilityChanged);
             }

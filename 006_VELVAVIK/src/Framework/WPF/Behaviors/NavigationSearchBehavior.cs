@@ -83,8 +83,8 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             base.OnAttached();
 
             _grid = AssociatedObject as GridControl;
-            // The View may still be null at attach time, so initialization is retried on
-            // Initialized. _isInitialized prevents subscribing twice.
+            // The View or columns may not exist before the grid is initialized, so initialization
+            // is retried on Initialized. _isInitialized prevents subscribing twice.
             _grid.Initialized += Grid_Initialized;
 
             InitializeBehavior();
@@ -97,13 +97,20 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
         protected override void OnDetaching()
         {
+            _grid.Initialized -= Grid_Initialized;
+            if (_isInitialized)
+            {
+                _grid.PreviewTextInput -= Grid_PreviewTextInput;
+                _grid.PreviewKeyDown -= Grid_PreviewKeyDown;
+                _tableView.FocusedRowHandleChanged -= TableView_FocusedRowHandleChanged;
+            }
             base.OnDetaching();
         }
 
         private void InitializeBehavior()
         {
             _tableView = _grid.View;
-            if (!_isInitialized && _tableView != null)
+            if (!_isInitialized && _tableView != null && _grid.IsInitialized)
             {
                 _isInitialized = true;
 
@@ -147,10 +154,11 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             {
                 // Stepping is only allowed from a matching row and while there is a row beyond it.
                 // Otherwise the key falls through to the grid.
-                if (_isMatchRow && _tableView.FocusedRowHandle + 1 < _grid.VisibleRowCount)
+                if (_isMatchRow && _grid.GetRowVisibleIndexByHandle(_tableView.FocusedRowHandle) + 1 < _grid.VisibleRowCount)
                 {
                     ResetTextHighlight(_tableView.FocusedRowHandle);
                     SetFocusedRowHandle(FindNextSearchMatch(_tableView.FocusedRowHandle, SearchParameter.Next));
+                    Dispatcher.BeginInvoke((Action)TextHighlightUpdate, System.Windows.Threading.DispatcherPriority.Render);
 
                     e.Handled = true;
 
@@ -159,10 +167,11 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             }
             else if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.Up)
             {
-                if (_isMatchRow && _tableView.FocusedRowHandle - 1 >= 0)
+                if (_isMatchRow && _grid.GetRowVisibleIndexByHandle(_tableView.FocusedRowHandle) - 1 >= 0)
                 {
                     ResetTextHighlight(_tableView.FocusedRowHandle);
                     SetFocusedRowHandle(FindNextSearchMatch(_tableView.FocusedRowHandle, SearchParameter.Pevious));
+                    Dispatcher.BeginInvoke((Action)TextHighlightUpdate, System.Windows.Threading.DispatcherPriority.Render);
 
                     e.Handled = true;
 
@@ -339,12 +348,13 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             {
                 // For example, a 200 px presenter with 20 px rows gives 10 visible rows. A target
                 // outside that range is scrolled so that it sits about a quarter of the way down:
-                // offset rowHandle - 2.
+                // offset visibleIndex - 2.
                 int numberOfVisibleRows = (int)(_tableView.ScrollContentPresenter.ActualHeight / _dataRowHeight);
+                int visibleIndex = _grid.GetRowVisibleIndexByHandle(rowHandle);
 
-                if (rowHandle < _tableView.TopRowIndex || _tableView.TopRowIndex + numberOfVisibleRows < rowHandle)
+                if (visibleIndex < _tableView.TopRowIndex || _tableView.TopRowIndex + numberOfVisibleRows < visibleIndex)
                 {
-                    (((_tableView.ScrollContentPresenter as ScrollContentPresenter).Content) as DataPresenter).ScrollInfoCore.SetVerticalOffsetForce(rowHandle - (numberOfVisibleRows / 4));
+                    (((_tableView.ScrollContentPresenter as ScrollContentPresenter).Content) as DataPresenter).ScrollInfoCore.SetVerticalOffsetForce(visibleIndex - (numberOfVisibleRows / 4));
                 }
 
                 // Set before changing FocusedRowHandle, so TableView_FocusedRowHandleChanged does

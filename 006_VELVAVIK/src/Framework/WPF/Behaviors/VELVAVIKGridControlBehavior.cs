@@ -55,6 +55,8 @@ namespace VELVAVIK.Framework.WPF.Behaviors
         protected override void OnDetaching()
         {
             _gridControl.Loaded -= GridControl_Loaded;
+            if (_isInitialized)
+                _gridControl.View.ShowGridMenu -= View_ShowGridMenu;
             base.OnDetaching();
         }
 

@@ -50,6 +50,8 @@ namespace VELVAVIK.Framework.WPF.Behaviors
         protected override void OnDetaching()
         {
             _treeListControl.Loaded -= GridControl_Loaded;
+            if (_isInitialized)
+                _treeListView.ShowGridMenu -= View_ShowGridMenu;
             base.OnDetaching();
         }
 

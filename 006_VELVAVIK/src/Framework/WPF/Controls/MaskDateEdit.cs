@@ -23,7 +23,7 @@ namespace VELVAVIK.Framework.WPF.Controls
             MaskType = MaskType.Simple;
             // The mask is Simple, so the text is never parsed as a date here; each 9 takes one
             // digit and '/' is a fixed literal.
-            Mask = "a9/99/9999";
+            Mask = "99/99/9999";
             MaskUseAsDisplayFormat = true;
             // Turned off so that leaving a half-typed date does not trigger validation.
             CausesValidation = false;

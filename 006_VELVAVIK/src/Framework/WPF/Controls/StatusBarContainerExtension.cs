@@ -62,6 +62,10 @@ namespace VELVAVIK.Framework.WPF.Controls
                 await Task.Run(new Action(() => Thread.Sleep(10000)));
             }
 
+            // a save started during the display delay keeps its "Saving"-visualization.
+            if (_statusBarContainer.StatusBarContainerExtension != null && Volatile.Read(ref _statusBarContainer.StatusBarContainerExtension._savingCounter) > 0)
+                return;
+
             // Any result other than Saved or ValidationError skips the delay and resets straight
             // away.
             _statusBarContainer.SavingStatus = SavingStatusVisualization.None; // reset to None

@@ -74,8 +74,10 @@ namespace VELVAVIK.Core.WPF.SharedUI.Controls
         {
             if (HandleMouseLeftButtonUp)
             {
-                // Toggling here and marking the event handled skips the base handling.
+                // Toggling here and marking the event handled skips the base handling, so the
+                // capture taken on button down is released here, which also ends the pressed state.
                 IsChecked = !IsChecked;
+                ReleaseMouseCapture();
                 e.Handled = true;
             }
             else
