@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace VELVAVIK.Setup.Bootstrapper.Core

@@ -59,7 +59,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
 								// Fire new message received for protocol
 								OnMessageReceived(type, message);
 
-							// Client hat die Verbindung getrennt - Pipe für den nächsten Client freigeben
+							// Client disconnected - free the pipe for the next client
 							if (!Pipe.IsConnected)
 								Pipe.Disconnect();
 						}

@@ -41,7 +41,6 @@ namespace BurnEngine.Stub
         private sealed class ChainPackage
         {
             public string Id;
-            public bool IsMsi;
             public bool Permanent;
             public List<string> Features = new List<string>();
             public List<ChainPayload> Payloads = new List<ChainPayload>();
@@ -94,17 +93,16 @@ namespace BurnEngine.Stub
         private readonly Dictionary<string, PlannedPackage> _plan = new Dictionary<string, PlannedPackage>();
         private readonly List<RelatedBundle> _relatedBundlesToRemove = new List<RelatedBundle>();
         private readonly string _cacheFolder;
+        private readonly string _logFile;
+        private readonly string _sourceFolder;
         private IBootstrapperApplication _ba;
         private LaunchAction _action;
 
-        public string LogFile { get; }
-        public string SourceFolder { get; }
+        /// <summary>The application's answer to the last ApplyComplete.</summary>
+        private Result? _applyCompleteResult;
 
         /// <summary>The code the application passed to Quit; null while running.</summary>
         public int? ExitCode { get; private set; }
-
-        /// <summary>The application's answer to the last ApplyComplete.</summary>
-        public Result? ApplyCompleteResult { get; private set; }
 
         /// <summary>True when Burn would have restarted the machine after Quit.</summary>
         public bool RestartInitiated { get; private set; }
@@ -120,7 +118,6 @@ namespace BurnEngine.Stub
             _chain = xml.Elements(BaDataNs + "WixPackageProperties").Select(p => new ChainPackage
             {
                 Id = (string)p.Attribute("Package"),
-                IsMsi = (string)p.Attribute("PackageType") == "Msi",
                 Permanent = (string)p.Attribute("Permanent") == "yes",
             }).ToList();
             foreach (var package in _chain)
@@ -139,17 +136,17 @@ namespace BurnEngine.Stub
                     }).ToList();
             }
 
-            SourceFolder = workFolder;
+            _sourceFolder = workFolder;
             _cacheFolder = Path.Combine(workFolder, "Package Cache");
-            LogFile = Path.Combine(workFolder, "Bundle.log");
-            File.WriteAllText(LogFile, LogLine('i', 1, "Burn v3.14.1.0 (stand-in), path: " + Path.Combine(workFolder, "Setup.exe")));
+            _logFile = Path.Combine(workFolder, "Bundle.log");
+            File.WriteAllText(_logFile, LogLine('i', 1, "Burn v3.14.1.0 (stand-in), path: " + Path.Combine(workFolder, "Setup.exe")));
 
             var properties = xml.Element(BaDataNs + "WixBundleProperties");
             _variables["WixBundleName"] = (string)properties?.Attribute("DisplayName") ?? "";
             _variables["WixBundleVersion"] = bundleVersion;
             _variables["WixBundleTag"] = "";
             _variables["WixBundleElevated"] = 1L;
-            _variables["WixBundleLog"] = LogFile;
+            _variables["WixBundleLog"] = _logFile;
             _variables["WixBundleSourceProcessPath"] = Path.Combine(workFolder, "Setup.exe");
             _variables["WixBundleSourceProcessFolder"] = workFolder + Path.DirectorySeparatorChar;
 
@@ -387,7 +384,7 @@ namespace BurnEngine.Stub
                     _ba.OnUnregisterComplete(S_OK);
                 }
 
-                ApplyCompleteResult = _ba.OnApplyComplete(hr, ApplyRestart.None);
+                _applyCompleteResult = _ba.OnApplyComplete(hr, ApplyRestart.None);
             });
         }
 
@@ -431,7 +428,7 @@ namespace BurnEngine.Stub
             string source;
             while (true)
             {
-                string localSource = _localSources.TryGetValue(key, out var local) ? local : Path.Combine(SourceFolder, payload.Name);
+                string localSource = _localSources.TryGetValue(key, out var local) ? local : Path.Combine(_sourceFolder, payload.Name);
                 string downloadSource = _downloadSources.TryGetValue(key, out var url) ? url : payload.DownloadUrl;
                 if (payload.Container != null)
                 {
@@ -563,7 +560,7 @@ namespace BurnEngine.Stub
             _queue.Add(() =>
             {
                 ExitCode = dwExitCode;
-                RestartInitiated = ApplyCompleteResult == Result.Restart;
+                RestartInitiated = _applyCompleteResult == Result.Restart;
                 _queue.CompleteAdding();
                 _quit.Set();
             });
@@ -606,8 +603,8 @@ namespace BurnEngine.Stub
 
         private void WriteLog(char type, int id, string message)
         {
-            lock (LogFile)
-                File.AppendAllText(LogFile, LogLine(type, id, message));
+            lock (_logFile)
+                File.AppendAllText(_logFile, LogLine(type, id, message));
         }
 
         private static string LogLine(char type, int id, string message)

@@ -83,11 +83,8 @@ namespace DevExpress.Xpf.Editors
 
 		private object CoerceEditValue(object value)
 		{
-			var handler = EditValueChanging;
-			if (handler == null || Equals(value, EditValue))
-				return value;
-			var args = new EditValueChangingEventArgs(EditValue, value);
-			handler(this, args);
+			if (!Equals(value, EditValue))
+				EditValueChanging?.Invoke(this, new EditValueChangingEventArgs(EditValue, value));
 			return value;
 		}
 

@@ -1,7 +1,8 @@
 // Stand-in for DevExpress.Xpf.Grid (DevExpress WPF data grid, not served): GridControl and
 // TreeListControl are WPF Controls over their ItemsSource. The stand-in neither sorts, filters nor
-// renders rows nor shows menus, so a row handle, a visible index and a list index are the same number, and no
-// row or cell element exists (the element look-ups return null, hit tests hit no row).
+// renders rows nor shows menus, so a row handle, a visible index and a list index are the same
+// number, and no row or cell element exists (the element look-ups return null, hit tests hit no
+// row).
 using System;
 using System.Collections;
 using System.Collections.Generic;

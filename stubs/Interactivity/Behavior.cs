@@ -1,9 +1,7 @@
 // Stand-in for System.Windows.Interactivity (Blend SDK, not served): Behavior, Behavior<T>,
 // BehaviorCollection, Interaction.GetBehaviors and TriggerAction<T>. Behaviors attach to the
 // element their collection belongs to and detach when removed.
-using System;
 using System.Collections.ObjectModel;
-using System.Windows;
 using System.Windows.Media.Animation;
 
 namespace System.Windows.Interactivity

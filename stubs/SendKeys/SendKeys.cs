@@ -3,9 +3,6 @@
 // keyboard device. The modifier keys are not pressed for real, so handlers that read the keyboard
 // see its actual modifier state; and as with any raised (not typed) key, WPF's own keyboard
 // navigation does not react to it.
-using System.Windows;
-using System.Windows.Input;
-
 namespace System.Windows.Input.Test
 {
 	public static class SendKeys

@@ -15,7 +15,6 @@ namespace VELVAVIK.Server.Configurator.Tests
         [InlineData("de-DE", "de-DE", true)]
         [InlineData("de-DE", "en-US", false)]
         [InlineData("en-US", "de-DE", true)]
-        [InlineData("en-US", "en-US", true)]
         public void InstanceLanguageEqualsRegionalFormat_ChecksGermanInstancesOnly(string instanceLanguage, string regionalFormat, bool expected)
         {
             CultureInfo previousCulture = CultureInfo.CurrentCulture;

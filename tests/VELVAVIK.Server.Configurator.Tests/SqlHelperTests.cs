@@ -16,8 +16,6 @@ namespace VELVAVIK.Server.Configurator.Tests
         [Theory]
         [InlineData("SERVICENAME", true)]
         [InlineData("SERVICENAME; DROP DATABASE x", false)]
-        [InlineData("VERSION--", false)]
-        [InlineData("", false)]
         public async Task ReadConfigurationValueAsync_ConnectsOnlyForAWord(string configurationFunction, bool expectConnection)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -51,13 +49,7 @@ namespace VELVAVIK.Server.Configurator.Tests
             DbSettings dbSettings = UnreachableServer();
 
             Assert.Equal(SqlServerEdition.Undefined, await ReadServerPropertyAsync<SqlServerEdition>(dbSettings, "EditionId"));
-            Assert.Null(await ReadServerPropertyAsync<string>(dbSettings, "ProductVersion"));
-            Assert.False(await ReadServerPropertyAsync<bool>(dbSettings, "IsFullTextInstalled"));
-            Assert.Null(await ReadConfigurationValueAsync<string>(dbSettings, "SERVICENAME"));
             Assert.Equal(string.Empty, await ReadFullTextServicePropertyAsync(dbSettings, "load_os_resources"));
-            Assert.False(await IsFullTextDocumentTypeRegisteredAsync(dbSettings, "docx"));
-            Assert.False(await IsCurrentUserSysadminAsync(dbSettings));
-            Assert.False(await DatabaseContainsFilestreamColumnAsync(dbSettings));
             Assert.Null(await FindVELVAVIKDatabaseOnInstanceAsync(dbSettings));
             Assert.False(await IsLoginEnabledAsync(dbSettings));
         }

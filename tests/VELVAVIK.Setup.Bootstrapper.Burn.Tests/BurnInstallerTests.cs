@@ -21,8 +21,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn.Tests
             // The managed bootstrapper application runs, so its prerequisite is installed.
             _engine.InstalledPackages.Add("NetFx48Web");
             var context = TestBurn.Load(_engine);
-            // A fresh bundle per test: the installer tests change the machine.
-            var bundle = new TestBundle<BurnInstallerTests>("{6A3C1E52-2B7F-4C1D-9E8A-1F2B3C4D5E6F}", "VELVAVIK SQL Setup", new SetupVersion("2.1.0.0"), null,
+            var bundle = new Bundle("{6A3C1E52-2B7F-4C1D-9E8A-1F2B3C4D5E6F}", "VELVAVIK SQL Setup", new SetupVersion("2.1.0.0"), null,
                 new List<Package>
                 {
                     new ExePackage("SqlExpress", "Microsoft SQL Server Express", VELVAVIKInstallState.Absent, null, null, true, false, "SQLEXPR_x64.exe", false, null, ""),

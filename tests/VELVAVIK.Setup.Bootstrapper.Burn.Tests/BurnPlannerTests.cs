@@ -13,7 +13,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn.Tests
             engine.InstalledPackages.Add("VelvavikDb");
             engine.InstalledFeatures.Add("VelvavikDb/Main");
             var context = TestBurn.Load(engine);
-            var bundle = TestBurn.GetBundle<TestBundle<BurnPlannerTests>>(context);
+            var bundle = new BurnBundleInitializer<TestBundle<BurnPlannerTests>>(context, null).GetBundle();
             var sql = bundle.Packages.First(p => p.Id == "SqlExpress");
             var db = (MsiPackage)bundle.Packages.First(p => p.Id == "VelvavikDb");
             var main = db.GetFeature("Main");

@@ -61,16 +61,11 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn.Tests
             return new BurnEngineStandIn(data, BundleVersion, folder);
         }
 
-        public static BurnContext Load(BurnEngineStandIn engine, LaunchAction action = LaunchAction.Install)
+        public static BurnContext Load(BurnEngineStandIn engine)
         {
             var ba = new LoadedApplication();
-            engine.Load(ba, action, Display.Full);
+            engine.Load(ba, LaunchAction.Install, Display.Full);
             return new BurnContext(ba);
-        }
-
-        public static T GetBundle<T>(BurnContext context) where T : Bundle
-        {
-            return new BurnBundleInitializer<T>(context, null).GetBundle();
         }
     }
 }

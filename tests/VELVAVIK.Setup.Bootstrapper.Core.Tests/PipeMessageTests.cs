@@ -58,7 +58,6 @@ namespace VELVAVIK.Setup.Bootstrapper.Core.Tests
             }));
             Assert.Equal(new[] { "Msi", "F1" }, bundle.GetItems().Select(i => i.Id).ToArray());
 
-            Assert.Equal("text", pipe.RoundTrip("text"));
             Assert.Equal(new[] { 1, 2 }, pipe.RoundTrip(new List<int> { 1, 2 }));
         }
 

@@ -19,6 +19,7 @@ namespace VELVAVIK.Setup.Sql.WPF.Tests
     {
         private class Succeeds { }
         private class Fails { }
+        private class LoadsAgain { }
 
         private readonly BurnEngineStandIn _engine = TestBurn.CreateEngine();
 
@@ -63,8 +64,6 @@ namespace VELVAVIK.Setup.Sql.WPF.Tests
             // The e-mail with the logs carries the shown error.
             Assert.Equal(wizard.ErrorPageViewModel.ErrorText, Assert.Single(wizard.ErrorPageViewModel.ResultMessages).Message);
         }
-
-        private class LoadsAgain { }
 
         [Fact]
         public void Install_WhenTheProgressViewLoadsAgain_DoesNotInstallAgain()

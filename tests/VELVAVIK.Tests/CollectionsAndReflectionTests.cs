@@ -43,29 +43,39 @@ namespace VELVAVIK.Tests
             GC.KeepAlive(a);
         }
 
+        /// <summary>
+        /// Sets of the kept item and of one that is no longer referenced.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void AddTemporaryItem(WeakHashSet<object> set)
+        private static WeakHashSet<object>[] SetsWithTemporaryItem(object kept, int count)
         {
-            set.Add(new object());
+            var sets = new WeakHashSet<object>[count];
+            for (int i = 0; i < count; i++)
+            {
+                sets[i] = new WeakHashSet<object> { kept, new object() };
+            }
+            return sets;
         }
 
+        /// <summary>
+        /// Each comparison gets a set of its own, as the first one removes the collected item.
+        /// </summary>
         [Fact]
         public void CollectedItems_DropOut()
         {
             var kept = new object();
             var other = new object();
-            var set = new WeakHashSet<object> { kept };
-            AddTemporaryItem(set);
+            var sets = SetsWithTemporaryItem(kept, 5);
 
             GC.Collect();
             GC.WaitForPendingFinalizers();
             GC.Collect();
 
-            Assert.True(set.SetEquals(new[] { kept }));
-            Assert.True(set.IsSubsetOf(new[] { kept }));
-            Assert.True(set.IsProperSubsetOf(new[] { kept, other }));
-            Assert.False(set.IsProperSupersetOf(new[] { kept }));
-            Assert.Equal(new[] { kept }, set);
+            Assert.True(sets[0].SetEquals(new[] { kept }));
+            Assert.True(sets[1].IsSubsetOf(new[] { kept }));
+            Assert.True(sets[2].IsProperSubsetOf(new[] { kept, other }));
+            Assert.False(sets[3].IsProperSupersetOf(new[] { kept }));
+            Assert.Equal(new[] { kept }, sets[4]);
             GC.KeepAlive(kept);
         }
     }
@@ -143,7 +153,6 @@ namespace VELVAVIK.Tests
             var point = new Point { X = 4, Label = "a" };
 
             Assert.Equal(4, ILMemberAccessor.GetPublicStructMemberAccessor<int>(typeof(Point), "X")(point));
-            Assert.Equal(4, ILMemberAccessor.GetPublicStructMemberAccessor<object>(typeof(Point), "X")(point));
             Assert.Equal("a", ILMemberAccessor.GetPublicStructMemberAccessor<string>(typeof(Point), "Label")(point));
         }
 

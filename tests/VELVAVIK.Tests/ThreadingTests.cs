@@ -46,21 +46,21 @@ namespace VELVAVIK.Tests
 
     public class VELVAVIKTaskFactoryTests
     {
-        private static Exception WaitForError(Func<Exception, Task> start)
+        private static bool IsReported(Func<Exception, Task> start)
         {
             var expected = new InvalidOperationException("Fehler im Task");
-            var reported = new TaskCompletionSource<Exception>();
+            var reported = new ManualResetEventSlim(false);
             VELVAVIKTaskFactory.TaskError handler = (task, exception) =>
             {
                 if (exception == expected)
-                    reported.TrySetResult(exception);
+                    reported.Set();
             };
 
             VELVAVIKTaskFactory.Instance.Error += handler;
             try
             {
                 start(expected);
-                return reported.Task.Wait(TimeSpan.FromSeconds(10)) ? reported.Task.Result : null;
+                return reported.Wait(TimeSpan.FromSeconds(10));
             }
             finally
             {
@@ -71,17 +71,13 @@ namespace VELVAVIK.Tests
         [Fact]
         public void Run_ReportsAFaultUnwrappedToError()
         {
-            var reported = WaitForError(error => VELVAVIKTaskFactory.Instance.Run(new Action(() => throw error)));
-
-            Assert.NotNull(reported);
+            Assert.True(IsReported(error => VELVAVIKTaskFactory.Instance.Run(new Action(() => throw error))));
         }
 
         [Fact]
         public void Run_ReportsTheFaultOfAnInnerTask()
         {
-            var reported = WaitForError(error => VELVAVIKTaskFactory.Instance.Run<Task>(() => Task.Run(new Action(() => throw error))));
-
-            Assert.NotNull(reported);
+            Assert.True(IsReported(error => VELVAVIKTaskFactory.Instance.Run<Task>(() => Task.Run(new Action(() => throw error)))));
         }
     }
 }

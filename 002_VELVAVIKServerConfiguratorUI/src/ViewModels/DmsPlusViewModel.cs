@@ -40,21 +40,21 @@ namespace VELVAVIK.Server.Configurator.UI.ViewModels
 
             RefreshCommand = new AsyncCommand(LoadDataAsync, CanRunJob);
             ActivateFilestreamCommand = new AsyncCommand(() => RunJobOnSelectedInstanceAsync(
-                (instance, downloadProgress, installationProgress) => _dmsPlusConfigurator.ActivateFilestreamAsync(instance)), CanRunJobOnSelectedInstance);
+                (instance, _, _) => _dmsPlusConfigurator.ActivateFilestreamAsync(instance)), CanRunJobOnSelectedInstance);
             InstallFullTextSearchCommand = new AsyncCommand(() => RunJobOnSelectedInstanceAsync(
                 (instance, downloadProgress, installationProgress) => _dmsPlusConfigurator.InstallFullTextSearchAsync(instance, downloadProgress, installationProgress)), CanRunJobOnSelectedInstance);
             ActivateLoadOSResourcesCommand = new AsyncCommand(() => RunJobOnSelectedInstanceAsync(
-                (instance, downloadProgress, installationProgress) => _dmsPlusConfigurator.ActivateLoadOSResourcesAsync(instance, installationProgress)), CanRunJobOnSelectedInstance);
+                (instance, _, installationProgress) => _dmsPlusConfigurator.ActivateLoadOSResourcesAsync(instance, installationProgress)), CanRunJobOnSelectedInstance);
             UpdateDatabaseCommand = new AsyncCommand(() => RunJobOnSelectedInstanceAsync(
-                (instance, downloadProgress, installationProgress) => _dmsPlusConfigurator.UpdateDatabaseAsync(instance)), CanRunJobOnSelectedInstance);
+                (instance, _, _) => _dmsPlusConfigurator.UpdateDatabaseAsync(instance)), CanRunJobOnSelectedInstance);
             InstallOfficeIFilterCommand = new AsyncCommand(() => RunJobOnSelectedInstanceAsync(
                 (instance, downloadProgress, installationProgress) => _dmsPlusConfigurator.InstallOfficeIFilterAsync(instance, downloadProgress, installationProgress)), CanRunJobOnSelectedInstance);
             InstallAdobeIFilterCommand = new AsyncCommand(() => RunJobOnSelectedInstanceAsync(
                 (instance, downloadProgress, installationProgress) => _dmsPlusConfigurator.InstallAdobeIFilterAsync(instance, downloadProgress, installationProgress)), CanRunJobOnSelectedInstance);
             RestartSqlServerInstanceCommand = new AsyncCommand(() => RunJobOnSelectedInstanceAsync(
-                (instance, downloadProgress, installationProgress) => _dmsPlusConfigurator.RestartSQLServerInstanceAsync(instance)), CanRunJobOnSelectedInstance);
+                (instance, _, _) => _dmsPlusConfigurator.RestartSQLServerInstanceAsync(instance)), CanRunJobOnSelectedInstance);
             InstallWebClientFeatureCommand = new AsyncCommand(() => RunJobAsync(
-                (downloadProgress, installationProgress) => _dmsPlusConfigurator.InstallWebClientFeature(installationProgress)), CanRunJob);
+                (_, installationProgress) => _dmsPlusConfigurator.InstallWebClientFeature(installationProgress)), CanRunJob);
             RestartOperatingSystemCommand = new DelegateCommand(RestartOperatingSystem, CanRunJob);
             ShowRegionSettingsDialogCommand = new DelegateCommand(() => Run(_dmsPlusConfigurator.ShowRegionSettingsDialog), CanRunJob);
             OpenSetupManualCommand = new DelegateCommand(() => Run(OpenSetupManual), CanRunJob);

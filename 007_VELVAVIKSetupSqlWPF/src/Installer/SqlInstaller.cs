@@ -34,7 +34,7 @@ namespace VELVAVIK.Setup.Sql.WPF.Installer
             }
 
             // System.Enum is named in full, because the namespace Sql.WPF.Enum hides it here.
-            var sqlPackageIds = System.Enum.GetValues(typeof(PackageId)).Cast<PackageId>().Select(id => id.ToString()).ToList();
+            string[] sqlPackageIds = System.Enum.GetNames(typeof(PackageId));
 
             foreach (Package package in _bundle.Packages.Where(p => sqlPackageIds.Contains(p.Id)))
             {

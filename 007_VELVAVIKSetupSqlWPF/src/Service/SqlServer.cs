@@ -36,7 +36,7 @@ namespace VELVAVIK.Setup.Sql.WPF.Service
         public virtual PackageId? CumulativeUpdatePackageId => null;
 
         /// <summary>
-        /// Decide whether the edition is offered at all.
+        /// Checked for every edition; they decide whether it is offered at all.
         /// </summary>
         protected abstract IEnumerable<IRequirement> TechnicalRequirements { get; }
 

@@ -65,14 +65,12 @@ namespace DevExpress.Mvvm
 		}
 	}
 
-	public class DelegateCommand : ICommand
+	public abstract class CommandBase : ICommand
 	{
-		private readonly Action _executeMethod;
 		private readonly Func<bool> _canExecuteMethod;
 
-		public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
+		protected CommandBase(Func<bool> canExecuteMethod)
 		{
-			_executeMethod = executeMethod;
 			_canExecuteMethod = canExecuteMethod;
 		}
 
@@ -82,42 +80,48 @@ namespace DevExpress.Mvvm
 			remove { CommandManager.RequerySuggested -= value; }
 		}
 
-		public bool CanExecute(object parameter)
+		public virtual bool CanExecute(object parameter)
 		{
 			return _canExecuteMethod == null || _canExecuteMethod();
 		}
 
-		public void Execute(object parameter)
+		public abstract void Execute(object parameter);
+	}
+
+	public class DelegateCommand : CommandBase
+	{
+		private readonly Action _executeMethod;
+
+		public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
+			: base(canExecuteMethod)
+		{
+			_executeMethod = executeMethod;
+		}
+
+		public override void Execute(object parameter)
 		{
 			if (CanExecute(parameter))
 				_executeMethod();
 		}
 	}
 
-	public class AsyncCommand : ICommand
+	public class AsyncCommand : CommandBase
 	{
 		private readonly Func<Task> _executeMethod;
-		private readonly Func<bool> _canExecuteMethod;
 		private bool _isExecuting;
 
 		public AsyncCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod)
+			: base(canExecuteMethod)
 		{
 			_executeMethod = executeMethod;
-			_canExecuteMethod = canExecuteMethod;
 		}
 
-		public event EventHandler CanExecuteChanged
+		public override bool CanExecute(object parameter)
 		{
-			add { CommandManager.RequerySuggested += value; }
-			remove { CommandManager.RequerySuggested -= value; }
+			return !_isExecuting && base.CanExecute(parameter);
 		}
 
-		public bool CanExecute(object parameter)
-		{
-			return !_isExecuting && (_canExecuteMethod == null || _canExecuteMethod());
-		}
-
-		public async void Execute(object parameter)
+		public override async void Execute(object parameter)
 		{
 			if (!CanExecute(parameter))
 				return;

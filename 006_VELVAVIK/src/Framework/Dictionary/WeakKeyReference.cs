@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace VELVAVIK.Framework.Dictionary
 {
@@ -26,9 +27,9 @@ namespace VELVAVIK.Framework.Dictionary
     /// Compares WeakKeyReferences by their targets. A reference whose target was collected equals only
     /// itself.
     /// </summary>
-    public class WeakKeyComparer<T> : System.Collections.Generic.IEqualityComparer<object> where T : class
+    public class WeakKeyComparer<T> : IEqualityComparer<object> where T : class
     {
-        private readonly System.Collections.Generic.IEqualityComparer<T> _comparer = System.Collections.Generic.EqualityComparer<T>.Default;
+        private readonly IEqualityComparer<T> _comparer = EqualityComparer<T>.Default;
 
         public int GetHashCode(object obj)
         {

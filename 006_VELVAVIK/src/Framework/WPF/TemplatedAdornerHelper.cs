@@ -70,11 +70,10 @@ namespace VELVAVIK.Framework.WPF
 					{
 						DependencyPropertyChangedEventHandler isVisibleChangedHandler = null;
 						// The handler is declared before it is assigned so the lambda can remove
-						// itself. It detaches once the caller has hid or replaced this adorner. On
-						// show it detaches, because ShowAdorner attaches a fresh handler. On hide it
-						// only takes the adorner off the layer and keeps it saved, so a HideAdorner
-						// or ShowAdorner call while hidden is seen here, and stays attached to catch
-						// the next show.
+						// itself. It detaches once this adorner is no longer the saved one (hidden
+						// or replaced by the caller), and on show, because ShowAdorner attaches a
+						// fresh handler. On hide it only takes the adorner off the layer, keeps it
+						// saved and stays attached to catch the next show.
 						isVisibleChangedHandler = (s, e) =>
 						{
 							if (getSavedAdornerMethod() != adorner)

@@ -6,26 +6,14 @@ namespace VELVAVIK.Framework.WPF
 {
     public class UserSelectionChangedEventArgs : RoutedEventArgs
     {
-        public UserSelectionChangedEventArgs(RoutedEvent routedEvent, object source)
-            : base(routedEvent, source)
-        {
-        }
     }
 
     public class UserTextChangingEventArgs : RoutedEventArgs
     {
-        public UserTextChangingEventArgs(RoutedEvent routedEvent, object source)
-            : base(routedEvent, source)
-        {
-        }
     }
 
     public class UserValueChangedEventArgs : RoutedEventArgs
     {
-        public UserValueChangedEventArgs(RoutedEvent routedEvent, object source)
-            : base(routedEvent, source)
-        {
-        }
     }
 
     /// <summary>
