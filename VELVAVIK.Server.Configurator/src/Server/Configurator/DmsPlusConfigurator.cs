@@ -99,8 +99,8 @@ namespace VELVAVIK.Server.Configurator
                 // Matches a service to this instance by the instance part of its configured host,
                 // the text after the backslash; a host without one names the default instance.
                 // Only services whose INI resolved to a DbIniConfiguration take part.
-                VELVAVIKServiceInstance? velvavikService = velvavikServices.FirstOrDefault(svc => svc.DbIniConfiguration is DbIniConfiguration im
-                    && (im.Server.Split('\\', 2).ElementAtOrDefault(1) ?? DEFAULT_INSTANCE_NAME).Equals(localInstance.InstanceName, StringComparison.OrdinalIgnoreCase));
+                VELVAVIKServiceInstance? velvavikService = velvavikServices.FirstOrDefault(svc => svc.DbIniConfiguration is DbIniConfiguration dbIni
+                    && (dbIni.Server.Split('\\', 2).ElementAtOrDefault(1) ?? DEFAULT_INSTANCE_NAME).Equals(localInstance.InstanceName, StringComparison.OrdinalIgnoreCase));
 
                 DbSettings masterDbSettings = new DbSettings(serverName, MASTER_DATABASE);
                 // The database named in the service's INI wins; otherwise the instance is
@@ -166,9 +166,9 @@ namespace VELVAVIK.Server.Configurator
             // Picks the one setup file matching language, major version and bitness. No match
             // makes the null-forgiving access throw a NullReferenceException; two matches make
             // SingleOrDefault throw.
-            string setupDownloadLink = _sqlServerExpressSetupFiles.SingleOrDefault(im =>
-                im.Language.Equals(sqlServerInstance.Language) && im.Version.Major == sqlServerInstance.Version.Major &&
-                im.Is64Bit == sqlServerInstance.Is64Bit)!.DownloadLink;
+            string setupDownloadLink = _sqlServerExpressSetupFiles.SingleOrDefault(setup =>
+                setup.Language.Equals(sqlServerInstance.Language) && setup.Version.Major == sqlServerInstance.Version.Major &&
+                setup.Is64Bit == sqlServerInstance.Is64Bit)!.DownloadLink;
 
             // Only the major version is matched, so the downloaded media may be a different build
             // than the installed instance.
@@ -206,8 +206,8 @@ namespace VELVAVIK.Server.Configurator
         {
             // Newest setup for this OS bitness; with no such entry the null-forgiving access
             // throws.
-            SetupFile latestSetup = _officeIFilterSetupFiles.Where(im => im.Is64Bit == Environment.Is64BitOperatingSystem)
-                .OrderByDescending(im => im.Version).FirstOrDefault()!;
+            SetupFile latestSetup = _officeIFilterSetupFiles.Where(setup => setup.Is64Bit == Environment.Is64BitOperatingSystem)
+                .OrderByDescending(setup => setup.Version).FirstOrDefault()!;
 
             return IsProgramInstalled(OFFICE_IFILTER_DISPLAY_NAME, latestSetup.Version);
         }
@@ -217,8 +217,8 @@ namespace VELVAVIK.Server.Configurator
         {
             // Ascending version order installs the base filter pack before the service pack that
             // requires it.
-            IOrderedEnumerable<SetupFile> officeIFilterSetups = _officeIFilterSetupFiles.Where(im => im.Is64Bit == Environment.Is64BitOperatingSystem)
-                .OrderBy(im => im.Version);
+            IOrderedEnumerable<SetupFile> officeIFilterSetups = _officeIFilterSetupFiles.Where(setup => setup.Is64Bit == Environment.Is64BitOperatingSystem)
+                .OrderBy(setup => setup.Version);
 
             bool retry = false;
 
@@ -273,8 +273,8 @@ namespace VELVAVIK.Server.Configurator
 
         public bool IsLatestAdobeIFilterInstalled()
         {
-            SetupFile latestSetup = _adobeIFilterSetupFiles.Where(im => im.Is64Bit == Environment.Is64BitOperatingSystem)
-                .OrderByDescending(im => im.Version).FirstOrDefault()!;
+            SetupFile latestSetup = _adobeIFilterSetupFiles.Where(setup => setup.Is64Bit == Environment.Is64BitOperatingSystem)
+                .OrderByDescending(setup => setup.Version).FirstOrDefault()!;
 
             // Counts as installed only when the filter's bin folder is also on the system PATH,
             // which the filter needs to load its libraries.
@@ -283,8 +283,8 @@ namespace VELVAVIK.Server.Configurator
 
         public async Task InstallAdobeIFilterAsync(SqlServerInstance sqlServerInstance, IProgress<int> downloadProgress, IProgress<bool> installationProgress)
         {
-            IOrderedEnumerable<SetupFile> adobeIFilterSetups = _adobeIFilterSetupFiles.Where(im => im.Is64Bit == Environment.Is64BitOperatingSystem)
-                .OrderBy(im => im.Version);
+            IOrderedEnumerable<SetupFile> adobeIFilterSetups = _adobeIFilterSetupFiles.Where(setup => setup.Is64Bit == Environment.Is64BitOperatingSystem)
+                .OrderBy(setup => setup.Version);
 
             foreach (SetupFile adobeIFilterSetup in adobeIFilterSetups)
             {
@@ -401,11 +401,11 @@ namespace VELVAVIK.Server.Configurator
 
         private IEnumerable<VELVAVIKServiceInstance> GetVELVAVIKServiceInstances()
         {
-            IEnumerable<(string ServiceName, string BinaryPath)> velvavikServices =
+            IEnumerable<(string ServiceName, string VelvavikWinDirectory)> velvavikServices =
                 FindServices("VELVAVIK Service")
                 .Select(svc => (svc.ServiceName, Path.GetDirectoryName(svc.PathToExecutable))!);
 
-            return velvavikServices.Select(v => new VELVAVIKServiceInstance(v.ServiceName, v.Item2, GetDbIniConfiguration(v.Item2))).ToImmutableList();
+            return velvavikServices.Select(v => new VELVAVIKServiceInstance(v.ServiceName, v.VelvavikWinDirectory, GetDbIniConfiguration(v.VelvavikWinDirectory))).ToImmutableList();
         }
 
         private (string Id, string Name) GetWebClientFeature()
