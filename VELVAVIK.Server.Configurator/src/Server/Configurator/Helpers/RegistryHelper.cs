@@ -23,26 +23,26 @@ public static class RegistryHelper
         {
             using (var hive64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
             {
-                foreach (var (i, p) in hive64.GetLocalSqlServerInstances())
+                foreach (var (instanceName, instancePath) in hive64.GetLocalSqlServerInstances())
                 {
-                    yield return (i, true, hive64.GetLocalSqlServerLanguage(p));
+                    yield return (instanceName, true, hive64.GetLocalSqlServerLanguage(instancePath));
                 }
                 // The 32-bit view is opened only after the 64-bit enumeration finishes, so a
                 // caller that stops early never opens it.
                 using (var hive32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
                 {
-                    foreach (var (i, p) in hive32.GetLocalSqlServerInstances())
+                    foreach (var (instanceName, instancePath) in hive32.GetLocalSqlServerInstances())
                     {
-                        yield return (i, false, hive32.GetLocalSqlServerLanguage(p));
+                        yield return (instanceName, false, hive32.GetLocalSqlServerLanguage(instancePath));
                     }
                 }
             }
         }
         else
         {
-            foreach (var (i, p) in Registry.LocalMachine.GetLocalSqlServerInstances())
+            foreach (var (instanceName, instancePath) in Registry.LocalMachine.GetLocalSqlServerInstances())
             {
-                yield return (i, false, Registry.LocalMachine.GetLocalSqlServerLanguage(p));
+                yield return (instanceName, false, Registry.LocalMachine.GetLocalSqlServerLanguage(instancePath));
             }
         }
     }

@@ -72,12 +72,12 @@ public static class SystemHelper
 
     public static void ShowRegionSettingsDialog()
     {
-        var cPlStartInfo = new ProcessStartInfo();
+        var startInfo = new ProcessStartInfo();
         // control.exe International opens the Region control panel. The process is not waited for;
         // the handle is only disposed.
-        cPlStartInfo.Arguments = "International";
-        cPlStartInfo.FileName = "control.exe";
-        using (Process.Start(cPlStartInfo))
+        startInfo.Arguments = "International";
+        startInfo.FileName = "control.exe";
+        using (Process.Start(startInfo))
         {
         }
     }
