@@ -37,7 +37,7 @@ public static class SqlHelper
             var commandToEnableFilestream = connection.CreateCommand();
             // The level is capped at 2, the highest filestream access level sp_configure takes, so
             // larger enum values become 2.
-            commandToEnableFilestream.CommandText = $"EXEC sp_configure filestream_access_level, {Math.Min((int)filestreamAccessLevel, 2)}";
+            commandToEnableFilestream.CommandText = $"EXEC sp_configure filestream_access_level, {Math.Min((int)filestreamAccessLevel, (int)FilestreamAccessLevel.FullAccessEnabled)}";
             await commandToEnableFilestream.ExecuteNonQueryAsync();
             var commandToSaveChanges = connection.CreateCommand();
             // sp_configure only stages the value; RECONFIGURE makes it take effect.
