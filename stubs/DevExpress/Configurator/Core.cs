@@ -1,7 +1,7 @@
 // Stand-in for DevExpress.Xpf.Core (DevExpress WPF core, not served), the members the server
-// configurator UI (002) and the SQL setup (007) use: ThemedWindow is a plain WPF Window; the theme
+// configurator UI and the SQL setup use: ThemedWindow is a plain WPF Window; the theme
 // name and the automation-events switch are only kept (no theme engine stands in); DXMessageBoxService
-// shows a WPF MessageBox. 006 names the namespace only.
+// shows a WPF MessageBox. VELVAVIK names the namespace only.
 using System.Windows;
 using DevExpress.Mvvm;
 
