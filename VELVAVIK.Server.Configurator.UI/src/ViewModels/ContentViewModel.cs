@@ -65,8 +65,8 @@ namespace VELVAVIK.Server.Configurator.UI.ViewModels
             string caption = "Unerwarteter Fehler";
             // SQL errors show only message, procedure and server in the box, while the clipboard
             // always gets the full ToString with stack trace.
-            string message = ex is SqlException
-                ? $"{ex.Message + Environment.NewLine}Procedure: {((SqlException)ex).Procedure + Environment.NewLine}Server: {((SqlException)ex).Server}"
+            string message = ex is SqlException sqlException
+                ? $"{ex.Message + Environment.NewLine}Procedure: {sqlException.Procedure + Environment.NewLine}Server: {sqlException.Server}"
                 : ex.ToString();
 
             message = message + Environment.NewLine + Environment.NewLine + "Wollen Sie den Fehler in die Zwischenablage kopieren?";

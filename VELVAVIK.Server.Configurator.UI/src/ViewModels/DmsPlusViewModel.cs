@@ -184,7 +184,7 @@ namespace VELVAVIK.Server.Configurator.UI.ViewModels
                 SqlServerInstances.Add(sqlServerInstance);
             }
 
-            SelectedSqlServerInstance = SqlServerInstances.FirstOrDefault(im => im.InstanceName == selectedInstanceName)
+            SelectedSqlServerInstance = SqlServerInstances.FirstOrDefault(instance => instance.InstanceName == selectedInstanceName)
                 ?? SqlServerInstances.FirstOrDefault();
 
             IsLatestOfficeIFilterInstalled = _dmsPlusConfigurator.IsLatestOfficeIFilterInstalled();
