@@ -62,14 +62,14 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
             CreateFeatureTree(features);
             AddFeaturesToPackages(features, packages);
 
-            var pmcPackages = CreateProductionPackages(packages);
-            var bundlageVersionPmc = new SetupVersion(bundleVersion);
+            var productionPackages = CreateProductionPackages(packages);
+            var setupBundleVersion = new SetupVersion(bundleVersion);
             var relatedBundleInfo = CreateRelatedBundleInfo(relatedBundleDetector, new SetupVersion(bundleVersion));
 
             // T needs a public constructor taking these six arguments in this order. Otherwise
             // this fails at run time rather than at compile time. relatedBundleInfo may be null.
             var bundle = (T)System.Activator.CreateInstance(typeof(T), _bootAppDataParser.Id, _bootAppDataParser.DisplayName,
-                bundlageVersionPmc, _bootAppDataParser.UpgradeCode, pmcPackages, relatedBundleInfo);
+                setupBundleVersion, _bootAppDataParser.UpgradeCode, productionPackages, relatedBundleInfo);
             SetInstallAction(_context, bundle);
            
             // Defaults are set before OnPlanBundle, so an override sees them and can change them

@@ -23,7 +23,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
         /// <summary>
         /// Reflects how the engine was launched, for example full UI or silent.
         /// </summary>
-        public UIDisplayType DisplayType => _context.BA.Command.Display.ToUIDIsplayType();
+        public UIDisplayType DisplayType => _context.BA.Command.Display.ToUIDisplayType();
 
         /// <summary>
         /// This is the directory that the install source files are in

@@ -41,10 +41,10 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
         public bool GetIsInstalled(String packageName)
         {
             string variableName = CreateIsInstalledVariableName(packageName);
-            var objVal = GetValue(variableName);
+            var value = GetValue(variableName);
             // Only the string "1" means installed; an unset variable or any other value reads as
             // not installed.
-            return objVal != null && objVal.ToString() == "1";
+            return value != null && value.ToString() == "1";
         }
 
         /// <summary>
@@ -87,18 +87,18 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
         /// </summary>
         SetupVersion GetVersion(string variableName)
         {
-            object obj = GetValue(variableName);
-            if(obj == null)
+            object value = GetValue(variableName);
+            if(value == null)
             {
                 return null;
             }
-            if(obj is Version)
+            if(value is Version)
             {
-                return new SetupVersion((Version)obj);
+                return new SetupVersion((Version)value);
             }
             // Any other type is parsed through its string form, so an unparsable value surfaces as
             // whatever the string constructor does.
-            return new SetupVersion(obj.ToString());
+            return new SetupVersion(value.ToString());
         }
 
         void SetVersion(string variableName, SetupVersion version)

@@ -210,7 +210,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
         /// <returns>A dictionary with all features as key and its execution state as value.</returns>
         private Dictionary<string, ExecutionAction> GetFeaturesExecutionActionByLog()
         {
-            var featAndExeAct = new Dictionary<string, ExecutionAction>();
+            var featureActions = new Dictionary<string, ExecutionAction>();
             // Only lines written since the most recent "i204: Plan " line are looked at. Lines
             // from earlier planning runs in the same log are ignored.
             var lines = GetLogFileLinesOfLastPlanningAction();
@@ -231,14 +231,14 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
                     // Enum.Parse throws when the text is empty or is not a FeatureAction name.
                     // This happens inside the SafeBurnEventMethodExecution call of
                     // PlanPackageComplete.
-                    var act = (Microsoft.Tools.WindowsInstallerXml.Bootstrapper.FeatureAction)Enum.Parse(
+                    var featureAction = (Microsoft.Tools.WindowsInstallerXml.Bootstrapper.FeatureAction)Enum.Parse(
                                     typeof(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.FeatureAction), execAction);
 
                     // Add throws if the same feature name is logged twice in one planning run.
-                    featAndExeAct.Add(featureName, act.ToExecutionAction());
+                    featureActions.Add(featureName, featureAction.ToExecutionAction());
                 }
             }
-            return featAndExeAct;
+            return featureActions;
         }
 
         /// <summary>
@@ -294,12 +294,12 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
                         // package's features. The Id lookup below keeps only the features of this
                         // package.
                         var totalFeatures = GetFeaturesExecutionActionByLog();
-                        foreach(var fExeAction in totalFeatures)
+                        foreach(var featureAction in totalFeatures)
                         {
-                            var feature = (package as MsiPackage).GetAllFeatures().FirstOrDefault(f => f.Id == fExeAction.Key);
+                            var feature = (package as MsiPackage).GetAllFeatures().FirstOrDefault(f => f.Id == featureAction.Key);
                             if (feature != null)
                             {
-                                feature.ExecutionAction = GetRightActionState(feature, fExeAction.Value);
+                                feature.ExecutionAction = GetRightActionState(feature, featureAction.Value);
                             }
                         }
                     }

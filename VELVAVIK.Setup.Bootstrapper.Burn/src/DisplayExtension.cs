@@ -24,7 +24,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
         #endregion
 
         #region Methods
-        public static UIDisplayType ToUIDIsplayType(this Display value)
+        public static UIDisplayType ToUIDisplayType(this Display value)
         {
             if (_displayMapping.ContainsKey(value))
             {

@@ -8,14 +8,14 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
         public static void ExtractFiles(string msiFile, string destinationDir)
         {
             // Opened read-only; the extracted files are written relative to WorkingDirectory.
-            var session = new InstallPackage(msiFile,
+            var installPackage = new InstallPackage(msiFile,
                     DatabaseOpenMode.ReadOnly)
             { WorkingDirectory = destinationDir };
 
             // Disposes the package even when extraction throws.
-            using (session)
+            using (installPackage)
             {
-                session.ExtractFiles();
+                installPackage.ExtractFiles();
             }
         }
     }
