@@ -241,9 +241,8 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
         /// </summary>
         private void SetOrAddBurnException(int status, string packageOrContainerId)
         {
-            BurnExceptionFactory fac = new BurnExceptionFactory(_bundle, this._context);
-            var ex = fac.CreateException(status, packageOrContainerId);
-            SetOrAddOccurredException(ex);
+            BurnExceptionFactory exceptionFactory = new BurnExceptionFactory(_bundle, this._context);
+            SetOrAddOccurredException(exceptionFactory.CreateException(status, packageOrContainerId));
         }
 
         #region Event Handlers
@@ -392,7 +391,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
 
                 message = result.Message;
             }
-            else if((int)e.MessageType == (int)InstallMessage.ActionStart)
+            else if(e.MessageType == InstallMessage.ActionStart)
             {
                 // The second data field is used only when it is present and not blank. Every other
                 // unparsed message is reported as info with an empty text.

@@ -39,9 +39,9 @@ namespace VELVAVIK.Setup.Bootstrapper.Burn
 				{
 					_exitCode = GetExitCodeByLine(currentLine);
 					// Exit code 0 means success, so no error text is returned.
-					if (_exitCode == 0) { return string.Empty; }
+					if (_exitCode == (int)BurnExitCode.Success) { return string.Empty; }
 				}
-				else if (_exitCode == 1603 && currentLine.Contains(ID_CA_ERROR_TEXT))
+				else if (_exitCode == (int)BurnExitCode.Failure && currentLine.Contains(ID_CA_ERROR_TEXT))
 				{
 					return GetCustomActionError(lineEnumerator);
 				}
