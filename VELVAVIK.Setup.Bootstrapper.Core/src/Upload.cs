@@ -23,7 +23,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
 				MessageHeader<string> fileNameHeader = new MessageHeader<string>(Path.GetFileName(file));
 				MessageHeader<string> crcCheckSumHeader = new MessageHeader<string>(MD5Helper.ComputeMD5Hash(file));
 
-				using (new OperationContextScope((IContextChannel)fileTransferClient.InnerChannel))
+				using (new OperationContextScope(fileTransferClient.InnerChannel))
 				{
 					// Create Headers to send
 					OperationContext.Current.OutgoingMessageHeaders.Add(customerNumberHeader.GetUntypedHeader("Anwendernummer", "VELVAVIK"));
