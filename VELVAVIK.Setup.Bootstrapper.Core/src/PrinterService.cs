@@ -100,8 +100,7 @@ namespace VELVAVIK.Setup.Bootstrapper.Core
 
         public static bool IsPrinterAvailable(string printerName)
         {
-            ManagementPath managementPath = ManagementPath.DefaultPath;
-            ManagementScope scope = new ManagementScope(managementPath);
+            ManagementScope scope = new ManagementScope(ManagementPath.DefaultPath);
             scope.Connect();
 
             // Backslashes are doubled before quotes are escaped, because the other order would
