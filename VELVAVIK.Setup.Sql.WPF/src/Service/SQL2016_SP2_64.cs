@@ -17,8 +17,8 @@ namespace VELVAVIK.Setup.Sql.WPF.Service
     /// </summary>
     private static readonly List<IRequirement> _technicalRequirements = new List<IRequirement>()
     {
-      (IRequirement) new OSRequirement(new Version(6, 2, 9200)),
-      (IRequirement) new PlatformRequirement(OSPlatformType.x64)
+      new OSRequirement(new Version(6, 2, 9200)),
+      new PlatformRequirement(OSPlatformType.x64)
     };
     private static readonly List<IRequirement> _specialRequirements = new List<IRequirement>();
 
@@ -27,9 +27,9 @@ namespace VELVAVIK.Setup.Sql.WPF.Service
     /// </summary>
     public override PackageId PackageId => PackageId.SQL2016_SP2_64;
 
-    protected override IEnumerable<IRequirement> TechnicalRequirements => (IEnumerable<IRequirement>) SQL2016_SP2_64._technicalRequirements;
+    protected override IEnumerable<IRequirement> TechnicalRequirements => SQL2016_SP2_64._technicalRequirements;
 
-    protected override IEnumerable<IRequirement> SpecialRequirements => (IEnumerable<IRequirement>) SQL2016_SP2_64._specialRequirements;
+    protected override IEnumerable<IRequirement> SpecialRequirements => SQL2016_SP2_64._specialRequirements;
 
     /// <summary>
     /// Setup logs are found under the "130" version folder below the SQL Server program files

@@ -17,9 +17,9 @@ namespace VELVAVIK.Setup.Sql.WPF.Service
     /// </summary>
     private static readonly List<IRequirement> _technicalRequirements = new List<IRequirement>()
     {
-      (IRequirement) new OSRequirement(new Version(6, 2, 9200)),
-      (IRequirement) new PlatformRequirement(OSPlatformType.x64),
-      (IRequirement) new NotWindowsServer2016Essentials()
+      new OSRequirement(new Version(6, 2, 9200)),
+      new PlatformRequirement(OSPlatformType.x64),
+      new NotWindowsServer2016Essentials()
     };
     /// <summary>
     /// This edition has no special requirements, so SpecialRequirementsFullfilled has no checks of
@@ -29,9 +29,9 @@ namespace VELVAVIK.Setup.Sql.WPF.Service
 
     public override PackageId PackageId => PackageId.SQL2017_64;
 
-    protected override IEnumerable<IRequirement> TechnicalRequirements => (IEnumerable<IRequirement>) SQL2017_64._technicalRequirements;
+    protected override IEnumerable<IRequirement> TechnicalRequirements => SQL2017_64._technicalRequirements;
 
-    protected override IEnumerable<IRequirement> SpecialRequirements => (IEnumerable<IRequirement>) SQL2017_64._specialRequirements;
+    protected override IEnumerable<IRequirement> SpecialRequirements => SQL2017_64._specialRequirements;
 
     /// <summary>
     /// Setup logs are found under the "140" version folder below the SQL Server program files

@@ -17,9 +17,9 @@ namespace VELVAVIK.Setup.Sql.WPF.Service
     /// </summary>
     private static readonly List<IRequirement> _technicalRequirements = new List<IRequirement>()
     {
-      (IRequirement) new OSRequirement(new Version(10, 0)),
-      (IRequirement) new PlatformRequirement(OSPlatformType.x64),
-      (IRequirement) new NotWindowsServer2016Essentials()
+      new OSRequirement(new Version(10, 0)),
+      new PlatformRequirement(OSPlatformType.x64),
+      new NotWindowsServer2016Essentials()
     };
     private static readonly List<IRequirement> _specialRequirements = new List<IRequirement>();
 
@@ -29,11 +29,11 @@ namespace VELVAVIK.Setup.Sql.WPF.Service
     /// Of the four editions, only this one names a cumulative update package to install along with
     /// it.
     /// </summary>
-    public override PackageId? CumulativeUpdatePackageId => new PackageId?(PackageId.SQL2022_CU7_64);
+    public override PackageId? CumulativeUpdatePackageId => PackageId.SQL2022_CU7_64;
 
-    protected override IEnumerable<IRequirement> TechnicalRequirements => (IEnumerable<IRequirement>) SQL2022_64._technicalRequirements;
+    protected override IEnumerable<IRequirement> TechnicalRequirements => SQL2022_64._technicalRequirements;
 
-    protected override IEnumerable<IRequirement> SpecialRequirements => (IEnumerable<IRequirement>) SQL2022_64._specialRequirements;
+    protected override IEnumerable<IRequirement> SpecialRequirements => SQL2022_64._specialRequirements;
 
     /// <summary>
     /// Setup logs are found under the "160" version folder below the SQL Server program files
