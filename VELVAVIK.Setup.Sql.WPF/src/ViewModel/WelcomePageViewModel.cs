@@ -36,7 +36,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
       // The model is not null-checked, unlike the other arguments.
       this._model = model;
       this.Header = "Willkommen im Installationsprogramm für Microsoft SQL Server Express.";
-      this.InstallCommand = (ICommand) new DelegateCommand(new Action(this.InstallCommandHandler));
+      this.InstallCommand = new DelegateCommand(this.InstallCommandHandler);
     }
 
     /// <summary>
@@ -54,7 +54,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
     {
       // Assumes a server was selected; OnViewLoaded always sets SelectedSqlServer before it can
       // run this automatically.
-      Service.SqlServer server = this.SelectedSqlServer.Server;
+      SqlServer server = this.SelectedSqlServer.Server;
       WizardViewModel parentViewModel = (WizardViewModel) this.VisibleParentViewModel;
       string errorText;
       // Special requirements are checked only for the chosen edition, just before the progress
@@ -68,7 +68,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
         // The shared model must hold the server before the progress page is selected, because that
         // page reads it from the same model.
         this._model.SqlServer = server;
-        parentViewModel.SelectedPage = (WizardPageViewModelBase) parentViewModel.ProgressPageViewModel;
+        parentViewModel.SelectedPage = parentViewModel.ProgressPageViewModel;
       }
     }
 
@@ -88,18 +88,18 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
           ((WizardViewModel) this.VisibleParentViewModel).RaiseWindowClosing();
           return;
         }
-        // The list is filtered lazily: TechnicalRequirementsFullfilled runs again each time source
-        // is enumerated, once for Any and again for Select.
-        IEnumerable<Setup.Sql.WPF.Service.SqlServer> source = ((IEnumerable<Setup.Sql.WPF.Service.SqlServer>) new List<Setup.Sql.WPF.Service.SqlServer>()
+        // The list is filtered lazily: TechnicalRequirementsFullfilled runs again each time
+        // suitableServers is enumerated, once for Any and again for Select.
+        IEnumerable<SqlServer> suitableServers = new List<SqlServer>()
         {
-          (Setup.Sql.WPF.Service.SqlServer) new SQL2016_SP2_64(this._bundle),
-          (Setup.Sql.WPF.Service.SqlServer) new SQL2017_64(this._bundle),
-          (Setup.Sql.WPF.Service.SqlServer) new SQL2019_64(this._bundle),
-          (Setup.Sql.WPF.Service.SqlServer) new SQL2022_64(this._bundle)
-        }).Where<Setup.Sql.WPF.Service.SqlServer>((Func<Setup.Sql.WPF.Service.SqlServer, bool>) (s => s.TechnicalRequirementsFullfilled()));
-        if (source.Any<Setup.Sql.WPF.Service.SqlServer>())
+          new SQL2016_SP2_64(this._bundle),
+          new SQL2017_64(this._bundle),
+          new SQL2019_64(this._bundle),
+          new SQL2022_64(this._bundle)
+        }.Where(s => s.TechnicalRequirementsFullfilled());
+        if (suitableServers.Any())
         {
-          this.SqlServers = new ObservableCollection<SqlServerVO>(source.Select<Setup.Sql.WPF.Service.SqlServer, SqlServerVO>((Func<Setup.Sql.WPF.Service.SqlServer, SqlServerVO>) (s => new SqlServerVO(s))));
+          this.SqlServers = new ObservableCollection<SqlServerVO>(suitableServers.Select(s => new SqlServerVO(s)));
           // The list is built oldest to newest, so the last entry that passes the technical checks
           // is the newest suitable edition; it is marked recommended and preselected.
           SqlServerVO sqlServerVo = this.SqlServers.Last<SqlServerVO>();
@@ -109,7 +109,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
           // the Full display type waits for the user to press Install.
           if (this._infoService.DisplayType == UIDisplayType.Full)
             return;
-          this.InstallCommand.Execute((object) null);
+          this.InstallCommand.Execute(null);
         }
         else
           ((WizardViewModel) this.VisibleParentViewModel).ShowErrorPage("Es konnte keine SQL-Version gefunden werden, welche auf Ihrem System installiert werden kann.", false, false);
@@ -124,43 +124,43 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
     {
       List<IRequirement> requirementList = new List<IRequirement>()
       {
-        (IRequirement) new VELVAVIKSqlInstanceNotInstalled()
+        new VELVAVIKSqlInstanceNotInstalled()
       };
       // Each of these four checks can be switched off by a program parameter; the instance and
       // locale checks cannot.
       if (!Program.Parameters.SkipRAMMinimumCheck)
       {
-        requirementList.Add((IRequirement) new RAMMinimumRequirement());
+        requirementList.Add(new RAMMinimumRequirement());
       }
       if (!Program.Parameters.SkipLogicalProcessorsMinimumCheck)
       {
-        requirementList.Add((IRequirement) new LogicalProcessorsMinimumRequirement());
+        requirementList.Add(new LogicalProcessorsMinimumRequirement());
       }
       if (!Program.Parameters.SkipWorkstationCheck)
       {
-        requirementList.Add((IRequirement) new IsNotWorkstationRequirement());
+        requirementList.Add(new IsNotWorkstationRequirement());
       }
       if (!Program.Parameters.SkipDomainCheck)
       {
-        requirementList.Add((IRequirement) new IsInDomainRequirement());
+        requirementList.Add(new IsInDomainRequirement());
       }
-      requirementList.Add((IRequirement) new IsSystemLocale_deDE());
+      requirementList.Add(new IsSystemLocale_deDE());
       // Checks run in list order and stop at the first failure, so only one error is shown. The
       // existing-instance check always runs first and the locale check always runs last.
-      foreach (IRequirement iRequirement in requirementList)
+      foreach (IRequirement requirement in requirementList)
       {
-        if (!iRequirement.IsFullfilled())
+        if (!requirement.IsFullfilled())
         {
           WizardViewModel parentViewModel = (WizardViewModel) this.VisibleParentViewModel;
           // Only a failed German locale check shows the link to the region settings on the error
           // page.
-          if (iRequirement is IsSystemLocale_deDE)
+          if (requirement is IsSystemLocale_deDE)
           {
-            parentViewModel.ShowErrorPage(iRequirement.NotFullfilledText, false, true);
+            parentViewModel.ShowErrorPage(requirement.NotFullfilledText, false, true);
           }
           else
           {
-            parentViewModel.ShowErrorPage(iRequirement.NotFullfilledText, false, false);
+            parentViewModel.ShowErrorPage(requirement.NotFullfilledText, false, false);
           }
           return false;
         }
