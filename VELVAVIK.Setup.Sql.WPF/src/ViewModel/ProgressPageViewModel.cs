@@ -29,7 +29,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
         /// Stays zero until SetMainWindowHandle is called. It must be set before OnViewLoaded,
         /// which hands it to the installer.
         /// </summary>
-        private nint _windowHandle = IntPtr.Zero;
+        private IntPtr _windowHandle = IntPtr.Zero;
         private SqlInstaller _installer;
         private DateTime _installStart;
         private System.Timers.Timer _progressTimer;
@@ -50,8 +50,7 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
 
         public void SetMainWindowHandle(Window window)
         {
-            WindowInteropHelper helper = new WindowInteropHelper(window);
-            _windowHandle = helper.Handle;
+            _windowHandle = new WindowInteropHelper(window).Handle;
         }
 
         /// <summary>

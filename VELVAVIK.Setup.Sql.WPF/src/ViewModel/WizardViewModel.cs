@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using VELVAVIK.Framework.MVVM;
 using VELVAVIK.Setup.Bootstrapper.Burn;
 using VELVAVIK.Setup.Bootstrapper.Core;
 using VELVAVIK.Setup.Bootstrapper.Core.UI;
@@ -46,8 +45,8 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
       };
       // Every page reaches the wizard through VisibleParentViewModel to switch pages.
       foreach (WizardPageViewModelBase page in this.Pages)
-        page.VisibleParentViewModel = (ViewModelBase) this;
-      this.SelectedPage = (WizardPageViewModelBase) this.WelcomePageViewModel;
+        page.VisibleParentViewModel = this;
+      this.SelectedPage = this.WelcomePageViewModel;
     }
 
     public void ShowErrorPage(Exception ex, bool logsVisible = false, bool isRegionSettingsHyperlinkVisible = false)
@@ -62,9 +61,9 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
       // Win32Exception derives from ExternalException, so it must be tested first or its native
       // error code would never be shown.
       if (ex is Win32Exception win32Exception)
-        errorText = string.Format("{0}\n\nErrorCode: {1}\n\nNativeErrorCode: {2}", (object) ex.Message, (object) win32Exception.ErrorCode, (object) win32Exception.NativeErrorCode);
+        errorText = string.Format("{0}\n\nErrorCode: {1}\n\nNativeErrorCode: {2}", ex.Message, win32Exception.ErrorCode, win32Exception.NativeErrorCode);
       else if (ex is ExternalException externalException)
-        errorText = string.Format("{0}\n\nErrorCode: {1}", (object) ex.Message, (object) externalException.ErrorCode);
+        errorText = string.Format("{0}\n\nErrorCode: {1}", ex.Message, externalException.ErrorCode);
       else
         errorText = ex.Message;
       this.ShowErrorPage(errorText, logsVisible, isRegionSettingsHyperlinkVisible);
@@ -80,14 +79,14 @@ namespace VELVAVIK.Setup.Sql.WPF.ViewModel
       this.ErrorPageViewModel.IsRegionSettingsHyperlinkVisible = isRegionSettingsHyperlinkVisible;
       // Set after the hyperlink flag, whose setter rewrites LogsVisible.
       this.ErrorPageViewModel.LogsVisible = logsVisible;
-      this.SelectedPage = (WizardPageViewModelBase) this.ErrorPageViewModel;
+      this.SelectedPage = this.ErrorPageViewModel;
     }
 
     public void ShowFinishedPage(string finishText, bool success)
     {
       this.FinishedPageViewModel.Header = finishText;
       this.FinishedPageViewModel.Success = success;
-      this.SelectedPage = (WizardPageViewModelBase) this.FinishedPageViewModel;
+      this.SelectedPage = this.FinishedPageViewModel;
     }
 
     public override WizardPageViewModelBase SelectedPage
