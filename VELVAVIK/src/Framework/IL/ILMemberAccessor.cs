@@ -37,22 +37,21 @@ namespace VELVAVIK.Framework.IL
             gen.Emit(OpCodes.Castclass, classType);
             gen.Emit(OpCodes.Ldarg_1);
 
-            var tmpFieldInfo = fieldInfo;
             // When T is exactly the field type, the value is stored as is. Otherwise T is expected
             // to be object or a base type, and the value is converted down to the field type.
-            if (tmpFieldInfo.FieldType != typeof(T))
+            if (fieldInfo.FieldType != typeof(T))
             {
                 // Value-type fields take Unbox_Any here; reference-type fields take Castclass.
-                if (tmpFieldInfo.FieldType.IsValueType == true)
+                if (fieldInfo.FieldType.IsValueType == true)
                 {
-                    gen.Emit(OpCodes.Unbox_Any, tmpFieldInfo.FieldType);
+                    gen.Emit(OpCodes.Unbox_Any, fieldInfo.FieldType);
                 }
                 else
                 {
-                    gen.Emit(OpCodes.Castclass, tmpFieldInfo.FieldType);
+                    gen.Emit(OpCodes.Castclass, fieldInfo.FieldType);
                 }
             }
-            gen.Emit(OpCodes.Stfld, tmpFieldInfo);
+            gen.Emit(OpCodes.Stfld, fieldInfo);
             gen.Emit(OpCodes.Ret);
 
             return (Action<object, T>)method.CreateDelegate(typeof(Action<object, T>));
@@ -125,14 +124,14 @@ namespace VELVAVIK.Framework.IL
         public static Func<object, object> GetGetPropertyObjectMethod(Type classType, PropertyInfo pi)
         {
             // The true argument also returns a non-public getter.
-            MethodInfo setter = pi.GetGetMethod(true);
+            MethodInfo getter = pi.GetGetMethod(true);
 
             //Func<classType, pi.PropertyType>
-            Delegate setterDelegate = Delegate.CreateDelegate(typeof(Func<,>).MakeGenericType(classType, setter.ReturnType), setter);
+            Delegate getterDelegate = Delegate.CreateDelegate(typeof(Func<,>).MakeGenericType(classType, getter.ReturnType), getter);
             // The strongly typed delegate can only be wrapped through a generic method, so the
             // wrapper is made via MakeGenericMethod and invoked by reflection once, at build time.
             return (Func<object, object>)typeof(ILMemberAccessor).GetMethod("CastDelegateToObjectFunc", BindingFlags.NonPublic | BindingFlags.Static).
-            MakeGenericMethod(classType, setter.ReturnType).Invoke(null, new object[] { setterDelegate });
+            MakeGenericMethod(classType, getter.ReturnType).Invoke(null, new object[] { getterDelegate });
         }
 
         private static Func<object, object> CastDelegateToObjectFunc<TPar, TRet>(Delegate getterDelegate)
@@ -155,12 +154,12 @@ namespace VELVAVIK.Framework.IL
 
         public static Func<object, TRet> GetGetPropertyGenericMethod<TRet>(Type classType, PropertyInfo propertyInfo)
         {
-            MethodInfo setter = propertyInfo.GetGetMethod(true);
+            MethodInfo getter = propertyInfo.GetGetMethod(true);
 
             //Func<classType, pi.PropertyType>
-            Delegate setterDelegate = Delegate.CreateDelegate(typeof(Func<,>).MakeGenericType(classType, setter.ReturnType), setter);
+            Delegate getterDelegate = Delegate.CreateDelegate(typeof(Func<,>).MakeGenericType(classType, getter.ReturnType), getter);
             return (Func<object, TRet>)typeof(ILMemberAccessor).GetMethod("CastDelegateToGenericFunc", BindingFlags.NonPublic | BindingFlags.Static).
-            MakeGenericMethod(classType, setter.ReturnType).Invoke(null, new object[] { setterDelegate });
+            MakeGenericMethod(classType, getter.ReturnType).Invoke(null, new object[] { getterDelegate });
         }
 
         /// <summary>
@@ -234,11 +233,11 @@ namespace VELVAVIK.Framework.IL
             MakeGenericMethod(classType, pi.PropertyType).Invoke(null, new object[] { setterDelegate });
         }
 
-        private static Action<object, object> CastDelegateToObjectAction<TPar, TParValue>(Delegate getterDelegate)
+        private static Action<object, object> CastDelegateToObjectAction<TPar, TParValue>(Delegate setterDelegate)
         {
-            Action<TPar, TParValue> func = (Action<TPar, TParValue>)getterDelegate;
+            Action<TPar, TParValue> action = (Action<TPar, TParValue>)setterDelegate;
             // A null value for a value-type property throws NullReferenceException at the cast.
-            return (target, value) => func((TPar)target, (TParValue)value);
+            return (target, value) => action((TPar)target, (TParValue)value);
         }
 
         public static Action<object, TParValue> GetPrivateSetPropertyGeneric<TParValue>(Type classType, string propertyName)
@@ -262,9 +261,9 @@ namespace VELVAVIK.Framework.IL
             MakeGenericMethod(classType, propertyInfo.PropertyType).Invoke(null, new object[] { setterDelegate });
         }
 
-        private static Action<object, TParValue> CastDelegateToGenericAction<TPar, TParValue>(Delegate getterDelegate)
+        private static Action<object, TParValue> CastDelegateToGenericAction<TPar, TParValue>(Delegate setterDelegate)
         {
-            Action<TPar, TParValue> action = (Action<TPar, TParValue>)getterDelegate;
+            Action<TPar, TParValue> action = (Action<TPar, TParValue>)setterDelegate;
             return (target, value) => action((TPar)target, value);
         }
 

@@ -215,7 +215,7 @@ namespace VELVAVIK.Framework.MVVM
             ((IViewModel)viewModel).RequestIsViewVisible += this.HandleRequestIsViewVisible;
             ((IViewModel)viewModel).RequestIsViewInFront += this.HandleRequestIsViewInFront;
             ((IViewModel)viewModel).RequestIsWindowActive += this.HandleRequestIsWindowActive;
-            ((IViewModel)viewModel).RequestIsViewLoaded += this.HandleRequestRequestIsViewLoaded;
+            ((IViewModel)viewModel).RequestIsViewLoaded += this.HandleRequestIsViewLoaded;
             ((IViewModel)viewModel).RequestUpdateCurrentBinding += this.HandleRequestUpdateCurrentBinding;
 
             // Dispatcher
@@ -246,7 +246,7 @@ namespace VELVAVIK.Framework.MVVM
 
             ((IViewModel)viewModel).Focus -= this.HandleFocus;
             ((IViewModel)viewModel).RequestUpdateCurrentBinding -= this.HandleRequestUpdateCurrentBinding;
-            ((IViewModel)viewModel).RequestIsViewLoaded -= this.HandleRequestRequestIsViewLoaded;
+            ((IViewModel)viewModel).RequestIsViewLoaded -= this.HandleRequestIsViewLoaded;
             ((IViewModel)viewModel).RequestIsViewVisible -= this.HandleRequestIsViewVisible;
             ((IViewModel)viewModel).RequestIsViewInFront -= this.HandleRequestIsViewInFront;
             ((IViewModel)viewModel).RequestIsWindowActive -= this.HandleRequestIsWindowActive;
@@ -287,7 +287,7 @@ namespace VELVAVIK.Framework.MVVM
         /// <summary>
         /// Wird aufgerufen wenn sich die ViewModel-Eigenschaft ändert.
         /// </summary>
-        protected virtual void OnViewModelProperyChanged(PropertyChangedEventArgs e)
+        protected virtual void OnViewModelPropertyChanged(PropertyChangedEventArgs e)
         {
         }
 
@@ -586,7 +586,7 @@ namespace VELVAVIK.Framework.MVVM
 
         private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            this.OnViewModelProperyChanged(e);
+            this.OnViewModelPropertyChanged(e);
         }
 
         /// <summary>
@@ -836,7 +836,7 @@ namespace VELVAVIK.Framework.MVVM
             }, DispatcherPriority.Send);
         }
 
-        private void HandleRequestRequestIsViewLoaded(object sender, VELVAVIK.Framework.WPF.RequestValueEventArgs<bool> e)
+        private void HandleRequestIsViewLoaded(object sender, VELVAVIK.Framework.WPF.RequestValueEventArgs<bool> e)
         {
             if (this.View != null)
             {

@@ -52,13 +52,13 @@ namespace VELVAVIK.Framework.MVVM
         /// </summary>
         private HashSet<ViewModelBase> GetViewModelSet(Type viewModelType)
         {
-            HashSet<ViewModelBase> type;
-            if (!_viewModelStore.TryGetValue(viewModelType, out type))
+            HashSet<ViewModelBase> viewModelSet;
+            if (!_viewModelStore.TryGetValue(viewModelType, out viewModelSet))
             {
-                type = new HashSet<ViewModelBase>();
-                _viewModelStore[viewModelType] = type;
+                viewModelSet = new HashSet<ViewModelBase>();
+                _viewModelStore[viewModelType] = viewModelSet;
             }
-            return type;
+            return viewModelSet;
 
         }
 

@@ -3,7 +3,7 @@ namespace VELVAVIK.Framework.WPF
 	/// <summary>
 	/// Provides common extension methods for <see cref="IDelegateCommand"/> and <see cref="IDelegateCommand{T}"/> interfaces.
 	/// </summary>
-	public static class DelgateCommandExtensions
+	public static class DelegateCommandExtensions
 	{
 		/// <summary>
 		/// Creates an asynchronous wrapper for this delegate command.
