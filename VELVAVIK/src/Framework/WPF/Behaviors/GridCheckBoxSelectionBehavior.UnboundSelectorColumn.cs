@@ -70,7 +70,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
 			private static void OnIsCheckedChangedStatic(DependencyObject d, DependencyPropertyChangedEventArgs e)
 			{
-				((UnboundSelectorColumn)(object)d).OnIsCheckedChanged(d, e);
+				((UnboundSelectorColumn)d).OnIsCheckedChanged(d, e);
 			}
 
 			private void OnIsCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -94,7 +94,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
 			private void OnLoaded(object sender, RoutedEventArgs e)
 			{
-				_grid = ((GridViewBase)(object)base.View).Grid;
+				_grid = ((GridViewBase)base.View).Grid;
 			}
 
 			/// <summary>
@@ -103,17 +103,17 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 			/// </summary>
 			public void OnRowCheckStateChanged(System.Collections.IList checkedItemsSource)
 			{
-				bool? iSChecked = null;
+				bool? isChecked = null;
 				if (checkedItemsSource.Count == 0)
 				{
-					iSChecked = false;
+					isChecked = false;
 				}
 				else if (checkedItemsSource.Count == _grid.VisibleRowCount)
 				{
-					iSChecked = true;
+					isChecked = true;
 				}
 				_preventCheckedChanged = true;
-				IsChecked = iSChecked;
+				IsChecked = isChecked;
 				_preventCheckedChanged = false;
 			}
 		}

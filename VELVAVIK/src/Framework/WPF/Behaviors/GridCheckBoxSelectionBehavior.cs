@@ -104,8 +104,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 				_isInitialized = true;
 				if (enableUnboundSelectorColumn)
 				{
-					UnboundSelectorColumn value = new UnboundSelectorColumn();
-					((GridControl)_dataView.DataControl).Columns.Add(value);
+					((GridControl)_dataView.DataControl).Columns.Add(new UnboundSelectorColumn());
 					_dataView.PreviewKeyDown += UnboundSelectorColumn_DataView_PreviewKeyDown;
 					_dataView.PreviewMouseLeftButtonDown += UnboundSelectorColumn_DataView_PreviewMouseLeftButtonDown;
 					_dataView.PreviewMouseLeftButtonUp += UnboundSelectorColumn_DataView_PreviewMouseLeftButtonUp;
@@ -143,10 +142,10 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 					}
 					// Tri-state majority rule: if any node is unchecked all become checked,
 					// otherwise all become unchecked. A node with null state counts as neither.
-					bool flag = list.Any((TreeListNode n) => n.IsChecked == false);
+					bool check = list.Any((TreeListNode n) => n.IsChecked == false);
 					foreach (TreeListNode item in list)
 					{
-						item.IsChecked = flag;
+						item.IsChecked = check;
 					}
 					// Marked handled so the grid does not also toggle the focused node and undo
 					// one of the changes.
@@ -208,8 +207,8 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 			// A click on a selected row among several selected rows toggles the whole selection;
 			// otherwise only the clicked row changes. Example: three selected rows and a click on
 			// one of them with state false sets all three to true.
-			bool flag = selectedRowHandlesAndChecked.Keys.Contains(gridViewHitInfoBase.RowHandle);
-			if (selectedRowHandlesAndChecked.Count > 1 && flag)
+			bool isClickedRowSelected = selectedRowHandlesAndChecked.Keys.Contains(gridViewHitInfoBase.RowHandle);
+			if (selectedRowHandlesAndChecked.Count > 1 && isClickedRowSelected)
 			{
 				foreach (int key in selectedRowHandlesAndChecked.Keys)
 				{
@@ -227,7 +226,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 			// State is taken and cleared first so a mouse up without a matching mouse down, or on
 			// another row, can never replay old actions.
 			int? unboundSelectorColumnSelectionChangeRowHandle = _unboundSelectorColumnSelectionChangeRowHandle;
-			IDictionary<int, bool> unboundSelectorColSelecActions = _unboundSelectorColumnSelectionChangeActions;
+			IDictionary<int, bool> selectionChangeActions = _unboundSelectorColumnSelectionChangeActions;
 			_unboundSelectorColumnSelectionChangeRowHandle = null;
 			_unboundSelectorColumnSelectionChangeActions = null;
 			GridViewHitInfoBase gridViewHitInfoBase = (GridViewHitInfoBase)(_dataView as TableView)?.CalcHitInfo((DependencyObject)e.OriginalSource) ?? (_dataView as TreeListView)?.CalcHitInfo((DependencyObject)e.OriginalSource);
@@ -235,9 +234,9 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 			{
 				return;
 			}
-			if (unboundSelectorColSelecActions != null)
+			if (selectionChangeActions != null)
 			{
-				foreach (KeyValuePair<int, bool> kvp in unboundSelectorColSelecActions)
+				foreach (KeyValuePair<int, bool> kvp in selectionChangeActions)
 				{
 					SetRowChecked(_grid, kvp.Key, kvp.Value);
 					if (!_dataView.IsRowSelected(kvp.Key))
@@ -257,19 +256,19 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 				return;
 			}
 			IList checkedItemsSource = GetCheckedItemsSource(_grid);
-			IList list = (IList)_grid.ItemsSource;
-			int num = 0;
-			// The index only advances when the item is kept; Remove shifts the rest down, so num
+			IList itemsSource = (IList)_grid.ItemsSource;
+			int index = 0;
+			// The index only advances when the item is kept; Remove shifts the rest down, so index
 			// already points at the next item.
-			while (num < checkedItemsSource.Count)
+			while (index < checkedItemsSource.Count)
 			{
-				object item = checkedItemsSource[num];
-				int item2 = list.IndexOf(item);
-				// int.MinValue is treated as "no visible row": the item is filtered out (or not in
+				object item = checkedItemsSource[index];
+				int listIndex = itemsSource.IndexOf(item);
+				// InvalidRowHandle means "no visible row": the item is filtered out (or not in
 				// ItemsSource) and its tick is removed.
-				if (_grid.GetRowHandleByListIndex(item2) != int.MinValue)
+				if (_grid.GetRowHandleByListIndex(listIndex) != DataControlBase.InvalidRowHandle)
 				{
-					num++;
+					index++;
 					continue;
 				}
 				checkedItemsSource.Remove(item);
@@ -331,7 +330,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
 		private static void OnCheckedItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			GridControl gridControl = (GridControl)(object)d;
+			GridControl gridControl = (GridControl)d;
 			EventHandler<NotifyCollectionChangedEventArgs> handler = delegate(object s, NotifyCollectionChangedEventArgs e2)
 			{
 				CheckedItemsSource_CollectionChanged(gridControl, (INotifyCollectionChanged)s, e2);
@@ -342,7 +341,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 				// no longer bound.
 				if (!GetEnableUnboundSelectorColumn(gridControl))
 				{
-					((TreeListView)(object)gridControl.View).UncheckAllNodes();
+					((TreeListView)gridControl.View).UncheckAllNodes();
 				}
 				if (e.OldValue is INotifyCollectionChanged)
 				{
@@ -365,7 +364,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 				// add to the same list during enumeration.
 				foreach (object item in new List<object>(((IEnumerable)e.NewValue).Cast<object>()))
 				{
-					TreeListNode node = ((TreeListView)(object)gridControl.View).GetNodeByContent(item);
+					TreeListNode node = ((TreeListView)gridControl.View).GetNodeByContent(item);
 					if (node != null)
 					{
 						node.IsChecked = true;
@@ -381,7 +380,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 			}
 		}
 
-		private static void CheckedItemsSource_CollectionChanged(GridControl gridControl, INotifyCollectionChanged list, NotifyCollectionChangedEventArgs e)
+		private static void CheckedItemsSource_CollectionChanged(GridControl gridControl, INotifyCollectionChanged checkedItemsSource, NotifyCollectionChangedEventArgs e)
 		{
 			if (gridControl.ItemsSource == null)
 			{
@@ -391,7 +390,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 			{
 				throw new NotSupportedException("Die Datenquelle vom GridControl muss vom Typ IList sein, wenn das GridCheckBoxSelectionBehavior genutzt werden soll!");
 			}
-			IList list2 = (IList)gridControl.ItemsSource;
+			IList itemsSource = (IList)gridControl.ItemsSource;
 			// Suppresses the write-back from the check-state callbacks until the end of this
 			// method; the entry is removed again even when an exception is thrown below.
 			_preventNodeCheckStateChangedEventMap[gridControl.View] = true;
@@ -403,23 +402,23 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 					{
 						for (int j = 0; j < e.NewItems.Count; j++)
 						{
-							SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(list2.IndexOf(e.NewItems[j])), check: true);
+							SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(itemsSource.IndexOf(e.NewItems[j])), check: true);
 						}
 					}
 					else if (e.Action == NotifyCollectionChangedAction.Remove)
 					{
 						for (int k = 0; k < e.OldItems.Count; k++)
 						{
-							SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(list2.IndexOf(e.OldItems[k])), check: false);
+							SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(itemsSource.IndexOf(e.OldItems[k])), check: false);
 						}
 					}
 					else if (e.Action == NotifyCollectionChangedAction.Reset)
 					{
-						for (int l = 0; l < list2.Count; l++)
+						for (int l = 0; l < itemsSource.Count; l++)
 						{
 							// A Reset re-derives every row from list membership; the row is looked up
 							// by the list index the item comes from.
-							SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(l), ((IList)list).Contains(list2[l]));
+							SetRowChecked(gridControl, gridControl.GetRowHandleByListIndex(l), ((IList)checkedItemsSource).Contains(itemsSource[l]));
 						}
 					}
 					else if (e.Action == NotifyCollectionChangedAction.Replace)
@@ -429,7 +428,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 				}
 				else
 				{
-					TreeListView treeListView = (TreeListView)(object)gridControl.View;
+					TreeListView treeListView = (TreeListView)gridControl.View;
 					if (e.Action == NotifyCollectionChangedAction.Add)
 					{
 						for (int m = 0; m < e.NewItems.Count; m++)
@@ -445,21 +444,21 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 					{
 						for (int n = 0; n < e.OldItems.Count; n++)
 						{
-							TreeListNode nodeByContent2 = treeListView.GetNodeByContent(e.OldItems[n]);
-							if (nodeByContent2 != null)
+							TreeListNode nodeByContent = treeListView.GetNodeByContent(e.OldItems[n]);
+							if (nodeByContent != null)
 							{
-								nodeByContent2.IsChecked = false;
+								nodeByContent.IsChecked = false;
 							}
 						}
 					}
 					else if (e.Action == NotifyCollectionChangedAction.Reset)
 					{
-						for (int num = 0; num < list2.Count; num++)
+						for (int i = 0; i < itemsSource.Count; i++)
 						{
-							TreeListNode nodeByContent3 = treeListView.GetNodeByContent(list2[num]);
-							if (nodeByContent3 != null)
+							TreeListNode nodeByContent = treeListView.GetNodeByContent(itemsSource[i]);
+							if (nodeByContent != null)
 							{
-								nodeByContent3.IsChecked = ((IList)list).Contains(list2[num]);
+								nodeByContent.IsChecked = ((IList)checkedItemsSource).Contains(itemsSource[i]);
 							}
 						}
 					}
@@ -477,7 +476,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
 		private void TreeListView_NodeCheckStateChanged(object sender, TreeListNodeEventArgs e)
 		{
-			TreeListView treeListView = (TreeListView)(object)_dataView;
+			TreeListView treeListView = (TreeListView)_dataView;
 			if (_preventNodeCheckStateChangedEventMap.TryGetValue(treeListView, out bool value) && value)
 			{
 				return;
@@ -532,7 +531,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 		private void UnboundSelectorColumn_SelectorColumnData(object sender, GridColumnDataEventArgs e)
 		{
 			// A null value on set comes from an indeterminate edit and is ignored.
-			if (!(e.Column is UnboundSelectorColumn obj) || (e.IsSetData && e.Value == null))
+			if (!(e.Column is UnboundSelectorColumn selectorColumn) || (e.IsSetData && e.Value == null))
 			{
 				return;
 			}
@@ -551,13 +550,13 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 					if (!checkedItemsSource.Contains(rowByListIndex))
 					{
 						checkedItemsSource.Add(rowByListIndex);
-						obj.OnRowCheckStateChanged(checkedItemsSource);
+						selectorColumn.OnRowCheckStateChanged(checkedItemsSource);
 					}
 				}
 				else
 				{
 					checkedItemsSource.Remove(rowByListIndex);
-					obj.OnRowCheckStateChanged(checkedItemsSource);
+					selectorColumn.OnRowCheckStateChanged(checkedItemsSource);
 				}
 			}
 			else if (e.IsGetData)
@@ -565,7 +564,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 				// The tick is never stored in the grid; it is always read back from
 				// CheckedItemsSource membership.
 				e.Value = checkedItemsSource.Contains(rowByListIndex);
-				obj.OnRowCheckStateChanged(checkedItemsSource);
+				selectorColumn.OnRowCheckStateChanged(checkedItemsSource);
 			}
 		}
 
