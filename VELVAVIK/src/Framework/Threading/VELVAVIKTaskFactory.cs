@@ -214,9 +214,9 @@ namespace VELVAVIK.Framework.Threading
                     {
                         // Generic inner task results are read by name through reflection because
                         // the inner result type is not known statically.
-                        var task2 = PropertyAccessor.GetProperty(t, "Result") as Task;
-                        if (task2 != null)
-                            task2.ObserveErrors();
+                        var innerTask = PropertyAccessor.GetProperty(t, "Result") as Task;
+                        if (innerTask != null)
+                            innerTask.ObserveErrors();
                     }
 
                 }, TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.ExecuteSynchronously);

@@ -69,18 +69,18 @@ namespace VELVAVIK.Framework.WPF
                 throw new ArgumentNullException("Das Control darf nicht null sein");
             // No immediate check is made, so the action always waits for a LayoutUpdated event,
             // even when the control is already laid out.
-            EventHandler loadedHandler = null;
-            loadedHandler = (s2, e2) =>
+            EventHandler layoutUpdatedHandler = null;
+            layoutUpdatedHandler = (s2, e2) =>
             {
                 // Layout passes that leave a zero width or height are skipped. If the control
                 // never gets a size, the handler stays attached indefinitely.
                 if (control.ActualWidth != 0 && control.ActualHeight != 0)
                 {
                     action();
-                    control.LayoutUpdated -= loadedHandler;
+                    control.LayoutUpdated -= layoutUpdatedHandler;
                 }
             };
-            control.LayoutUpdated += loadedHandler;
+            control.LayoutUpdated += layoutUpdatedHandler;
         }
     }
 }

@@ -143,14 +143,14 @@ namespace VELVAVIK.Framework.WPF
         /// </summary>
         public static readonly DependencyProperty ActiveItemProperty = DependencyProperty.RegisterAttached("ActiveItem", typeof(object), typeof(DockingExtension), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnActiveItemChanged));
 
-        public static object GetActiveItem(DockLayoutManager layoutGroup)
+        public static object GetActiveItem(DockLayoutManager dockLayoutManager)
         {
-            return layoutGroup.GetValue(ActiveItemProperty);
+            return dockLayoutManager.GetValue(ActiveItemProperty);
         }
 
-        public static void SetActiveItem(DockLayoutManager layoutGroup, object item)
+        public static void SetActiveItem(DockLayoutManager dockLayoutManager, object item)
         {
-            layoutGroup.SetValue(ActiveItemProperty, item);
+            dockLayoutManager.SetValue(ActiveItemProperty, item);
         }
 
         static void OnIsAttachedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

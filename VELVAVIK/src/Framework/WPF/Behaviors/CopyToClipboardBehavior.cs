@@ -106,11 +106,11 @@ namespace VELVAVIK.Framework.WPF.Behaviors
                 }
 
                 // The menu label becomes plural when cell or row multi-select is on.
-                bool isMulitSelect = _gridControl.SelectionMode == MultiSelectMode.Cell || _gridControl.SelectionMode == MultiSelectMode.Row;
+                bool isMultiSelect = _gridControl.SelectionMode == MultiSelectMode.Cell || _gridControl.SelectionMode == MultiSelectMode.Row;
 
                 var copySelectedItem = new BarButtonItem()
                 {
-                    Content = isMulitSelect ? "Ausgewählte Einträge kopieren" : "Eintrag kopieren",
+                    Content = isMultiSelect ? "Ausgewählte Einträge kopieren" : "Eintrag kopieren",
                     ShowScreenTip = false,
                     Glyph = Application.Current.FindResource("KopierenDrawingImage") as ImageSource,
                     Command = _copySelectedItemsCommand

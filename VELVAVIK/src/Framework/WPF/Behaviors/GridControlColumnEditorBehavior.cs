@@ -222,10 +222,10 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             }
             else if (!(bool)e.NewValue)
             {
-                GridControlColumnEditorBehavior gridControlChoseColumnsBehavior = Interaction.GetBehaviors((GridControl)sender).OfType<GridControlColumnEditorBehavior>().FirstOrDefault();
-                if (gridControlChoseColumnsBehavior != null)
+                GridControlColumnEditorBehavior behavior = Interaction.GetBehaviors((GridControl)sender).OfType<GridControlColumnEditorBehavior>().FirstOrDefault();
+                if (behavior != null)
                 {
-                    Interaction.GetBehaviors((GridControl)sender).Remove(gridControlChoseColumnsBehavior);
+                    Interaction.GetBehaviors((GridControl)sender).Remove(behavior);
                 }
             }
         }

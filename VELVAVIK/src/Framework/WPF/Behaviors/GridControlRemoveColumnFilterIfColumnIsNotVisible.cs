@@ -20,7 +20,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
         protected override void OnAttached()
         {
             base.OnAttached();
-            AddVisibilityChangedEventHandlerToAllCollumns();
+            AddVisibilityChangedEventHandlerToAllColumns();
         }
 
         protected override void OnDetaching()
@@ -32,7 +32,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
             base.OnDetaching();
         }
 
-        private void AddVisibilityChangedEventHandlerToAllCollumns()
+        private void AddVisibilityChangedEventHandlerToAllColumns()
         {
             // For an associated object that is neither grid type, columns stays null and the code
             // below throws.
@@ -60,20 +60,20 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
         private void GridControlColumnVisibilityChanged(object sender, System.EventArgs eventArgs)
         {
-            GridColumnBase gridCllumn = sender as GridColumnBase;
-            if (gridCllumn != null)
+            GridColumnBase gridColumn = sender as GridColumnBase;
+            if (gridColumn != null)
             {
-                if (!gridCllumn.Visible)
+                if (!gridColumn.Visible)
                 {
-                    GridDataControlBase gridControl = gridCllumn.Parent as GridDataControlBase;
+                    GridDataControlBase gridControl = gridColumn.Parent as GridDataControlBase;
                     if (gridControl != null)
                     {
                         // This is a plain substring test, so a field name contained in another
                         // field's name or in a value also matches. ClearColumnFilter then only
                         // clears the given field.
-                        if (gridControl.FilterString.Contains(gridCllumn.FieldName))
+                        if (gridControl.FilterString.Contains(gridColumn.FieldName))
                         {
-                            RemoveColumnFilter(gridCllumn.FieldName, gridControl);
+                            RemoveColumnFilter(gridColumn.FieldName, gridControl);
                         }
                     }
                 }

@@ -76,7 +76,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
                 if (scrollInfo != null)
                 {
-                    var vertialOffset = scrollInfo.VerticalScrollInfo.Offset;
+                    var verticalOffset = scrollInfo.VerticalScrollInfo.Offset;
 
                     // During Raise the handler runs synchronously up to this await, so the offset
                     // above is read before action replaces the source.
@@ -85,7 +85,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
                     // render work for the new items.
                     await _gridControl.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
                     {
-                        scrollInfo.SetVerticalOffsetForce(vertialOffset);
+                        scrollInfo.SetVerticalOffsetForce(verticalOffset);
 
                         var row = _gridControl.GetRow(focusedRowHandle);
                         // If the old focused handle has no row in the new source, focus and

@@ -45,7 +45,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
         private enum SearchParameter
         {
             Next,
-            Pevious
+            Previous
         };
 
         bool IsInSearchMode
@@ -170,7 +170,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
                 if (_isMatchRow && _grid.GetRowVisibleIndexByHandle(_tableView.FocusedRowHandle) - 1 >= 0)
                 {
                     ResetTextHighlight(_tableView.FocusedRowHandle);
-                    SetFocusedRowHandle(FindNextSearchMatch(_tableView.FocusedRowHandle, SearchParameter.Pevious));
+                    SetFocusedRowHandle(FindNextSearchMatch(_tableView.FocusedRowHandle, SearchParameter.Previous));
                     Dispatcher.BeginInvoke((Action)TextHighlightUpdate, System.Windows.Threading.DispatcherPriority.Render);
 
                     e.Handled = true;
@@ -311,7 +311,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
                         nextRowHandle = rowHandle;
                     }
                 }
-                else if (parameter == SearchParameter.Pevious)
+                else if (parameter == SearchParameter.Previous)
                 {
                     for (int i = visibleIndex - 1; i >= 0; i--)
                     {

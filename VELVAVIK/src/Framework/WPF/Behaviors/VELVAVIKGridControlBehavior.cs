@@ -171,10 +171,10 @@ namespace VELVAVIK.Framework.WPF.Behaviors
                 return;
             }
 
-            var filterDetailBehavior = Interaction.GetBehaviors((GridControl)sender).OfType<VELVAVIKGridControlBehavior>()
+            var behavior = Interaction.GetBehaviors((GridControl)sender).OfType<VELVAVIKGridControlBehavior>()
                  .FirstOrDefault();
-            if (filterDetailBehavior != null && !(bool)e.NewValue)
-                Interaction.GetBehaviors((GridControl)sender).Remove(filterDetailBehavior);
+            if (behavior != null && !(bool)e.NewValue)
+                Interaction.GetBehaviors((GridControl)sender).Remove(behavior);
         }
 
         #endregion

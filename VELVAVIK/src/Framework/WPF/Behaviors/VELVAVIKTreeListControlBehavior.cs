@@ -44,12 +44,12 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
             _treeListControl = AssociatedObject;
             // Setup waits for Loaded so that the View has been read.
-            _treeListControl.Loaded += GridControl_Loaded;
+            _treeListControl.Loaded += TreeListControl_Loaded;
         }
 
         protected override void OnDetaching()
         {
-            _treeListControl.Loaded -= GridControl_Loaded;
+            _treeListControl.Loaded -= TreeListControl_Loaded;
             if (_isInitialized)
                 _treeListView.ShowGridMenu -= View_ShowGridMenu;
             base.OnDetaching();
@@ -59,7 +59,7 @@ namespace VELVAVIK.Framework.WPF.Behaviors
 
         #region Private Methods
 
-        private void GridControl_Loaded(object sender, RoutedEventArgs e)
+        private void TreeListControl_Loaded(object sender, RoutedEventArgs e)
         {
             _treeListView = _treeListControl.View;
             Initialize();
@@ -121,10 +121,10 @@ namespace VELVAVIK.Framework.WPF.Behaviors
                 return;
             }
 
-            var filterDetailBehavior = Interaction.GetBehaviors((TreeListControl)sender).OfType<VELVAVIKTreeListControlBehavior>()
+            var behavior = Interaction.GetBehaviors((TreeListControl)sender).OfType<VELVAVIKTreeListControlBehavior>()
                  .FirstOrDefault();
-            if (filterDetailBehavior != null && !(bool)e.NewValue)
-                Interaction.GetBehaviors((TreeListControl)sender).Remove(filterDetailBehavior);
+            if (behavior != null && !(bool)e.NewValue)
+                Interaction.GetBehaviors((TreeListControl)sender).Remove(behavior);
         }
 
         #endregion

@@ -14,10 +14,10 @@ namespace VELVAVIK.Framework.WPF.Controls
         public ShadowBorder()
         {
             InitializeComponent();
-            Loaded += LoadingBorder_Loaded;
+            Loaded += ShadowBorder_Loaded;
         }
 
-        private void LoadingBorder_Loaded(object sender, RoutedEventArgs e)
+        private void ShadowBorder_Loaded(object sender, RoutedEventArgs e)
         {
             // Only an unset width is filled in. A value set in XAML or by a binding is kept.
             if (ShadowWidth == -1)

@@ -73,8 +73,8 @@ namespace VELVAVIK.Framework.WPF.Controls
             }
             else
             {
-                object nextItem = ItemsProvider.GetItemByControllerIndex(previousSelectedIndex, ItemsProvider.CurrentDataViewHandle);
-                return CallPreviewSelectedItemChanging(nextItem) ? base.SpinUp() : true;
+                object previousItem = ItemsProvider.GetItemByControllerIndex(previousSelectedIndex, ItemsProvider.CurrentDataViewHandle);
+                return CallPreviewSelectedItemChanging(previousItem) ? base.SpinUp() : true;
             }
         }
 
