@@ -884,7 +884,7 @@ namespace VELVAVIK.Framework.MVVM
 
         public ButtonIdentifier ShowYesNoMessageBox(string messageText, string caption, VELVAVIKSystemIcon icon = null)
         {
-            var result = ShowMessageBox(
+            return ShowMessageBox(
                 messageBoxViewModelType: DefaultMessageBoxViewModelType,
                 messageText: messageText,
                 caption: caption,
@@ -894,13 +894,11 @@ namespace VELVAVIK.Framework.MVVM
                     ButtonIdentifier.Yes_Default,
                     ButtonIdentifier.No
                 });
-
-            return result;
         }
 
         public ButtonIdentifier ShowYesNoCancelMessageBox(string messageText, string caption, VELVAVIKSystemIcon icon = null)
         {
-            var result = ShowMessageBox(
+            return ShowMessageBox(
                 messageBoxViewModelType: DefaultMessageBoxViewModelType,
                 messageText: messageText,
                 caption: caption,
@@ -911,58 +909,48 @@ namespace VELVAVIK.Framework.MVVM
                     ButtonIdentifier.No,
                     ButtonIdentifier.Cancel_DefaultCancel
                 });
-
-            return result;
         }
 
         public ButtonIdentifier ShowMessageBox(string messageText, string caption, params ButtonIdentifier[] buttons)
         {
-            var result = ShowMessageBox(
+            return ShowMessageBox(
                 messageBoxViewModelType: DefaultMessageBoxViewModelType,
                 messageText: messageText,
                 caption: caption,
                 icon: null,
                 buttons: buttons);
-
-            return result;
         }
 
         public ButtonIdentifier ShowMessageBox(string messageText, string caption, VELVAVIKSystemIcon icon, params ButtonIdentifier[] buttons)
         {
-            var result = ShowMessageBox(
+            return ShowMessageBox(
                 messageBoxViewModelType: DefaultMessageBoxViewModelType,
                 messageText: messageText,
                 caption: caption,
                 icon: icon,
                 buttons: buttons);
-
-            return result;
         }
 
         public ButtonIdentifier ShowMessageBox<T>(string messageText, string caption, params ButtonIdentifier[] buttons)
              where T : ViewModelBase, IMessageBoxViewModel
         {
-            var result = ShowMessageBox(
+            return ShowMessageBox(
                 messageBoxViewModelType: typeof(T),
                 messageText: messageText,
                 caption: caption,
                 icon: null,
                 buttons: buttons);
-
-            return result;
         }
 
         public ButtonIdentifier ShowMessageBox<T>(string messageText, string caption, VELVAVIKSystemIcon icon, params ButtonIdentifier[] buttons)
              where T : ViewModelBase, IMessageBoxViewModel
         {
-            var result = ShowMessageBox(
+            return ShowMessageBox(
                 messageBoxViewModelType: typeof(T),
                 messageText: messageText,
                 caption: caption,
                 icon: icon,
                 buttons: buttons);
-
-            return result;
         }
 
         /// <summary>
