@@ -35,12 +35,12 @@ namespace VELVAVIK.Framework.WPF
         // ReSharper restore UnusedMember.Global
         // ReSharper restore UnusedMemberInSuper.Global
 
+        /// <summary>
+        /// When called synchron, the async method will not be executed
+        /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
         [Obsolete("It´s not obsolete, but must not be executed synchron.", true)]
-        new /// <summary>
-            /// When called synchron, the async method will not be executed
-            /// </summary>
-            void Execute(object parameter);
+        new void Execute(object parameter);
 
         /// <summary>
         /// Returns this command typed as the generic interface, so calls can be chained.
